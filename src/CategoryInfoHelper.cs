@@ -1,0 +1,10 @@
+using UnityEngine;
+
+[System.Serializable]
+public class CategoryInfoHelper
+{
+	public string CategoryName;
+	public string CategoryLocID;
+	public Texture CategoryIcon;
+	public string CategoryDescriptionID;
+}

@@ -1,0 +1,38 @@
+/// <summary>
+/// The easing curves a tween can use; values are stored by position, so add new curves at the end.
+/// </summary>
+public enum EaseType {
+	easeInQuad,
+	easeOutQuad,
+	easeInOutQuad,
+	easeInCubic,
+	easeOutCubic,
+	easeInOutCubic,
+	easeInQuart,
+	easeOutQuart,
+	easeInOutQuart,
+	easeInQuint,
+	easeOutQuint,
+	easeInOutQuint,
+	easeInSine,
+	easeOutSine,
+	easeInOutSine,
+	easeInExpo,
+	easeOutExpo,
+	easeInOutExpo,
+	easeInCirc,
+	easeOutCirc,
+	easeInOutCirc,
+	linear,
+	spring,
+	easeInBounce,
+	easeOutBounce,
+	easeInOutBounce,
+	easeInBack,
+	easeOutBack,
+	easeInOutBack,
+	easeInElastic,
+	easeOutElastic,
+	easeInOutElastic,
+	punch
+}

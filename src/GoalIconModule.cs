@@ -1,0 +1,46 @@
+using UnityEngine;
+
+public class GoalIconModule : ModuleContext
+{
+	UITexture m_texture;
+	SpriteController m_spriteController;
+
+	/// <summary>
+	/// Elements are cached after base.Awake so they can be looked up.
+	/// </summary>
+	public override void Awake()
+	{
+
+
+		base.Awake();
+		m_spriteController = GetSpriteController("MEDAL");
+		m_texture = GetElement<UITexture>("AVATAR");
+
+	}
+
+
+	public void ShowBronzeMedal()
+	{
+		m_spriteController.SetSprite("BRONZE");
+		m_texture.enabled = false;
+	}
+
+	public void ShowSilverMedal()
+	{
+		m_spriteController.SetSprite("SILVER");
+		m_texture.enabled = false;
+	}
+
+	public void ShowGoldMedal()
+	{
+		m_spriteController.SetSprite("GOLD");
+		m_texture.enabled = false;
+	}
+
+	public void ShowUserAvatar(OnlineUser user)
+	{
+		// The avatar texture is not re-enabled here, so a medal shown earlier leaves it hidden.
+		m_spriteController.HideAllSprites();
+		user.GetPicture(m_texture);
+	}
+}

@@ -1,0 +1,16 @@
+using UnityEngine;
+
+/// <summary>
+/// No behaviour of its own yet.
+/// </summary>
+public class HealthBar : MonoBehaviour
+{
+
+    void Start()
+    {
+    }
+
+    void Update()
+    {
+    }
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class MobileAppTrackingSettings : MonoBehaviour
+{
+	#region Properties
+	/// <summary>
+	/// Matched by platform and production flag; the last match wins.
+	/// </summary>
+	public MobileAppTrackingBinding.MATSettings[] settings;
+	#endregion
+}

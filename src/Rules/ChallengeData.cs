@@ -1,0 +1,14 @@
+using UnityEngine;
+using JsonFx.Json;
+
+namespace Rules
+{
+    /// <summary>
+    /// Named resource holding one ChallengeTracks, empty by default.
+    /// </summary>
+    public class ChallengeData : NamedResource
+    {
+        public ChallengeTracks challengeTracks = new ChallengeTracks();
+    }
+
+}

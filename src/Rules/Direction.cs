@@ -1,0 +1,14 @@
+namespace Rules
+{
+    /// <summary>
+    /// Placement relative to a reference point; unrelated to AnimationOrTween.Direction.
+    /// </summary>
+    public enum Direction
+    {
+		CENTER,
+        FRONT,
+        BACK,
+        ABOVE,
+		BELOW,
+    }
+}

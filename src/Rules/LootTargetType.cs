@@ -1,0 +1,11 @@
+namespace Rules
+{
+	/// <summary>
+	/// Who receives the loot.
+	/// </summary>
+	public enum LootTargetType
+	{
+		SELF,
+		TARGET
+	}
+}

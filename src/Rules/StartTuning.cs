@@ -1,0 +1,15 @@
+using UnityEngine;
+using System.Collections.Generic;
+using JsonFx.Json;
+
+namespace Rules
+{
+    public class StartTuning : BaseTuning
+    {
+        /// <summary>
+        /// Items serialise as repeated tuningRange elements with no wrapping list element.
+        /// </summary>
+        [System.Xml.Serialization.XmlElement("tuningRange")]
+        public List<TuningRange> startTunings = new List<TuningRange>();
+    }
+}
