@@ -2,7 +2,7 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 
-public class SocialWrapper : MonoBehaviour
+namespace SocialWrapper
 {
 	public delegate OnlineUser OnlineUserFactory();
 	public enum SocialNetworkStatus
