@@ -7,6 +7,11 @@ using UnityEngine;
 /// </summary>
 public class EasyTouchInputReceiver : Singleton<EasyTouchInputReceiver>
 {
+	public enum InputType
+	{
+		NORMAL,
+	}
+
 	public delegate void GameplayAction(object data, Gesture gesture);
 	/// <summary>
 	/// Indexed by (int)ControlEvents, so the size must cover every enum value used as an index.
@@ -28,6 +33,14 @@ public class EasyTouchInputReceiver : Singleton<EasyTouchInputReceiver>
 		}
 	}
 	
+	public void DisableInput(InputType inputType) {
+		DisableInput();
+	}
+
+	public void EnableInput(InputType inputType) {
+		EnableInput();
+	}
+
 	public void EnableInput(int frameDelay = 0) {
 		if (frameDelay == 0) {
 			enabled = true;

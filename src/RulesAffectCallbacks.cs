@@ -1,4 +1,3 @@
-using GameplayLogic.ProJumpLogic;
 using TalviNia;
 using System;
 using System.Collections.Generic;
