@@ -1,0 +1,338 @@
+// Stands in for Unity's UnityEngine (Unity 4 API): GameObject, its components, activation, tags and messages.
+using System;
+using System.Collections.Generic;
+using UnityEngine.Headless;
+
+namespace UnityEngine
+{
+	public sealed class GameObject : Object
+	{
+		internal readonly List<Component> m_components = new List<Component>();
+		internal Transform m_transform;
+		internal bool m_activeSelf = true;
+		internal bool m_dontDestroyOnLoad;
+		internal bool m_template;
+		string m_tag = "Untagged";
+		int m_layer;
+
+		public GameObject() : this("New Game Object")
+		{
+		}
+
+		public GameObject(string name)
+		{
+			this.name = name;
+			m_template = Engine.BuildingTemplate;
+			m_transform = new Transform();
+			m_transform.m_gameObject = this;
+			m_components.Add(m_transform);
+			if (!m_template)
+			{
+				Engine.Register(this);
+			}
+		}
+
+		public GameObject(string name, params Type[] components) : this(name)
+		{
+			foreach (Type t in components)
+			{
+				AddComponent(t);
+			}
+		}
+
+		public Transform transform { get { return m_transform; } }
+		public GameObject gameObject { get { return this; } }
+		public bool activeSelf { get { return m_activeSelf; } }
+
+		public bool activeInHierarchy
+		{
+			get
+			{
+				for (Transform t = m_transform; t != null; t = t.m_parent)
+				{
+					if (!t.m_gameObject.m_activeSelf)
+					{
+						return false;
+					}
+				}
+				return true;
+			}
+		}
+
+		public string tag
+		{
+			get { return m_tag; }
+			set { m_tag = value; }
+		}
+
+		public int layer
+		{
+			get { return m_layer; }
+			set { m_layer = value; }
+		}
+
+		public bool CompareTag(string tag)
+		{
+			return m_tag == tag;
+		}
+
+		public void SetActive(bool value)
+		{
+			if (m_activeSelf == value)
+			{
+				return;
+			}
+			bool was = activeInHierarchy;
+			m_activeSelf = value;
+			if (was != activeInHierarchy)
+			{
+				Engine.HierarchyActiveChanged(this, !was);
+			}
+		}
+
+		public T AddComponent<T>() where T : Component
+		{
+			return (T)AddComponent(typeof(T));
+		}
+
+		public Component AddComponent(Type componentType)
+		{
+			if (componentType == typeof(Transform))
+			{
+				return m_transform;
+			}
+			foreach (RequireComponent rc in componentType.GetCustomAttributes(typeof(RequireComponent), true))
+			{
+				foreach (Type required in new Type[] { rc.m_Type0, rc.m_Type1, rc.m_Type2 })
+				{
+					if (required != null && GetComponent(required) == null)
+					{
+						AddComponent(required);
+					}
+				}
+			}
+			Component c = (Component)Activator.CreateInstance(componentType, true);
+			c.m_gameObject = this;
+			m_components.Add(c);
+			Engine.ComponentAdded(c);
+			return c;
+		}
+
+		public Component AddComponent(string className)
+		{
+			Type t = TypeResolver.Component(className);
+			if (t == null)
+			{
+				Debug.LogError("AddComponent: no component type named " + className);
+				return null;
+			}
+			return AddComponent(t);
+		}
+
+		public T GetComponent<T>()
+		{
+			foreach (Component c in m_components)
+			{
+				if (c is T)
+				{
+					return (T)(object)c;
+				}
+			}
+			return default(T);
+		}
+
+		public Component GetComponent(Type type)
+		{
+			foreach (Component c in m_components)
+			{
+				if (type.IsInstanceOfType(c))
+				{
+					return c;
+				}
+			}
+			return null;
+		}
+
+		public Component GetComponent(string type)
+		{
+			foreach (Component c in m_components)
+			{
+				if (c.GetType().Name == type)
+				{
+					return c;
+				}
+			}
+			return null;
+		}
+
+		public T[] GetComponents<T>()
+		{
+			List<T> result = new List<T>();
+			foreach (Component c in m_components)
+			{
+				if (c is T)
+				{
+					result.Add((T)(object)c);
+				}
+			}
+			return result.ToArray();
+		}
+
+		public Component[] GetComponents(Type type)
+		{
+			return Collect(type, false, false).ToArray();
+		}
+
+		public T GetComponentInChildren<T>()
+		{
+			List<Component> found = Collect(typeof(T), true, false);
+			return found.Count > 0 ? (T)(object)found[0] : default(T);
+		}
+
+		public Component GetComponentInChildren(Type type)
+		{
+			List<Component> found = Collect(type, true, false);
+			return found.Count > 0 ? found[0] : null;
+		}
+
+		public T[] GetComponentsInChildren<T>()
+		{
+			return GetComponentsInChildren<T>(false);
+		}
+
+		public T[] GetComponentsInChildren<T>(bool includeInactive)
+		{
+			List<Component> found = Collect(typeof(T), true, includeInactive);
+			T[] result = new T[found.Count];
+			for (int i = 0; i < found.Count; i++)
+			{
+				result[i] = (T)(object)found[i];
+			}
+			return result;
+		}
+
+		public Component[] GetComponentsInChildren(Type type)
+		{
+			return GetComponentsInChildren(type, false);
+		}
+
+		public Component[] GetComponentsInChildren(Type type, bool includeInactive)
+		{
+			return Collect(type, true, includeInactive).ToArray();
+		}
+
+		List<Component> Collect(Type type, bool children, bool includeInactive)
+		{
+			List<Component> result = new List<Component>();
+			if (!children)
+			{
+				foreach (Component c in m_components)
+				{
+					if (type.IsInstanceOfType(c))
+					{
+						result.Add(c);
+					}
+				}
+			}
+			else if (includeInactive || activeInHierarchy)
+			{
+				CollectInChildren(this, type, includeInactive, result);
+			}
+			return result;
+		}
+
+		static void CollectInChildren(GameObject go, Type type, bool includeInactive, List<Component> result)
+		{
+			foreach (Component c in go.m_components)
+			{
+				if (type.IsInstanceOfType(c))
+				{
+					result.Add(c);
+				}
+			}
+			foreach (Transform child in go.m_transform.m_children)
+			{
+				if (includeInactive || child.m_gameObject.m_activeSelf)
+				{
+					CollectInChildren(child.m_gameObject, type, includeInactive, result);
+				}
+			}
+		}
+
+		public void SendMessage(string methodName)
+		{
+			Engine.SendMessage(this, methodName, null, SendMessageOptions.RequireReceiver, false);
+		}
+
+		public void SendMessage(string methodName, object value)
+		{
+			Engine.SendMessage(this, methodName, value, SendMessageOptions.RequireReceiver, false);
+		}
+
+		public void SendMessage(string methodName, SendMessageOptions options)
+		{
+			Engine.SendMessage(this, methodName, null, options, false);
+		}
+
+		public void SendMessage(string methodName, object value, SendMessageOptions options)
+		{
+			Engine.SendMessage(this, methodName, value, options, false);
+		}
+
+		public void BroadcastMessage(string methodName)
+		{
+			Engine.SendMessage(this, methodName, null, SendMessageOptions.RequireReceiver, true);
+		}
+
+		public void BroadcastMessage(string methodName, object parameter)
+		{
+			Engine.SendMessage(this, methodName, parameter, SendMessageOptions.RequireReceiver, true);
+		}
+
+		public void BroadcastMessage(string methodName, SendMessageOptions options)
+		{
+			Engine.SendMessage(this, methodName, null, options, true);
+		}
+
+		public void BroadcastMessage(string methodName, object parameter, SendMessageOptions options)
+		{
+			Engine.SendMessage(this, methodName, parameter, options, true);
+		}
+
+		public Renderer renderer { get { return GetComponent<Renderer>(); } }
+		public Camera camera { get { return GetComponent<Camera>(); } }
+		public Animation animation { get { return GetComponent<Animation>(); } }
+		public Collider collider { get { return GetComponent<Collider>(); } }
+		public Rigidbody rigidbody { get { return GetComponent<Rigidbody>(); } }
+		public ParticleSystem particleSystem { get { return GetComponent<ParticleSystem>(); } }
+
+		public static GameObject Find(string name)
+		{
+			return Engine.Find(name, false);
+		}
+
+		public static GameObject FindWithTag(string tag)
+		{
+			GameObject[] found = FindGameObjectsWithTag(tag);
+			return found.Length > 0 ? found[0] : null;
+		}
+
+		public static GameObject FindGameObjectWithTag(string tag)
+		{
+			return FindWithTag(tag);
+		}
+
+		public static GameObject[] FindGameObjectsWithTag(string tag)
+		{
+			List<GameObject> result = new List<GameObject>();
+			foreach (GameObject go in Engine.Objects)
+			{
+				if (go.m_tag == tag && go.activeInHierarchy)
+				{
+					result.Add(go);
+				}
+			}
+			return result.ToArray();
+		}
+	}
+}
