@@ -59,12 +59,12 @@ namespace UnityEngine
 		public void BroadcastMessage(string methodName, SendMessageOptions options) { m_gameObject.BroadcastMessage(methodName, options); }
 		public void BroadcastMessage(string methodName, object parameter, SendMessageOptions options) { m_gameObject.BroadcastMessage(methodName, parameter, options); }
 
-		public Renderer renderer { get { return GetComponent<Renderer>(); } }
-		public Camera camera { get { return GetComponent<Camera>(); } }
-		public Animation animation { get { return GetComponent<Animation>(); } }
-		public Collider collider { get { return GetComponent<Collider>(); } }
-		public Rigidbody rigidbody { get { return GetComponent<Rigidbody>(); } }
-		public ParticleSystem particleSystem { get { return GetComponent<ParticleSystem>(); } }
+		public Renderer renderer { get { return m_gameObject.renderer; } }
+		public Camera camera { get { return m_gameObject.camera; } }
+		public Animation animation { get { return m_gameObject.animation; } }
+		public Collider collider { get { return m_gameObject.collider; } }
+		public Rigidbody rigidbody { get { return m_gameObject.rigidbody; } }
+		public ParticleSystem particleSystem { get { return m_gameObject.particleSystem; } }
 	}
 
 	public class Behaviour : Component
