@@ -3,7 +3,8 @@ using UnityEngine;
 
 /// <summary>
 /// A track segment: its lanes (lane 0 is the racing line, 1.. lie to one side and -1.. to the
-/// other), each a spline with the event nodes along it, and its place in the chain of segments.
+/// other), each a spline with the event nodes along it, and its place in the chain of segments
+/// (linked by LevelManager in the scene's order).
 /// Without lanes set, the segment's first child spline is lane 0 and holds all its event nodes.
 /// </summary>
 public class CommonSceneNode : MonoBehaviour
@@ -23,8 +24,11 @@ public class CommonSceneNode : MonoBehaviour
 		public List<EventNodeData> eventNodeList = new List<EventNodeData>();
 	}
 
+	[System.NonSerialized]
 	public int m_index;
+	[System.NonSerialized]
 	public CommonSceneNode m_prev;
+	[System.NonSerialized]
 	public CommonSceneNode m_next;
 	public List<LaneData> m_lanes = new List<LaneData>();
 

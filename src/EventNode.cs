@@ -6,14 +6,15 @@ using UnityEngine;
 /// A point of the track where something happens to a racer (a jump, a turn, the finish). When a
 /// racer first triggers it, the node gives the racer its statuses, with itself as their caster;
 /// every trigger then fires its event on the racer, from the node. m_eventNames are the trigger
-/// events (EventTriggerAgent) the node answers.
+/// events (EventTriggerAgent) the node answers; m_endNodeName names the node that ends its action
+/// (a turn's exit) in the same scene node.
 /// </summary>
 public class EventNode : MonoBehaviour
 {
 	public int m_ID;
 	public string[] m_rulesStatuses = new string[0];
 	public string[] m_eventNames = new string[0];
-	public EventNode m_endNode;
+	public string m_endNodeName = string.Empty;
 	public float dist;
 
 	private List<GameObject> m_statusTargets = new List<GameObject>();

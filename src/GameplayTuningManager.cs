@@ -113,14 +113,20 @@ public class GameplayTuningManager : Singleton<GameplayTuningManager>
 	}
 
 	/// <summary>
-	/// Editor gizmos of the turn windows; nothing is drawn in a build.
+	/// Draws a turn's window on its spline (debug lines).
 	/// </summary>
 	public void GizmoHelperDrawTurnRanges(EventNode eventNode, Spline spline, float splinePercentage, ActionSegment segment)
 	{
+		float halfWindow = GetTurnRange(segment) * 0.5f / spline.PathLength;
+		Debug.DrawLine(spline.GetPointAtPercentage(splinePercentage - halfWindow), spline.GetPointAtPercentage(splinePercentage + halfWindow), Color.yellow);
 	}
 
+	/// <summary>
+	/// Draws a jump's prep window on its spline (debug lines).
+	/// </summary>
 	public void GizmoHelperDrawJumpRanges(EventNode eventNode, Spline spline, float splinePercentage)
 	{
+		Debug.DrawLine(spline.GetPointAtPercentage(splinePercentage - GetPrepForJumpRange() / spline.PathLength), spline.GetPointAtPercentage(splinePercentage), Color.green);
 	}
 
 	private TurnTuning GetTurnTuning(ActionSegment segment)

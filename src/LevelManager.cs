@@ -70,18 +70,18 @@ public class LevelManager : Singleton<LevelManager>
 	}
 
 	/// <summary>
-	/// Links the scene nodes from the one no other node leads to, sums their distances and
-	/// registers their event nodes.
+	/// Links the scene nodes in the scene's order, sums their distances and registers their event
+	/// nodes.
 	/// </summary>
 	private void BuildSceneNodes()
 	{
-		CommonSceneNode[] sceneNodes = FindObjectsOfType(typeof(CommonSceneNode)) as CommonSceneNode[];
-		CommonSceneNode sceneNode = System.Array.Find(sceneNodes, node => !System.Array.Exists(sceneNodes, other => other.m_next == node));
 		float distance = 0f;
-		while (sceneNode != null)
+		foreach (CommonSceneNode sceneNode in FindObjectsOfType(typeof(CommonSceneNode)) as CommonSceneNode[])
 		{
 			sceneNode.m_index = m_sceneNodes.Count;
 			sceneNode.m_prev = m_sceneNodes.Count > 0 ? m_sceneNodes[m_sceneNodes.Count - 1] : null;
+			if (sceneNode.m_prev != null)
+				sceneNode.m_prev.m_next = sceneNode;
 			sceneNode.DistanceValue = distance;
 			m_sceneNodes.Add(sceneNode);
 
@@ -91,7 +91,6 @@ public class LevelManager : Singleton<LevelManager>
 				RegisterLane(sceneNode, sceneNode.GetLaneData(laneID));
 
 			distance += sceneNode.GetLaneData(0).splinePath.PathLength;
-			sceneNode = sceneNode.m_next;
 		}
 
 		m_eventNodes.Sort((a, b) => a.dist.CompareTo(b.dist));

@@ -35,6 +35,6 @@ public class SceneNode : CommonSceneNode
 
 	public EventNode GetGameplayEventEndNode(EventNode eventNode)
 	{
-		return eventNode.m_endNode;
+		return string.IsNullOrEmpty(eventNode.m_endNodeName) ? null : GetGameplayEventByName(eventNode.m_endNodeName);
 	}
 }

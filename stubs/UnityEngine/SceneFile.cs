@@ -6,6 +6,7 @@
 //   Path/Of/Object.ComponentType.field = prefab:Path    a prefab from Resources (or its component of the field's type)
 //   Path/Of/Object.ComponentType.field = value          a string, number, bool or enum; an array or List takes a, b, c
 //   Path/Of/Object.tag = Hud                            also .layer = Ground (a layer name or number)
+//   Path/Of/Object.position = 0, 0, 120                 the inspector's Position (local to the parent)
 // Component types are short class names, or namespace-qualified (TalviNia.Popup). A prefab's root is the first
 // object's root. After the lines, every serialized field still empty gets what a blank Unity scene gives it: ""
 // for a string, an empty array or List, a new [Serializable] object, placeholder art, and for a GameObject or
@@ -164,6 +165,16 @@ namespace UnityEngine.Headless
 				{
 					int layer;
 					go.layer = int.TryParse(rhs, out layer) ? layer : LayerMask.NameToLayer(rhs);
+					return null;
+				}
+				if (rest == "position")
+				{
+					string[] xyz = rhs.Split(',');
+					if (xyz.Length != 3)
+					{
+						return "a position is x, y, z: " + rhs;
+					}
+					go.transform.localPosition = new Vector3(float.Parse(xyz[0], CultureInfo.InvariantCulture), float.Parse(xyz[1], CultureInfo.InvariantCulture), float.Parse(xyz[2], CultureInfo.InvariantCulture));
 					return null;
 				}
 				int last = rest.LastIndexOf('.');
