@@ -64,9 +64,9 @@ public class CampaignScreenContext : CampaignCallbacks {
     
 	public UIAnimationSequencer m_animationSequencer;
 
-	public ScreenContext.UnlockablePair[] m_unlockablePairs = new ScreenContext.UnlockablePair[0];
+	public UnlockablesHandler.UnlockablePair[] m_unlockablePairs = new UnlockablesHandler.UnlockablePair[0];
 	private Dictionary<UnlockType, List<GameObject>> m_unlockableObjectsByID = new Dictionary<UnlockType, List<GameObject>>();
-	private Dictionary<int, ScreenContext.UnlockablePair> m_unlockPairsByObjectID = new Dictionary<int, ScreenContext.UnlockablePair>();
+	private Dictionary<int, UnlockablesHandler.UnlockablePair> m_unlockPairsByObjectID = new Dictionary<int, UnlockablesHandler.UnlockablePair>();
 
     private CampaignManager.CampaignProgress m_campaignProgress = new CampaignManager.CampaignProgress();
 
@@ -311,7 +311,7 @@ public class CampaignScreenContext : CampaignCallbacks {
     /// </summary>
     private void DisplayGateUnlockedPopup(int trackNum)
     {
-        Popup popup = RulesManager.instance.GetByName<Popup>("defaultTutorialPopupWithClose");
+        Rules.Popup popup = RulesManager.instance.GetByName<Rules.Popup>("defaultTutorialPopupWithClose");
         string locText = string.Empty;
 
         string extraText = TalviNia.LocManager.Instance.GetSubstitutedLocString("medal_gate_unlocked_id", new string[] { "${trackName}" }, new string[] { trackNum.ToString() });
@@ -632,7 +632,7 @@ public class CampaignScreenContext : CampaignCallbacks {
             locationName = locationName.TrimStart(new char[]{'N','o','d','e'});
             string defendText = locName + " " + locationName;
 
-            Popup popup = RulesManager.instance.GetByName<Popup>("medalGate");
+            Rules.Popup popup = RulesManager.instance.GetByName<Rules.Popup>("medalGate");
 
             PopupManager.PopupInfo pi = new PopupManager.PopupInfo(popup.popupType, defendText, medalText, string.Empty, string.Empty, string.Empty, popup.lineWidth, popup.pageLength, popup.typeText, popup.trackHistory, popup.isOverlay, popup.lifetime, popup.delaytime, popup.sfxName, string.Empty, popup.buttons, popup.icon, popup);
             PopupManager.Instance.RequestPopup(pi); 

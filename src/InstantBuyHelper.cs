@@ -56,7 +56,7 @@ public class InstantBuyHelper : MonoBehaviour
 		// Keeps the caller's item name, because featuredItem is replaced below by the size-matched
 		// pack and the fallback popup is chosen from the original.
 		string outBaseItem = featuredItem;
-		Popup instantBuyPopup = RulesManager.Instance().GetByName<Popup>(basePopup);
+		Rules.Popup instantBuyPopup = RulesManager.Instance().GetByName<Rules.Popup>(basePopup);
         PopupManager.PopupInfo popupInfo = new PopupManager.PopupInfo(instantBuyPopup);
 		Wargear buyItem = RulesManager.Instance().GetByName<Wargear>(featuredItem);
 
@@ -177,17 +177,17 @@ public class InstantBuyHelper : MonoBehaviour
 		{
 			if (outBaseItem == "cred_m")
 			{
-				instantBuyPopup = RulesManager.Instance().GetByName<Popup>("buyMoreCreds");
+				instantBuyPopup = RulesManager.Instance().GetByName<Rules.Popup>("buyMoreCreds");
                 popupInfo = new PopupManager.PopupInfo(instantBuyPopup);
 			}
 			else if (outBaseItem == "gold_m")
 			{
-				instantBuyPopup = RulesManager.Instance().GetByName<Popup>("buyMoreGold");
+				instantBuyPopup = RulesManager.Instance().GetByName<Rules.Popup>("buyMoreGold");
                 popupInfo = new PopupManager.PopupInfo(instantBuyPopup);
 			}
 			else if (outBaseItem == "tickets_refill")
 			{
-				instantBuyPopup = RulesManager.Instance().GetByName<Popup>("buyMoreTickets");
+				instantBuyPopup = RulesManager.Instance().GetByName<Rules.Popup>("buyMoreTickets");
                 popupInfo = new PopupManager.PopupInfo(instantBuyPopup);
 			}
 			

@@ -1113,7 +1113,7 @@ public class InventoryScreenContext : CommonInventoryCallbacks
 			}
 			PopupManager.PopupInfo info = new PopupManager.PopupInfo("new_gear_message", title, message, gear_message_body, /*icon*/string.Empty,
 			                               /*image*/string.Empty, 100, 100, /*blur*/false, /*blocking*/false, /*hasTimeout*/false, /*timeoutseconds*/-1f, -1f,
-				/*eventToFire*/string.Empty, /*options*/"loc_id", PopupManager.ButtonsEnabled.CLOSE, /*taggetedObjectName*/(string)null, (Popup)null);
+				/*eventToFire*/string.Empty, /*options*/"loc_id", PopupManager.ButtonsEnabled.CLOSE, /*taggetedObjectName*/(string)null, (Rules.Popup)null);
 			PopupManager.Instance.RequestPopup(info);
 		}
 	}

@@ -469,7 +469,7 @@ public class LandingScreenContext : ScreenContext
 	// Opens the options screen.
 	private void OpenOptions()
 	{
-		Popup optionsPopup = RulesManager.Instance().GetByName<Popup>("frontEndOptions", true);
+		Rules.Popup optionsPopup = RulesManager.Instance().GetByName<Rules.Popup>("frontEndOptions", true);
 		optionsPopup.Execute();
 	}
 	

@@ -272,7 +272,7 @@ public class LastChanceScreenContext : ScreenContext
 			
 			Debug.Log( "There was an error sending challenge" );
 			
-			Popup popup = RulesManager.Instance().GetByName<Popup>( "challengeSentFailed" );
+			Rules.Popup popup = RulesManager.Instance().GetByName<Rules.Popup>( "challengeSentFailed" );
 			popup.Execute();
 		}
 	}

@@ -43,10 +43,10 @@ public class SceneController : Singleton<SceneController>
     private LevelManager m_levelManager;
 
     #region Unlockable Support
-    public ScreenContext.UnlockablePair[] m_unlockablePairs = new ScreenContext.UnlockablePair[0];
+    public UnlockablesHandler.UnlockablePair[] m_unlockablePairs = new UnlockablesHandler.UnlockablePair[0];
 
     private Dictionary<Tutorial.UnlockType, List<GameObject>> m_unlockableObjectsByID = new Dictionary<Tutorial.UnlockType, List<GameObject>>();
-    private Dictionary<int, ScreenContext.UnlockablePair> m_unlockPairsByObjectID = new Dictionary<int, ScreenContext.UnlockablePair>();
+    private Dictionary<int, UnlockablesHandler.UnlockablePair> m_unlockPairsByObjectID = new Dictionary<int, UnlockablesHandler.UnlockablePair>();
     #endregion
 
     public void Initialize()
@@ -369,7 +369,7 @@ public class SceneController : Singleton<SceneController>
 	
 	public void ShowIngameOptions()
 	{
-        Popup popup = RulesManager.Instance().GetByName<Popup>("inGameOptions", true);
+        Rules.Popup popup = RulesManager.Instance().GetByName<Rules.Popup>("inGameOptions", true);
         popup.Execute();
 	}
 

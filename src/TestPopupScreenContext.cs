@@ -39,7 +39,7 @@ public class TestPopupScreenContext : ScreenContext {
 				gameObject.gameObject.SetActive(false);
 			}
 
-			PopupManager.Instance.ClearAllRequests();
+			TalviNia.PopupManager.Instance.ClearAllRequests();
 
 			if (!string.IsNullOrEmpty(popupName))
 			{

@@ -25,5 +25,6 @@ namespace TalviNia
 		Bahasa_indonesia,
 		Polski,
 		Türkçe, 
+		Automatic,
 	}
 }
