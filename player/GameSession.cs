@@ -21,12 +21,12 @@ namespace Player
 		/// dataDir, when given, is persistentDataPath (saves, PlayerPrefs) for this session.</summary>
 		public GameSession(string dataDir = null)
 		{
-			Engine.Reset();
-			Engine.DataDir = dataDir;
+			EngineLoop.Reset();
+			EngineLoop.DataDir = dataDir;
 			Running = true;
 			StartServices();
 			Application.LoadLevel(BootScene);
-			Engine.Frame();
+			EngineLoop.Frame();
 		}
 
 		public bool Running { get; private set; }
@@ -47,7 +47,7 @@ namespace Player
 				int n;
 				if (int.TryParse(arg, NumberStyles.Integer, CultureInfo.InvariantCulture, out n) && n >= 0)
 				{
-					Engine.Frames(n);
+					EngineLoop.Frames(n);
 				}
 				else
 				{
@@ -62,7 +62,7 @@ namespace Player
 					break;
 				}
 				Tap(target);
-				Engine.Frame();
+				EngineLoop.Frame();
 				break;
 			case "send":
 				Send(arg);
@@ -74,11 +74,11 @@ namespace Player
 					break;
 				}
 				Swipe(arg);
-				Engine.Frame();
+				EngineLoop.Frame();
 				break;
 			case "touch":
 				Touch();
-				Engine.Frame();
+				EngineLoop.Frame();
 				break;
 			case "show":
 				Show();
@@ -103,7 +103,7 @@ namespace Player
 			if (Running)
 			{
 				Running = false;
-				Engine.Quit();
+				EngineLoop.Quit();
 				StopServices();
 			}
 		}
@@ -121,7 +121,7 @@ namespace Player
 				return;
 			}
 			string[] parts = arg.Split(new[] { ' ' }, 2);
-			foreach (GameObject root in Engine.Roots)
+			foreach (GameObject root in EngineLoop.Roots)
 			{
 				if (root != null && root.activeInHierarchy)
 				{
@@ -135,13 +135,13 @@ namespace Player
 					}
 				}
 			}
-			Engine.Frame();
+			EngineLoop.Frame();
 		}
 
 		void Show()
 		{
 			Print("scene " + Application.loadedLevelName);
-			foreach (GameObject root in Engine.Roots)
+			foreach (GameObject root in EngineLoop.Roots)
 			{
 				ShowObject(root);
 			}
@@ -155,7 +155,7 @@ namespace Player
 			}
 			string text = null;
 			LabelText(go, ref text);
-			Print(text == null ? Engine.PathOf(go) : Engine.PathOf(go) + " \"" + text.Replace("\n", "\\n") + "\"");
+			Print(text == null ? EngineLoop.PathOf(go) : EngineLoop.PathOf(go) + " \"" + text.Replace("\n", "\\n") + "\"");
 			foreach (Transform child in go.transform)
 			{
 				ShowObject(child.gameObject);

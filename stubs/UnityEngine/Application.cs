@@ -31,7 +31,7 @@ namespace UnityEngine
 		{
 			get
 			{
-				string dir = Engine.DataDir ?? Environment.GetEnvironmentVariable("GAME_DATA_DIR");
+				string dir = EngineLoop.DataDir ?? Environment.GetEnvironmentVariable("GAME_DATA_DIR");
 				if (string.IsNullOrEmpty(dir))
 				{
 					dir = Path.Combine(Directory.GetCurrentDirectory(), "save");
@@ -44,7 +44,7 @@ namespace UnityEngine
 		/// <summary>Loads Scenes/NAME.scene at the end of the frame.</summary>
 		public static void LoadLevel(string name)
 		{
-			Engine.RequestLevel(name);
+			EngineLoop.RequestLevel(name);
 		}
 
 		public static void OpenURL(string url)
@@ -104,16 +104,16 @@ namespace UnityEngine
 	{
 		public static bool isDebugBuild { get { return true; } }
 
-		public static void Log(object message) { Engine.Log(Text(message), "", LogType.Log); }
+		public static void Log(object message) { EngineLoop.Log(Text(message), "", LogType.Log); }
 		public static void Log(object message, Object context) { Log(message); }
-		public static void LogWarning(object message) { Engine.Log(Text(message), "", LogType.Warning); }
+		public static void LogWarning(object message) { EngineLoop.Log(Text(message), "", LogType.Warning); }
 		public static void LogWarning(object message, Object context) { LogWarning(message); }
-		public static void LogError(object message) { Engine.Log(Text(message), "", LogType.Error); }
+		public static void LogError(object message) { EngineLoop.Log(Text(message), "", LogType.Error); }
 		public static void LogError(object message, Object context) { LogError(message); }
 
 		public static void LogException(Exception exception)
 		{
-			Engine.Log(exception.GetType().Name + ": " + exception.Message, exception.StackTrace ?? "", LogType.Exception);
+			EngineLoop.Log(exception.GetType().Name + ": " + exception.Message, exception.StackTrace ?? "", LogType.Exception);
 		}
 
 		public static void LogException(Exception exception, Object context)

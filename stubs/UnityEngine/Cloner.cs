@@ -25,7 +25,7 @@ namespace UnityEngine.Headless
 				return original.CloneAsset();
 			}
 			Dictionary<Object, Object> map = new Dictionary<Object, Object>();
-			List<MonoBehaviour> outer = Engine.BeginBuild(false);
+			List<MonoBehaviour> outer = EngineLoop.BeginBuild(false);
 			GameObject clone;
 			try
 			{
@@ -47,7 +47,7 @@ namespace UnityEngine.Headless
 			}
 			finally
 			{
-				Engine.EndBuild(outer, false);
+				EngineLoop.EndBuild(outer, false);
 			}
 			return component != null ? map[component] : clone;
 		}
@@ -83,7 +83,7 @@ namespace UnityEngine.Headless
 				}
 				copy.m_components.Add(cc);
 				map[c] = cc;
-				Engine.ComponentAdded(cc);
+				EngineLoop.ComponentAdded(cc);
 			}
 			foreach (Transform child in source.m_transform.m_children)
 			{

@@ -79,7 +79,7 @@ namespace UnityEngine
 				if (m_enabled != value)
 				{
 					m_enabled = value;
-					Engine.EnabledChanged(this);
+					EngineLoop.EnabledChanged(this);
 				}
 			}
 		}

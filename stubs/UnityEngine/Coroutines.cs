@@ -91,7 +91,7 @@ namespace UnityEngine.Headless
 				}
 				else if (w is WaitForSeconds)
 				{
-					ready = Time.time >= r.resumeAt;
+					ready = Time.time >= r.resumeAt - 1E-05f;
 				}
 				else if (w is Coroutine)
 				{

@@ -10,10 +10,12 @@ namespace UnityEngine
 		/// <summary>Every frame lasts 1/30 s of real time.</summary>
 		internal const float Step = 1f / 30f;
 		static float s_timeScale = 1f;
+		static double s_time;
+		static double s_realtime;
 
 		public static float deltaTime { get; private set; }
-		public static float time { get; private set; }
-		public static float realtimeSinceStartup { get; private set; }
+		public static float time { get { return (float)s_time; } }
+		public static float realtimeSinceStartup { get { return (float)s_realtime; } }
 		public static int frameCount { get; private set; }
 
 		public static float timeScale
@@ -26,16 +28,16 @@ namespace UnityEngine
 		{
 			frameCount++;
 			deltaTime = Step * s_timeScale;
-			time += deltaTime;
-			realtimeSinceStartup += Step;
+			s_time += (double)s_timeScale / 30.0;
+			s_realtime += 1.0 / 30.0;
 		}
 
 		internal static void Reset()
 		{
 			s_timeScale = 1f;
 			deltaTime = 0f;
-			time = 0f;
-			realtimeSinceStartup = 0f;
+			s_time = 0.0;
+			s_realtime = 0.0;
 			frameCount = 0;
 		}
 	}

@@ -22,13 +22,13 @@ namespace UnityEngine
 		public GameObject(string name)
 		{
 			this.name = name;
-			m_template = Engine.BuildingTemplate;
+			m_template = EngineLoop.BuildingTemplate;
 			m_transform = new Transform();
 			m_transform.m_gameObject = this;
 			m_components.Add(m_transform);
 			if (!m_template)
 			{
-				Engine.Register(this);
+				EngineLoop.Register(this);
 			}
 		}
 
@@ -86,7 +86,7 @@ namespace UnityEngine
 			m_activeSelf = value;
 			if (was != activeInHierarchy)
 			{
-				Engine.HierarchyActiveChanged(this, !was);
+				EngineLoop.HierarchyActiveChanged(this, !was);
 			}
 		}
 
@@ -114,7 +114,7 @@ namespace UnityEngine
 			Component c = (Component)Activator.CreateInstance(componentType, true);
 			c.m_gameObject = this;
 			m_components.Add(c);
-			Engine.ComponentAdded(c);
+			EngineLoop.ComponentAdded(c);
 			return c;
 		}
 
@@ -261,42 +261,42 @@ namespace UnityEngine
 
 		public void SendMessage(string methodName)
 		{
-			Engine.SendMessage(this, methodName, null, SendMessageOptions.RequireReceiver, false);
+			EngineLoop.SendMessage(this, methodName, null, SendMessageOptions.RequireReceiver, false);
 		}
 
 		public void SendMessage(string methodName, object value)
 		{
-			Engine.SendMessage(this, methodName, value, SendMessageOptions.RequireReceiver, false);
+			EngineLoop.SendMessage(this, methodName, value, SendMessageOptions.RequireReceiver, false);
 		}
 
 		public void SendMessage(string methodName, SendMessageOptions options)
 		{
-			Engine.SendMessage(this, methodName, null, options, false);
+			EngineLoop.SendMessage(this, methodName, null, options, false);
 		}
 
 		public void SendMessage(string methodName, object value, SendMessageOptions options)
 		{
-			Engine.SendMessage(this, methodName, value, options, false);
+			EngineLoop.SendMessage(this, methodName, value, options, false);
 		}
 
 		public void BroadcastMessage(string methodName)
 		{
-			Engine.SendMessage(this, methodName, null, SendMessageOptions.RequireReceiver, true);
+			EngineLoop.SendMessage(this, methodName, null, SendMessageOptions.RequireReceiver, true);
 		}
 
 		public void BroadcastMessage(string methodName, object parameter)
 		{
-			Engine.SendMessage(this, methodName, parameter, SendMessageOptions.RequireReceiver, true);
+			EngineLoop.SendMessage(this, methodName, parameter, SendMessageOptions.RequireReceiver, true);
 		}
 
 		public void BroadcastMessage(string methodName, SendMessageOptions options)
 		{
-			Engine.SendMessage(this, methodName, null, options, true);
+			EngineLoop.SendMessage(this, methodName, null, options, true);
 		}
 
 		public void BroadcastMessage(string methodName, object parameter, SendMessageOptions options)
 		{
-			Engine.SendMessage(this, methodName, parameter, options, true);
+			EngineLoop.SendMessage(this, methodName, parameter, options, true);
 		}
 
 		public Renderer renderer { get { return GetComponent<Renderer>(); } }
@@ -308,7 +308,7 @@ namespace UnityEngine
 
 		public static GameObject Find(string name)
 		{
-			return Engine.Find(name, false);
+			return EngineLoop.Find(name, false);
 		}
 
 		public static GameObject FindWithTag(string tag)
@@ -325,7 +325,7 @@ namespace UnityEngine
 		public static GameObject[] FindGameObjectsWithTag(string tag)
 		{
 			List<GameObject> result = new List<GameObject>();
-			foreach (GameObject go in Engine.Objects)
+			foreach (GameObject go in EngineLoop.Objects)
 			{
 				if (go.m_tag == tag && go.activeInHierarchy)
 				{

@@ -85,7 +85,7 @@ namespace UnityEngine
 		{
 			if (obj != null)
 			{
-				Engine.ScheduleDestroy(obj, t);
+				EngineLoop.ScheduleDestroy(obj, t);
 			}
 		}
 
@@ -93,7 +93,7 @@ namespace UnityEngine
 		{
 			if (obj != null)
 			{
-				Engine.DestroyNow(obj);
+				EngineLoop.DestroyNow(obj);
 			}
 		}
 
@@ -127,7 +127,7 @@ namespace UnityEngine
 
 		public static Object FindObjectOfType(Type type)
 		{
-			Object[] found = Engine.FindObjects(type, true);
+			Object[] found = EngineLoop.FindObjects(type, true);
 			return found.Length > 0 ? found[0] : null;
 		}
 
@@ -138,7 +138,7 @@ namespace UnityEngine
 
 		public static Object[] FindObjectsOfType(Type type)
 		{
-			return Engine.FindObjects(type, false);
+			return EngineLoop.FindObjects(type, false);
 		}
 
 		public static T[] FindObjectsOfType<T>() where T : Object

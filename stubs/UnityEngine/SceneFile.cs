@@ -32,7 +32,7 @@ namespace UnityEngine.Headless
 			List<KeyValuePair<int, string>> assignments = new List<KeyValuePair<int, string>>();
 			string[] lines = File.ReadAllLines(path);
 			string where = Path.GetFileName(path) + " line ";
-			List<MonoBehaviour> outer = Engine.BeginBuild(template);
+			List<MonoBehaviour> outer = EngineLoop.BeginBuild(template);
 			try
 			{
 				for (int n = 0; n < lines.Length; n++)
@@ -105,7 +105,7 @@ namespace UnityEngine.Headless
 			}
 			finally
 			{
-				Engine.EndBuild(outer, template);
+				EngineLoop.EndBuild(outer, template);
 			}
 			return roots;
 		}
@@ -141,7 +141,7 @@ namespace UnityEngine.Headless
 		/// inactive ones included. Returns what was set, or the error.</summary>
 		public static string Set(string target, string value)
 		{
-			string error = Assign(target, value, p => Engine.Find(p, true));
+			string error = Assign(target, value, p => EngineLoop.Find(p, true));
 			return error ?? target + " = " + value;
 		}
 

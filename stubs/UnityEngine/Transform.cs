@@ -114,7 +114,7 @@ namespace UnityEngine
 			}
 			if (wasActive != m_gameObject.activeInHierarchy)
 			{
-				Engine.HierarchyActiveChanged(m_gameObject, !wasActive);
+				EngineLoop.HierarchyActiveChanged(m_gameObject, !wasActive);
 			}
 		}
 

@@ -1,12 +1,12 @@
 // Stands in for Unity's UnityEngine: the engine's own loop (frames, lifecycle messages, deferred Destroy,
-// scene loads), which Unity runs natively. The player and the tests drive it through Engine.
+// scene loads), which Unity runs natively. The player and the tests drive it through EngineLoop.
 using System;
 using System.Collections.Generic;
 using System.IO;
 
 namespace UnityEngine.Headless
 {
-	public static class Engine
+	public static class EngineLoop
 	{
 		static readonly List<GameObject> s_objects = new List<GameObject>();
 		static readonly List<MonoBehaviour> s_behaviours = new List<MonoBehaviour>();
