@@ -9,15 +9,10 @@ using Xunit;
 
 public class BootTests
 {
-	static GameSession NewSession()
-	{
-		return new GameSession(Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N")));
-	}
-
 	[Fact]
 	public void PlayerBootsTheLoaderSceneAndShowsIt()
 	{
-		GameSession session = NewSession();
+		GameSession session = new GameSession(Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N")));
 		Assert.Equal("", session.Execute("frames 5"));
 		string shown = session.Execute("show");
 		Assert.StartsWith("scene gameloader\n", shown);
@@ -30,7 +25,7 @@ public class BootTests
 	[Fact]
 	public void UIElementTagListsByNameAndTagsUntilDestroyed()
 	{
-		NewSession();
+		EngineLoop.Reset();
 		GameObject holder = new GameObject("Holder");
 		holder.SetActive(false);
 		UIElementTag tag = holder.AddComponent<UIElementTag>();
@@ -53,7 +48,7 @@ public class BootTests
 	[Fact]
 	public void FunctionSequenceEndsAnItemOnlyAfterItsDurationThenStartsTheNext()
 	{
-		NewSession();
+		EngineLoop.Reset();
 		List<string> calls = new List<string>();
 		FunctionSequence sequence = new FunctionSequence();
 		sequence.Queue(new FunctionSequence.SequenceItem(() => calls.Add("a+"), () => calls.Add("a-"), 0.05f));
