@@ -17,7 +17,7 @@ namespace Utilities
 		{
 			intersection = null;
 			float denominator = Vector3.Dot(lineDirection, planeNormal);
-			if (Mathf.Approximately(denominator, 0f))
+			if (System.Math.Abs(denominator) < 1e-6f)
 			{
 				return false;
 			}
