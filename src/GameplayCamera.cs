@@ -1,16 +1,15 @@
 using System.Collections.Generic;
 using Rules;
 using UnityEngine;
+using Utilities;
 
 /// <summary>
-/// The race camera ("Main Camera"): follows its target as its current camera policy says, and
-/// keeps the policies it was switched to so it can go back to the previous one.
+/// The race camera ("Main Camera"): follows its target at the current camera policy's offset
+/// (in the target's frame), blending there over the policy's blend time; a FIXED policy stays
+/// where it is. It keeps the policies it was switched to, to go back to the previous one.
 /// </summary>
 public class GameplayCamera : MonoBehaviour
 {
-	public Vector3 m_followOffset = new Vector3(0f, 3f, -6f);
-	public float m_followSharpness = 5f;
-
 	private List<CameraPolicy> m_policyHistory = new List<CameraPolicy>();
 	private GameObject m_target;
 
@@ -18,6 +17,10 @@ public class GameplayCamera : MonoBehaviour
 	{
 		m_policyHistory.Add(policy);
 		m_target = target;
+		if (policy.fieldOfView > 0f)
+		{
+			camera.fieldOfView = policy.fieldOfView;
+		}
 	}
 
 	public void SwitchToPreviousCameraPolicy(GameObject target)
@@ -39,15 +42,23 @@ public class GameplayCamera : MonoBehaviour
 
 	void LateUpdate()
 	{
-		Follow(Mathf.Clamp01(Time.deltaTime * m_followSharpness));
+		if (m_policyHistory.Count > 0)
+		{
+			float blendTime = m_policyHistory[m_policyHistory.Count - 1].blendTime;
+			Follow(blendTime > 0f ? Mathf.Clamp01(Time.deltaTime / blendTime) : 1f);
+		}
 	}
 
 	private void Follow(float blend)
 	{
-		if (m_target == null)
+		if (m_target == null || m_policyHistory.Count == 0)
 			return;
 
-		Vector3 desiredPosition = m_target.transform.position + m_target.transform.rotation * m_followOffset;
+		CameraPolicy policy = m_policyHistory[m_policyHistory.Count - 1];
+		if (policy.type == CameraPolicyType.FIXED)
+			return;
+
+		Vector3 desiredPosition = m_target.transform.position + m_target.transform.rotation * StringParseHelper.ParseVector3(policy.offset);
 		transform.position = Vector3.Lerp(transform.position, desiredPosition, blend);
 		transform.LookAt(m_target.transform.position);
 	}

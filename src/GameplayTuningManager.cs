@@ -6,8 +6,8 @@ using UnityEngine;
 /// Grades the race actions with the rules' tuning (GameTuningData): an action's timing, as a
 /// percentage of its window (100 = perfect for a start, jump or start boost, 50 = the centre of a
 /// turn), falls in one of its tuning ranges, which gives the speed penalty (percent), score (0 to
-/// 100), popup, hint, animation and the state that follows. A missed action gets its tuning's
-/// heaviest penalty. Gear assist (0 to 1) pulls the timing that much toward perfect.
+/// 100), popup, hint, animation and the state that follows. Gear assist (0 to 1) pulls the timing
+/// that much toward perfect.
 /// </summary>
 public class GameplayTuningManager : Singleton<GameplayTuningManager>
 {
@@ -134,29 +134,24 @@ public class GameplayTuningManager : Singleton<GameplayTuningManager>
 		return segment == ActionSegment.Enter ? MainGameplayTuningData.turnEnterTuning : MainGameplayTuningData.turnExitTuning;
 	}
 
+	/// <summary>
+	/// The range the percentage falls in; past them all, the first.
+	/// </summary>
 	private static TuningRange FindRange(List<TuningRange> tuningRanges, float percentage)
 	{
 		TuningRange found = tuningRanges.Find(r => percentage >= r.minPercent && percentage <= r.maxPercent);
-		return found ?? WorstRange(tuningRanges);
+		return found ?? tuningRanges[0];
 	}
 
-	private static TuningRange WorstRange(List<TuningRange> tuningRanges)
-	{
-		TuningRange worst = tuningRanges[0];
-		foreach (TuningRange tuningRange in tuningRanges)
-		{
-			if (tuningRange.speedPenalty > worst.speedPenalty)
-				worst = tuningRange;
-		}
-		return worst;
-	}
-
+	/// <summary>
+	/// A missed action is graded as timed at 0 percent (the tuning's 0 to 0 range).
+	/// </summary>
 	private static void GetMissedData(List<TuningRange> tuningRanges, out float speedPenalty, out Popup popup, out Popup hint)
 	{
 		float score;
 		AnimType animType;
 		string postActionState;
-		GetRangeData(WorstRange(tuningRanges), out speedPenalty, out score, out popup, out hint, out animType, out postActionState);
+		GetRangeData(FindRange(tuningRanges, 0f), out speedPenalty, out score, out popup, out hint, out animType, out postActionState);
 	}
 
 	private static void GetRangeData(TuningRange tuningRange, out float speedPenalty, out float score, out Popup popup, out Popup hint, out AnimType animType, out string postActionState)

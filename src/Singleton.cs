@@ -32,6 +32,10 @@ public class Singleton<T> : MonoBehaviour where T : MonoBehaviour
 	{
 		if (m_instance == null)
 		{
+			m_instance = FindObjectOfType(typeof(T)) as T;
+		}
+		if (m_instance == null)
+		{
 			GameObject go = new GameObject(typeof(T).Name);
 			T component = go.AddComponent<T>();
 			// Awake may already have stored the instance (or a subclass of it).
