@@ -15,7 +15,7 @@ public static class BRADALINAnalytics
     /// <summary>
     /// Does nothing until Localytics is initialized. resumedFromBackground is not used.
     /// </summary>
-    public static void AppLaunch(this PelreTor.Localytics analytics, bool resumedFromBackground)
+    public static void AppLaunch(this PelreTor.Localytics analytics, bool resumedFromBackground = false)
     {
         if (!PelreTor.Localytics.Initialized)
         {

@@ -12,6 +12,22 @@ public class ChartboostRoadhouseManager : Singleton<ChartboostRoadhouseManager>
 
     public float minimumTimeBetweenIntersitials = 60.0f;
 
+    /// <summary>
+    /// Made from the prefab when one is shipped, else on a bare object with the defaults above.
+    /// </summary>
+    public static void AttemptCreatePrefab()
+    {
+        GameObject prefab = Resources.Load("ChartboostRoadhouseManager") as GameObject;
+        if (prefab != null)
+        {
+            m_instance = ((GameObject)Instantiate(prefab)).GetComponent<ChartboostRoadhouseManager>();
+        }
+        else
+        {
+            Create();
+        }
+    }
+
     public void Start()
 	{
 		Chartboost.init(androidAppId, androidAppSignature, iOSAppId, iOSAppSignature, false);

@@ -108,7 +108,7 @@ public class GameLoader : MonoBehaviour
 		OnlineManager.Create();
 		BRADALINOnlineManager.HijackCreate();
 		PopupManager.Create();
-		ChartboostZalbeniaManager.AttemptCreatePrefab();
+		ChartboostRoadhouseManager.AttemptCreatePrefab();
 
 		PrintTime("After first creates");
 		
@@ -217,7 +217,7 @@ public class GameLoader : MonoBehaviour
 		DontDestroyOnLoad( Audio.AudioManager.Instance );				
 		DontDestroyOnLoad( GameManager.Instance );				
 		DontDestroyOnLoad( OnlineManager.Instance );				
-		DontDestroyOnLoad( ChartboostZalbeniaManager.Instance );				
+		DontDestroyOnLoad( ChartboostRoadhouseManager.Instance );				
 		DontDestroyOnLoad( UserPictureDownloader.Instance );				
 		DontDestroyOnLoad( EntityObjectManager.Instance );				
 		DontDestroyOnLoad( GameplayTuningManager.Instance );

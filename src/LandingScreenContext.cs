@@ -145,7 +145,7 @@ public class LandingScreenContext : ScreenContext
 		// Show the Chartboost interstitial ad, if possible.
 	    if (Singleton<GameManager>.Instance.lastSceneName == "campaign_screen")
 		{
-			Singleton<ChartboostZalbeniaManager>.Instance.ShowInterstitial("Campaign_To_Landing", 1.0f);
+			Singleton<ChartboostRoadhouseManager>.Instance.ShowInterstitial("Campaign_To_Landing", 1.0f);
 		}
 		
 		// Both handlers unsubscribe themselves after they fire, so each runs at most once per
