@@ -18,11 +18,11 @@ public class UIGrid : MonoBehaviour
 	public bool sorted = false;
 	public bool hideInactive = true;
 
-	bool m_started = false;
+	bool m_begun = false;
 
 	void Start()
 	{
-		m_started = true;
+		m_begun = true;
 		Reposition();
 	}
 
@@ -37,7 +37,7 @@ public class UIGrid : MonoBehaviour
 
 	public void Reposition()
 	{
-		if (!m_started)
+		if (!m_begun)
 		{
 			repositionNow = true;
 			return;

@@ -91,7 +91,7 @@ public class SpringPosition : MonoBehaviour
 	void Update()
 	{
 		// Closes the same share of the remaining distance each second, whatever the frame rate.
-		float share = 1f - Mathf.Exp(-strength * Time.deltaTime);
+		float share = 1f - (float)System.Math.Exp(-strength * Time.deltaTime);
 		Vector3 pos = Vector3.Lerp(transform.localPosition, target, share);
 		if ((pos - target).sqrMagnitude < 0.0001f)
 		{
