@@ -86,7 +86,7 @@ public class EasyTouch : MonoBehaviour
 			return;
 		}
 		Gesture g = new Gesture();
-		g.position = g.startPosition = new Vector2(Screen.width / 2, Screen.height / 2);
+		g.position = new Vector2(Screen.width / 2, Screen.height / 2);
 		s_steps.Enqueue(delegate
 		{
 			Raise(On_TouchStart, g);
@@ -116,7 +116,7 @@ public class EasyTouch : MonoBehaviour
 		}
 		move *= Screen.height * 0.25f;
 		Gesture g = new Gesture();
-		g.position = g.startPosition = new Vector2(Screen.width / 2, Screen.height / 2);
+		g.position = new Vector2(Screen.width / 2, Screen.height / 2);
 		s_steps.Enqueue(delegate
 		{
 			Raise(On_TouchStart, g);
@@ -124,9 +124,7 @@ public class EasyTouch : MonoBehaviour
 		s_steps.Enqueue(delegate
 		{
 			g.deltaPosition = move;
-			g.position = g.startPosition + move;
-			g.swipeVector = move;
-			g.swipeLength = move.magnitude;
+			g.position += move;
 			g.swipe = direction;
 			Raise(On_Swipe, g);
 		});

@@ -3,11 +3,8 @@ using UnityEngine;
 
 public class Gesture
 {
-	public Vector2 startPosition;
 	public Vector2 position;
 	public Vector2 deltaPosition;
 	public float deltaTime;
 	public EasyTouch.SwipeType swipe;
-	public float swipeLength;
-	public Vector2 swipeVector;
 }
