@@ -1,0 +1,34 @@
+using System.Globalization;
+
+namespace Rules
+{
+	/// <summary>
+	/// One entry of a KeyValueData or AffectData; type groups entries (e.g. "perfectRewards").
+	/// </summary>
+	public class KeyValue
+	{
+		public string key;
+		public string value;
+		public string type;
+
+		public KeyValue()
+		{
+		}
+
+		public KeyValue(string key, string value)
+		{
+			this.key = key;
+			this.value = value;
+		}
+
+		public string GetString()
+		{
+			return value;
+		}
+
+		public float GetFloat()
+		{
+			return float.Parse(value, CultureInfo.InvariantCulture);
+		}
+	}
+}
