@@ -51,6 +51,12 @@ public class ClassList<T> where T : System.Attribute {
 		return m_constructorByType;
 	}	
 
+	public ConstructorInfo GetConstructor(string className)
+	{
+		SetupIfNeeded();
+		return m_constructorByType[m_typesByName[className]];
+	}
+
 	private void SetupIfNeeded()
 	{
 		if (!m_initialized)

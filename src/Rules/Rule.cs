@@ -1,10 +1,10 @@
 namespace Rules
 {
 	/// <summary>
-	/// When eventName is fired and the conditions hold, the rule acts on its target: statusAffect
-	/// changes a status (the one named valueStr on the target, or the rule's own status), and affect
-	/// names the IAffectCallback class to run. The affect gets the event argument valueArg as its
-	/// value when the event carries it, affectValue otherwise.
+	/// When eventName is fired and the conditions hold, the rule acts on its target: affect names
+	/// the IAffectCallback class to run, then statusAffect changes the rule's own status (for a rule
+	/// outside a status, the target's statuses named valueStr). The affect gets the event argument
+	/// valueArg as its value when the event carries it, affectValue otherwise.
 	/// </summary>
 	public class Rule : NamedResource
 	{

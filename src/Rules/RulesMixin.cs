@@ -250,11 +250,6 @@ namespace Rules
 				break;
 			}
 
-			if (rule.statusAffect != StatusAffect.NONE)
-			{
-				ApplyStatusAffect(rule, target, context);
-			}
-
 			if (!string.IsNullOrEmpty(rule.affect))
 			{
 				float value = rule.affectValue;
@@ -265,23 +260,29 @@ namespace Rules
 				}
 				callbacks.TriggerAffect(context.source, target, value, context, rule);
 			}
+
+			if (rule.statusAffect != StatusAffect.NONE)
+			{
+				ApplyStatusAffect(rule, target, context);
+			}
 		}
 
 		/// <summary>
-		/// Acts on the target's statuses named valueStr, or on the rule's own status when valueStr is
-		/// empty. Durations are in seconds.
+		/// Acts on the rule's own status, or for a rule outside any status on the target's statuses
+		/// named valueStr. Durations are in seconds.
 		/// </summary>
 		private void ApplyStatusAffect(Rule rule, object target, RuleContext context)
 		{
-			RulesMixin mixin = target == m_owner ? this : RulesManager.GetRulesMixin(target);
+			RulesMixin mixin = this;
 			List<StatusInstance> instances = new List<StatusInstance>();
-			if (!string.IsNullOrEmpty(rule.valueStr))
-			{
-				instances = mixin.m_statusList.FindAll(s => s.status.name == rule.valueStr);
-			}
-			else if (context.parentStatus != null)
+			if (context.parentStatus != null)
 			{
 				instances.Add(context.parentStatus);
+			}
+			else
+			{
+				mixin = RulesManager.GetRulesMixin(target);
+				instances = mixin.m_statusList.FindAll(s => s.status.name == rule.valueStr);
 			}
 
 			IGameCallbacks callbacks = RulesManager.instance.callbacks;

@@ -1223,7 +1223,7 @@ namespace Rules
 					{
 						// check for matching arrayItem
 
-						if (parentRS.elementDesc.childElementsByName != null)
+						if (parentRS.elementDesc != null && parentRS.elementDesc.childElementsByName != null)
 						{
 							parentRS.elementDesc.childElementsByName.TryGetValue(rs.elementName, out rs.elementDesc);
 						}
@@ -1247,9 +1247,10 @@ namespace Rules
 							// this is an error, we are unprepared for this element - gobble our way through the end element
 							int refCount = 1;
 							// Skips tokens until the matching close. Each "<" raises the depth and
-							// each '/' lowers it. At depth zero the offset is rewound so the outer
-							// loop reads that close token again and pops this scope.
-							while (isSuccess)
+							// each '/' lowers it; attribute values are read as values. At depth zero
+							// the offset is rewound so the outer loop reads that close token again
+							// and pops this scope.
+							while (fs.offset < fs.size)
 							{
 								int previousPreviousOffset = previousOffset;
 								isSuccess = ReadControlToken(fs.text, out previousOffset, ref fs.offset, sb);
@@ -1259,6 +1260,11 @@ namespace Rules
 									if (sb.ToString().Equals("<"))
 									{
 										++refCount;
+									}
+									else if (sb.ToString().Equals("="))
+									{
+										ReadValueToken(fs.text, ref fs.offset, sb);
+										continue;
 									}
 								}
 								
@@ -1369,13 +1375,13 @@ namespace Rules
 
 					// Container items go through the Add method. Plain records are assigned to
 					// their member on the parent. CONTAINER scopes do neither, because their items
-					// were already added one by one.
+					// were already added one by one, nor do skipped unknown elements.
 					if (rs.containerValue != null)
 					{
 						ReflectionCache.MethodEntry addMethod = rs.elementDesc.addMethod;
 						addMethod.Invoke.Invoke(rs.containerValue, new object[] { rs.record });
 					}
-					else if (rs.scopeType == RecordScope.ScopeType.RECORD)
+					else if (rs.scopeType == RecordScope.ScopeType.RECORD && rs.elementDesc != null)
 					{
 						ReflectionCache.MemberEntry member = rs.elementDesc.member;
 						member.SetValue.Invoke(parentRS.record, rs.record);
