@@ -14,5 +14,11 @@ namespace Rules
 
 		[XmlElement("gearTier")]
 		public List<GearTier> gearTiers = new List<GearTier>();
+
+		public StartTuning startTuning = new StartTuning();
+		public StartTuning startBoostTuning = new StartTuning();
+		public JumpTuning jumpTuning = new JumpTuning();
+		public TurnTuning turnEnterTuning = new TurnTuning();
+		public TurnTuning turnExitTuning = new TurnTuning();
 	}
 }
