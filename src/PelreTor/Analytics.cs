@@ -106,12 +106,28 @@ namespace PelreTor
             return null;
         }
 
+        /// <summary>
+        /// Each event is logged once, as the engines receive it.
+        /// </summary>
         private void PostEvent(AnalyticsEngine.Bucket bucket, object[] hierarchy, Dictionary<string, object> payload, Dictionary<string, object> extraPayload)
         {
+            payload = payload ?? new Dictionary<string, object>();
+            extraPayload = extraPayload ?? new Dictionary<string, object>();
+            Debug.Log(GetType().Name + ": " + bucket + " " + string.Join(".", hierarchy) + Describe(payload) + Describe(extraPayload));
             foreach (var engine in this._engines)
             {
-                engine.PostEvent(bucket, hierarchy, payload ?? new Dictionary<string, object>(), extraPayload ?? new Dictionary<string, object>(), GetCustomDimensions());
+                engine.PostEvent(bucket, hierarchy, payload, extraPayload, GetCustomDimensions());
             }
+        }
+
+        private static string Describe(Dictionary<string, object> values)
+        {
+            var text = string.Empty;
+            foreach (var pair in values)
+            {
+                text += " " + pair.Key + "=" + pair.Value;
+            }
+            return text;
         }
     }
 }

@@ -36,9 +36,9 @@ namespace PelreTor
             // The advertiser id and the conversion key come from the field mapping used in
             // EngineSettings.HasOffers. The user id is set before MeasureSession so that the
             // session is attributed to this user.
-            MATBinding.Init(gameKey, apiKey);
-            MATBinding.SetUserId(user.Id);
-            MATBinding.MeasureSession();
+            MobileAppTrackingBinding.Init(gameKey, apiKey);
+            MobileAppTrackingBinding.SetUserId(user.Id);
+            MobileAppTrackingBinding.MeasureSession();
         }
 
         /// <summary>

@@ -1,8 +1,13 @@
-// Stands in for the MobileAppTracking (MAT) Unity plugin: MATBinding logs the session; nothing leaves the machine.
+// Stands in for the MobileAppTracking (MAT) Unity plugin: MobileAppTrackingBinding logs the session; nothing leaves the machine.
 using UnityEngine;
 
-public static class MATBinding
+public static class MobileAppTrackingBinding
 {
+	// One entry of the per-platform settings a MobileAppTrackingSettings object lists.
+	public class MATSettings
+	{
+	}
+
 	public static void Init(string advertiserId, string conversionKey)
 	{
 		Debug.Log("MAT: init for advertiser " + advertiserId);
