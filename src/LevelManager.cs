@@ -41,7 +41,7 @@ public class LevelManager : Singleton<LevelManager>
 
 		// The characterData keys are the lower-case spawn names ("main_player", "ghost").
 		string mainPlayerKey = mainPlayerName.ToLower();
-		foreach (PlayerSpawn playerSpawn in SceneDefinition.playerSpawnList)
+		foreach (PlayerSpawn playerSpawn in RulesManager.Instance().GetAllOfType<PlayerSpawn>())
 		{
 			if (!sessionData.characterData.ContainsKey(playerSpawn.player))
 				continue;
