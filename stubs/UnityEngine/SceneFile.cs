@@ -5,6 +5,7 @@
 //   Path/Of/Object.ComponentType.field = Other/Path     a reference: that object, or its component of the field's type
 //   Path/Of/Object.ComponentType.field = prefab:Path    a prefab from Resources (or its component of the field's type)
 //   Path/Of/Object.ComponentType.field = value          a string, number, bool or enum; an array or List takes a, b, c
+//   Path/Of/Object.ComponentType.list[0].field = value  a field of a [Serializable] object in a field or collection
 //   Path/Of/Object.tag = Hud                            also .layer = Ground (a layer name or number)
 // Component types are short class names, or namespace-qualified (TalviNia.Popup). A prefab's root is the first
 // object's root. After the lines, every serialized field still empty gets what a blank Unity scene gives it: ""
@@ -166,43 +167,93 @@ namespace UnityEngine.Headless
 					go.layer = int.TryParse(rhs, out layer) ? layer : LayerMask.NameToLayer(rhs);
 					return null;
 				}
-				int last = rest.LastIndexOf('.');
-				if (last < 0)
+				// The component type is the shortest prefix that names one; after it comes the field, or a
+				// path into [Serializable] objects: field.inner, list[2].inner.
+				for (int last = rest.IndexOf('.'); last > 0; last = rest.IndexOf('.', last + 1))
 				{
-					continue;
-				}
-				Type type = TypeResolver.Component(rest.Substring(0, last));
-				if (type == null)
-				{
-					continue;
-				}
-				Component c = go.GetComponent(type);
-				if (c == null)
-				{
-					return lhs.Substring(0, dot) + " has no " + type.Name;
-				}
-				FieldInfo field = null;
-				foreach (FieldInfo f in Serialized.Fields(c.GetType()))
-				{
-					if (f.Name == rest.Substring(last + 1))
+					Type type = TypeResolver.Component(rest.Substring(0, last));
+					if (type == null)
 					{
-						field = f;
-						break;
+						continue;
 					}
+					Component c = go.GetComponent(type);
+					if (c == null)
+					{
+						return lhs.Substring(0, dot) + " has no " + type.Name;
+					}
+					return AssignPath(c, rest.Substring(last + 1).Split('.'), rhs, lookup);
 				}
-				if (field == null)
-				{
-					return type.Name + " has no serialized field " + rest.Substring(last + 1);
-				}
-				string error;
-				object value = Convert(rhs, field.FieldType, lookup, out error);
-				if (error == null)
-				{
-					field.SetValue(c, value);
-				}
-				return error;
 			}
 			return "no object, component or field for " + lhs;
+		}
+
+		static string AssignPath(object target, string[] path, string rhs, Func<string, GameObject> lookup)
+		{
+			for (int i = 0; ; i++)
+			{
+				string name = path[i];
+				int index = -1;
+				int bracket = name.IndexOf('[');
+				if (bracket > 0 && name.EndsWith("]"))
+				{
+					index = int.Parse(name.Substring(bracket + 1, name.Length - bracket - 2), CultureInfo.InvariantCulture);
+					name = name.Substring(0, bracket);
+				}
+				FieldInfo field = Array.Find(Serialized.Fields(target.GetType()), f => f.Name == name);
+				if (field == null || (index >= 0 && !Serialized.IsCollection(field.FieldType)))
+				{
+					return target.GetType().Name + " has no serialized field " + path[i];
+				}
+				Type type = index >= 0 ? Serialized.ElementType(field.FieldType) : field.FieldType;
+				bool end = i == path.Length - 1;
+				if (!end && !Serialized.IsSerializableClass(type))
+				{
+					return path[i] + " holds no [Serializable] object";
+				}
+				object value = field.GetValue(target);
+				IList list = null;
+				if (index >= 0)
+				{
+					// An index past the end grows the collection, as the inspector's size does.
+					list = new List<object>();
+					foreach (object item in (IList)value ?? new object[0])
+					{
+						list.Add(item);
+					}
+					while (list.Count <= index)
+					{
+						list.Add(Serialized.IsSerializableClass(type) ? Serialized.New(type) : null);
+					}
+					value = list[index];
+				}
+				if (end)
+				{
+					string error;
+					value = Convert(rhs, type, lookup, out error);
+					if (error != null)
+					{
+						return error;
+					}
+				}
+				else if (value == null)
+				{
+					value = Serialized.New(type);
+				}
+				if (list != null)
+				{
+					list[index] = value;
+					field.SetValue(target, Serialized.MakeCollection(field.FieldType, list));
+				}
+				else
+				{
+					field.SetValue(target, value);
+				}
+				if (end)
+				{
+					return null;
+				}
+				target = value;
+			}
 		}
 
 		static object Convert(string text, Type type, Func<string, GameObject> lookup, out string error)
