@@ -1,5 +1,5 @@
 using Rules;
-using TalviNia.CommonInventoryManager;
+using static TalviNia.CommonInventoryManager;
 using System;
 using System.Collections.Generic;
 using UnityEngine;

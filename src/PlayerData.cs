@@ -2,8 +2,8 @@ using UnityEngine;
 using System;
 using System.Collections.Generic;
 using Rules;
-using TalviNia.PersistenceManager;
-using TalviNia.CommonInventoryManager;
+using static TalviNia.PersistenceManager;
+using static TalviNia.CommonInventoryManager;
 
 /// <summary>
 /// Saved player progress. Fields are filled either by PopulateWithDefaultData for a new player or

@@ -30,6 +30,23 @@ namespace TalviNia
             NumStates
         }
 
+        /// <summary>
+        /// Ordered is an item on its way to the player, i.e. InDelivery.
+        /// </summary>
+        public enum ItemState
+        {
+            Ordered = InventoryStates.InDelivery
+        }
+
+        /// <summary>
+        /// The states new gear is saved with: Construction is owned gear, Available the gear worn.
+        /// </summary>
+        public static class NetworkObjectState
+        {
+            public const int Construction = (int)InventoryStates.Owned;
+            public const int Available = (int)InventoryStates.Equipped;
+        }
+
         public class ItemStatus
         {
             public string name;

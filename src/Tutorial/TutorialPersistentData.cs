@@ -3,7 +3,7 @@ namespace Tutorial
     using System;
     using System.Collections.Generic;
     using TalviNia;
-    using TalviNia.PersistenceManager;
+    using static TalviNia.PersistenceManager;
 
     /// <summary>
     /// Tutorial progress as saved. On load it adds to the lists that already exist and does not

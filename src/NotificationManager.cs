@@ -1,0 +1,116 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+
+/// <summary>
+/// Keeps the device's local notifications in step with the game. The game registers delegates that
+/// list the notifications to schedule, the ids scheduled earlier and where to store the new ids.
+/// Cancelling clears the earlier ids and schedules the game's current list again; leaving the app
+/// does the same, so the reminders count from the last time the game was used.
+/// </summary>
+public class NotificationManager : Singleton<NotificationManager>
+{
+	public delegate void AddNotificationsDelegate(ref List<LocalNotificationData> notifications);
+	public delegate void AddNotificationIDsDelegate(ref List<int> notificationIDs);
+	public delegate void SaveNotificationIDsDelegate(List<int> notificationIDs);
+
+	/// <summary>
+	/// A scheduled notification: the device keeps these; here they are only recorded.
+	/// </summary>
+	class ScheduledNotification
+	{
+		public int id;
+		public DateTime fireTime;
+		public LocalNotificationData data;
+	}
+
+	private AddNotificationsDelegate m_addNotifications;
+	private AddNotificationIDsDelegate m_addNotificationIDs;
+	private SaveNotificationIDsDelegate m_saveNotificationIDs;
+
+	private Dictionary<int, ScheduledNotification> m_scheduled = new Dictionary<int, ScheduledNotification>();
+	private int m_nextID = 1;
+
+	public void Initialize()
+	{
+		m_scheduled.Clear();
+	}
+
+	public void RegisterAddNotificationsDelegate(AddNotificationsDelegate addNotifications)
+	{
+		m_addNotifications = addNotifications;
+	}
+
+	public void RegisterAddNotificationIDsDelegate(AddNotificationIDsDelegate addNotificationIDs)
+	{
+		m_addNotificationIDs = addNotificationIDs;
+	}
+
+	public void RegisterSaveNotificationIDsDelegate(SaveNotificationIDsDelegate saveNotificationIDs)
+	{
+		m_saveNotificationIDs = saveNotificationIDs;
+	}
+
+	/// <summary>
+	/// Cancels the notifications scheduled earlier, here or in an earlier run, then schedules the
+	/// ones the game lists now and saves their ids.
+	/// </summary>
+	public void CancellAllNotifications()
+	{
+		List<int> oldIDs = new List<int>();
+		if (m_addNotificationIDs != null)
+		{
+			m_addNotificationIDs(ref oldIDs);
+		}
+		foreach (int id in oldIDs)
+		{
+			CancelNotification(id);
+		}
+		foreach (int id in new List<int>(m_scheduled.Keys))
+		{
+			CancelNotification(id);
+		}
+
+		List<LocalNotificationData> notifications = new List<LocalNotificationData>();
+		if (m_addNotifications != null)
+		{
+			m_addNotifications(ref notifications);
+		}
+
+		List<int> newIDs = new List<int>();
+		foreach (LocalNotificationData data in notifications)
+		{
+			newIDs.Add(ScheduleNotification(data));
+		}
+
+		if (m_saveNotificationIDs != null)
+		{
+			m_saveNotificationIDs(newIDs);
+		}
+	}
+
+	int ScheduleNotification(LocalNotificationData data)
+	{
+		ScheduledNotification notification = new ScheduledNotification();
+		notification.id = m_nextID++;
+		notification.fireTime = DateTime.Now.AddSeconds(data.secondsFromNow);
+		notification.data = data;
+		m_scheduled[notification.id] = notification;
+		Debug.Log("Local notification " + notification.id + " scheduled for " + notification.fireTime + ": " + data.subtitle);
+		return notification.id;
+	}
+
+	void CancelNotification(int id)
+	{
+		m_scheduled.Remove(id);
+		m_nextID = Math.Max(m_nextID, id + 1);
+	}
+
+	void OnApplicationPause(bool paused)
+	{
+		if (paused)
+		{
+			CancellAllNotifications();
+		}
+	}
+}
