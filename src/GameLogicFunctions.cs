@@ -329,6 +329,27 @@ public static class GameLogicFunctions
 	}
 
 	/// <summary>
+	/// True when MAX_INVITES challenges sent to this friend are still waiting on them.
+	/// </summary>
+	public static bool HasReachedMaxInvites(BRADALINOnlineUser user)
+	{
+		if (user == null)
+		{
+			return false;
+		}
+
+		int invites = 0;
+		foreach (ChallengeData challenge in BRADALINOnlineManager.BRADALINInstance.FriendChallenges)
+		{
+			if (challenge.status == SocialWrapper.ChallengeStatus.Open && challenge.otherSocialID == user.socialID)
+			{
+				invites++;
+			}
+		}
+		return invites >= GameConst.FriendChallenge.MAX_INVITES;
+	}
+
+	/// <summary>
 	/// Sets the session up for a campaign race given by names, as picking it on the map does.
 	/// </summary>
 	public static void SetupLevel(LevelEntryData entry)
