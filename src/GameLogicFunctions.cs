@@ -265,7 +265,7 @@ public static class GameLogicFunctions
 	/// </summary>
 	public static int DeterminePlayerRating()
 	{
-		return Mathf.RoundToInt(Player.ReturnBestGearRating());
+		return (int)System.Math.Round(Player.ReturnBestGearRating());
 	}
 
 	/// <summary>

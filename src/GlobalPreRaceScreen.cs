@@ -465,7 +465,7 @@ public class GlobalPreRaceScreen : ScreenContext
 			}
 		}
 
-		m_raceSetupData.targetGoal.missionType = MissionTypes.Other;
+		m_raceSetupData.targetGoal.missionType = GameConst.Enums.MissionTypes.Other;
 
 		m_gameManager.SessionData.raceSetupData.usingWax = m_waxButton.IsEnabled();
 
