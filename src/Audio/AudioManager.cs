@@ -110,6 +110,11 @@ namespace Audio
 						}
 				}
 		
+				public void PlaySFX( SFXTrigger sfxTrigger, Transform target )
+				{
+						PlaySFX( sfxTrigger, target, null, null );
+				}
+		
 				public void PlaySFX( SFXTrigger sfxTrigger, Transform target, StatusInstance si, List<SoundAlter> localAlters )
 				{
 						// Debug switch that silences all sound effects before any other checks
