@@ -51,15 +51,6 @@ public class ClassList<T> where T : System.Attribute {
 		return m_constructorByType;
 	}	
 
-	/// <summary>
-	/// The parameterless constructor of the type with that short name.
-	/// </summary>
-	public ConstructorInfo GetConstructor(string typeName)
-	{
-		SetupIfNeeded();
-		return m_constructorByType[m_typesByName[typeName]];
-	}
-
 	private void SetupIfNeeded()
 	{
 		if (!m_initialized)
