@@ -60,10 +60,6 @@ namespace TalviNia
 		{
 			if (Description != null)
 			{
-				if (width > 0)
-				{
-					Description.lineWidth = width;
-				}
 				Description.text = description;
 			}
 		}
