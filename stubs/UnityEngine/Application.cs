@@ -44,7 +44,13 @@ namespace UnityEngine
 		/// <summary>Loads Scenes/NAME.scene at the end of the frame.</summary>
 		public static void LoadLevel(string name)
 		{
-			EngineLoop.RequestLevel(name);
+			EngineLoop.RequestLevel(name, false);
+		}
+
+		/// <summary>Adds the objects of Scenes/NAME.scene to the scene at the end of the frame.</summary>
+		public static void LoadLevelAdditive(string name)
+		{
+			EngineLoop.RequestLevel(name, true);
 		}
 
 		public static void OpenURL(string url)

@@ -15,6 +15,7 @@ namespace UnityEngine.Headless
 		static List<MonoBehaviour> s_building;
 		static int s_templateDepth;
 		static string s_levelToLoad;
+		static bool s_levelAdditive;
 
 		/// <summary>Where Debug output goes (standard error by default; null for none).</summary>
 		public static TextWriter LogOutput = Console.Error;
@@ -93,7 +94,7 @@ namespace UnityEngine.Headless
 			{
 				string level = s_levelToLoad;
 				s_levelToLoad = null;
-				LoadLevelNow(level);
+				LoadLevelNow(level, s_levelAdditive);
 			}
 		}
 
@@ -333,7 +334,8 @@ namespace UnityEngine.Headless
 				DestroyHierarchy(go);
 				if (parent != null)
 				{
-					parent.m_children.Remove(go.m_transform);
+					// By reference: a destroyed object no longer equals itself.
+					parent.m_children.RemoveAll(t => ReferenceEquals(t, go.m_transform));
 				}
 			}
 			else if (component is Transform)
@@ -373,7 +375,7 @@ namespace UnityEngine.Headless
 				c.m_destroyed = true;
 			}
 			go.m_destroyed = true;
-			s_objects.Remove(go);
+			s_objects.RemoveAll(o => ReferenceEquals(o, go));
 		}
 
 		static void Forget(MonoBehaviour mb)
@@ -388,17 +390,23 @@ namespace UnityEngine.Headless
 			}
 		}
 
-		internal static void RequestLevel(string name)
+		internal static void RequestLevel(string name, bool additive)
 		{
 			s_levelToLoad = name;
+			s_levelAdditive = additive;
 		}
 
-		static void LoadLevelNow(string name)
+		static void LoadLevelNow(string name, bool additive)
 		{
 			string path = Path.Combine(AppContext.BaseDirectory, "Scenes", name + ".scene");
 			if (!File.Exists(path))
 			{
 				Debug.LogError("Level '" + name + "' couldn't be loaded: no file " + path);
+				return;
+			}
+			if (additive)
+			{
+				SceneFile.Load(path, false);
 				return;
 			}
 			foreach (GameObject root in Roots)
