@@ -1,0 +1,71 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Text;
+using TalviNia;
+using UnityEngine;
+using UnityEngine.Headless;
+using Xunit;
+
+public class FrameworkTests
+{
+	[Fact]
+	public void EncryptedSaveReadsBackAndAnOldVersionIsRefused()
+	{
+		EngineLoop.Reset();
+		EngineLoop.DataDir = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
+		PersistenceManager.Create();
+		PersistenceManager.Instance.Initialize();
+		PersistenceManager.UseEncryption(true, false, "key", "salt");
+		string path = PersistenceManager.Instance.GetPath() + "3_levelResultsStats.dat";
+
+		LevelResultsStats saved = new LevelResultsStats();
+		saved.bestTime = 61.25f;
+		saved.ratingAchieved = 2;
+		string uploaded = Encoding.UTF8.GetString(PersistenceManager.Instance.SaveObject(path, saved));
+		Assert.StartsWith("{\"versionInfo\":{\"version\":", uploaded);
+		Assert.Contains("\"bestTime\":61.25", uploaded);
+		Assert.DoesNotContain("bestTime", Encoding.UTF8.GetString(File.ReadAllBytes(path)));
+
+		PersistenceManager.Instance.FlushCache();
+		LevelResultsStats loaded = new LevelResultsStats();
+		Assert.True(PersistenceManager.Instance.LoadObject(path, loaded));
+		Assert.Equal(61.25f, loaded.bestTime);
+		Assert.Equal(2, loaded.ratingAchieved);
+
+		saved.versionNumber = DataObjectVersions.LevelResultStatsVersion - 1;
+		PersistenceManager.Instance.SaveObject(path, saved);
+		PersistenceManager.Instance.FlushCache();
+		LevelResultsStats refused = new LevelResultsStats();
+		Assert.False(PersistenceManager.Instance.LoadObject(path, refused));
+		Assert.Equal(float.MaxValue, refused.bestTime);
+		Assert.False(PersistenceManager.Instance.LoadObject(PersistenceManager.Instance.GetPath() + "none.dat", refused));
+	}
+
+	[Fact]
+	public void LocalisedLabelShowsInEachEnabledLanguage()
+	{
+		EngineLoop.Reset();
+		LocManager.Create();
+		LocManager.Instance.Initialize();
+		GameObject go = new GameObject("Label");
+		UILabel label = go.AddComponent<UILabel>();
+		go.AddComponent<LocaliseLabel>().locID = "music_id";
+		EngineLoop.Frame();
+
+		Dictionary<LanguageText, string> own = new Dictionary<LanguageText, string>()
+		{
+			{ LanguageText.Français, "Musique" },
+			{ LanguageText.Italiano, "Musica" },
+			{ LanguageText.Deutsch, "Musik" },
+			{ LanguageText.Español, "Música" },
+			{ LanguageText.Português, "Música" },
+		};
+		foreach (LanguageText language in LanguageSwitcherManager.Instance.EnabledLanguages)
+		{
+			LanguageSwitcherManager.Instance.OnSelectLanguage(language);
+			string expected;
+			Assert.Equal(own.TryGetValue(language, out expected) ? expected : "Music", label.text);
+		}
+	}
+}
