@@ -47,7 +47,7 @@ public class RulesTests
 		Assert.Empty(m_errors);
 
 		AssertNamed<Status>("winner", "winner_gold", "loser", "finishingRace", "challengeLevel", "sceneControllerStatus", "AudioManager", "TutorialManager", "campaign_screen");
-		AssertNamed<Popup>("socialLoginPrompt", "outOfWax", "outOfUllr", "buyMoreGold", "buyMoreCreds", "buyMoreTickets", "notEnoughGold", "notEnoughCurrency",
+		AssertNamed<Rules.Popup>("socialLoginPrompt", "outOfWax", "outOfUllr", "buyMoreGold", "buyMoreCreds", "buyMoreTickets", "notEnoughGold", "notEnoughCurrency",
 			"giftPopup", "challengeSentFailed", "challengeHasExpired", "frontEndOptions", "inGameOptions", "resetProgress", "cantResetOffline",
 			"feedbackPerfectWithKicker", "collectionConfirmation", "defaultTutorialPopupWithClose", "medalGate", "globalChallengeModal");
 		AssertNamed<Wargear>("Ullr", "wax_5_races", "wax_single_race", "rewind_single", "restart_once", "flow_single_use", "ullr_3_summons", "freeride_prime",
@@ -134,8 +134,8 @@ public class RulesTests
 		Assert.Contains(m_errors, e => e.Contains("RulesTest/typos.xml:3:") && e.Contains("locTitel"));
 		Assert.Contains(m_errors, e => e.Contains("RulesTest/typos.xml:5:") && e.Contains("popu,"));
 		Assert.Contains(m_errors, e => e.Contains("RulesTest/prolog.xml:1:"));
-		AssertNamed<Popup>("typoA", "typoB", "afterTypos");
-		Assert.Null(RulesManager.Instance().GetByName<Popup>("typoC", false));
+		AssertNamed<Rules.Popup>("typoA", "typoB", "afterTypos");
+		Assert.Null(RulesManager.Instance().GetByName<Rules.Popup>("typoC", false));
 
 		Assert.Throws<ArgumentException>(() => RulesManager.Instance().ReadXMLFile("RulesTest/badenum.xml"));
 	}
