@@ -35,10 +35,10 @@ public class PlayerHUD : MonoBehaviour
 
 	void Start()
 	{
-		m_timeModule = GetComponentInChildren<HUDTimeModule>(true);
-		m_speedModule = GetComponentInChildren<HUDSpeedModule>(true);
-		m_introPopup = GetComponentInChildren<HUDIntroPopup>(true);
-		m_resultsBanner = GetComponentInChildren<ResultsBannerModule>(true);
+		m_timeModule = FindModule<HUDTimeModule>();
+		m_speedModule = FindModule<HUDSpeedModule>();
+		m_introPopup = FindModule<HUDIntroPopup>();
+		m_resultsBanner = FindModule<ResultsBannerModule>();
 
 		SessionData.RaceSetupData raceSetupData = Singleton<GameManager>.Instance.SessionData.raceSetupData;
 		bool hasTarget = raceSetupData.targetGoal.goalValue > 0f;
@@ -56,6 +56,12 @@ public class PlayerHUD : MonoBehaviour
 			m_introPopup.SetTargetTimeText(targetText);
 		}
 		IsReady = true;
+	}
+
+	private T FindModule<T>() where T : ModuleContext
+	{
+		T[] modules = GetComponentsInChildren<T>(true);
+		return modules.Length > 0 ? modules[0] : null;
 	}
 
 	void Update()
