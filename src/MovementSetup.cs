@@ -1,7 +1,0 @@
-/// <summary>
-/// Holds a racer still in place before it sets off.
-/// </summary>
-[MovementBehaviour.Type]
-public class MovementSetup : MovementBehaviour
-{
-}
