@@ -1,0 +1,7 @@
+/// <summary>
+/// Stops the racer (after the last scene node).
+/// </summary>
+[MovementBehaviour.Type]
+public class MovementStop : MovementBehaviour
+{
+}
