@@ -115,6 +115,7 @@ public class BRADALINOnlineManager : OnlineManager
         }
 
         // The server URL and store key must be set before base.Initialize runs.
+        mPHPServer = System.Environment.GetEnvironmentVariable("GAME_SERVER_URL") ?? mPHPServer;
         base.Initialize();
     }
 

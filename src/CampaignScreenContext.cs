@@ -9,6 +9,7 @@ using Utilities;
 using Roadhouse.JSON;
 
 using Tutorial;
+using SocialWrapper;
 
 /// <summary>
 /// Screen context for the campaign map: builds campaign progress from saved level results, places

@@ -141,7 +141,7 @@ public class LeaderboardManager : MonoBehaviour
     /// Replaces the list with the given items. The items list is sorted in place by ascending time;
     /// RANK shows each item's own position, not its row index.
     /// </summary>
-    public void PopulateLeaderboard(List<LeaderboardItem> items, Action selectGhostFunction)
+    public void PopulateLeaderboard(List<LeaderboardItem> items, Action selectGhostFunction = null)
     {
         //Auto populate the PlayerBar with appropriate data
         if (m_playerBarModule != null)

@@ -20,8 +20,6 @@ public class OnlineUser
 		Both = 3,
 	}
 	
-	public delegate OnlineUser OnlineUserFactory();
-
 	public static OnlineUser Factory()
 	{
 		return new OnlineUser();

@@ -191,7 +191,7 @@ public class SavedData {
 
 		if (Singleton<OnlineManager>.Instance.State == SocialWrapper.OnlineState.ONLINE) {
 			foreach(ChallengeData cd in BRADALINOnlineManager.BRADALINInstance.FriendChallenges) {
-				if (cd.status == ChallengeData.ChallengeState.Accepted) {
+				if (cd.status == SocialWrapper.ChallengeStatus.Accepted) {
 					Rules.ChallengeTracks.TrackData trackData = RulesManager.Instance().GetByID<Rules.ChallengeTracks.TrackData>(cd.challengeTrackID);
 					Rules.Scene trackScene = RulesManager.Instance().GetByName<Scene>(trackData.scene, true);
 					// Accepted friend challenges get a placeholder score of 999.999 for time and
@@ -225,7 +225,7 @@ public class SavedData {
 
 		if (Singleton<OnlineManager>.Instance.State == SocialWrapper.OnlineState.ONLINE) {
 			foreach(ChallengeData cd in BRADALINOnlineManager.BRADALINInstance.FriendChallenges) {
-				if (cd.status == ChallengeData.ChallengeState.Accepted) {
+				if (cd.status == SocialWrapper.ChallengeStatus.Accepted) {
 					Rules.ChallengeTracks.TrackData trackData = RulesManager.Instance().GetByID<Rules.ChallengeTracks.TrackData>(cd.challengeTrackID);
 					Rules.Scene trackScene = RulesManager.Instance().GetByName<Scene>(trackData.scene, true);
 					BRADALINOnlineManager.BRADALINInstance.ReportScore(999.999f, 0, 999.999f, trackScene.id, 0, null, string.Empty, cd.challengeID);

@@ -1,5 +1,4 @@
 using System;
-using Analytics;
 using TalviNia;
 using UnityEngine;
 using SocialWrapper;
