@@ -1,57 +1,51 @@
 using System.Collections;
 using System.Collections.Generic;
-using System.Net.Http;
-using System.Threading.Tasks;
 using JsonFx.Json;
 using UnityEngine;
 
 /// <summary>
-/// Posts a command form to the game server and hands the parsed JSON reply to the callback on the
-/// main thread, on the frame after the call. Every call is answered once: no connection, a timeout,
-/// an error status, an unreadable body or an {"error":N} reply give (null, N or 1).
+/// Posts a command form to the game server and hands the parsed JSON reply to the callback, on a
+/// later frame. Every call is answered once: no connection, a timeout, an error status, an
+/// unreadable body or an {"error":N} reply give (null, N or 1).
 /// </summary>
 public class WWWCallHelper : MonoBehaviour
 {
 	public delegate void CallResponse(object response, int error);
 
-	private static readonly HttpClient s_client = new HttpClient() { Timeout = System.TimeSpan.FromSeconds(20) };
-
 	public void Call(string url, CallResponse callback, WWWForm form)
 	{
-		ByteArrayContent content = new ByteArrayContent(form.data);
-		content.Headers.TryAddWithoutValidation("Content-Type", "application/x-www-form-urlencoded");
-		StartCoroutine(WaitForResponse(url, s_client.PostAsync(url, content), callback));
+		StartCoroutine(WaitForResponse(new WWW(url, form), callback));
 	}
 
-	private IEnumerator WaitForResponse(string url, Task<HttpResponseMessage> request, CallResponse callback)
+	private IEnumerator WaitForResponse(WWW www, CallResponse callback)
 	{
-		yield return null;
+		yield return www;
 
 		object response = null;
 		int error = 1;
 		try
 		{
-			HttpResponseMessage reply = request.Result;
-			response = new JsonReader(reply.Content.ReadAsStringAsync().Result).Deserialize();
-			Dictionary<string, object> fields = response as Dictionary<string, object>;
-			if (fields != null && fields.ContainsKey("error"))
-			{
-				error = System.Convert.ToInt32(fields["error"]);
-				response = null;
-			}
-			else if (reply.IsSuccessStatusCode && response != null)
-			{
-				error = 0;
-			}
-			else
-			{
-				response = null;
-			}
+			response = new JsonReader(www.text).Deserialize();
 		}
 		catch (System.Exception e)
 		{
+			Debug.Log("Unreadable reply from " + www.url + ": " + e.Message);
+		}
+
+		Dictionary<string, object> fields = response as Dictionary<string, object>;
+		if (fields != null && fields.ContainsKey("error"))
+		{
+			error = System.Convert.ToInt32(fields["error"]);
 			response = null;
-			Debug.Log("Server call to " + url + " failed: " + e.GetBaseException().Message);
+		}
+		else if (string.IsNullOrEmpty(www.error) && response != null)
+		{
+			error = 0;
+		}
+		else
+		{
+			Debug.Log("Server call to " + www.url + " failed: " + www.error);
+			response = null;
 		}
 
 		if (callback != null)
