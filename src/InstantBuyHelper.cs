@@ -48,7 +48,7 @@ public class InstantBuyHelper : MonoBehaviour
 
 	}
 	
-	public static void CreateInstantBuyPopup(string basePopup, string featuredItem, int priceShortfall, LastCallBoostsModule returnToLastCall = null)
+	public static void CreateInstantBuyPopup(string basePopup, string featuredItem, int priceShortfall = 0, LastCallBoostsModule returnToLastCall = null)
 	{
 		// Stored statically so the purchase callback, running on another instance, can reopen the
 		// offer; each call overwrites any earlier pending module.

@@ -63,6 +63,14 @@ public class UIAnimationSequencer : MonoBehaviour
 		m_steps.Enqueue(step);
 	}
 
+	/// <summary>
+	/// Steps play as soon as they are queued; Begin only lifts a pause.
+	/// </summary>
+	public void Begin()
+	{
+		m_paused = false;
+	}
+
 	public void Pause(bool pause)
 	{
 		m_paused = pause;
