@@ -3,11 +3,13 @@ using UnityEngine;
 /// <summary>
 /// The main player's touch input: registers the race's touch actions with the
 /// EasyTouchInputReceiver and turns them into the player's EntityController events, which its
-/// statuses' rules answer. Disabled (on pause) it ignores input.
+/// statuses' rules answer. A swipe steers into a turn: its finger stays in the turn, so its lift
+/// is no release; the next touch's is. Disabled (on pause) it ignores input.
 /// </summary>
 public class GameplayInputHandler : MonoBehaviour
 {
 	private EntityController m_entityController;
+	private bool m_steering = false;
 
 	void Start()
 	{
@@ -19,9 +21,16 @@ public class GameplayInputHandler : MonoBehaviour
 		receiver.GameplayActions[(int)ControlEvents.TOUCH_START] = delegate(object data, Gesture gesture) { OnAction(GameplayAction.TapForStart); OnAction(GameplayAction.TapForAction); };
 		receiver.GameplayActions[(int)ControlEvents.TOUCH_LEFT] = delegate(object data, Gesture gesture) { OnAction(GameplayAction.TapForActionLeft); };
 		receiver.GameplayActions[(int)ControlEvents.TOUCH_RIGHT] = delegate(object data, Gesture gesture) { OnAction(GameplayAction.TapForActionRight); };
-		receiver.GameplayActions[(int)ControlEvents.SWIPE_LEFT] = delegate(object data, Gesture gesture) { OnAction(GameplayAction.TapForActionLeft); };
-		receiver.GameplayActions[(int)ControlEvents.SWIPE_RIGHT] = delegate(object data, Gesture gesture) { OnAction(GameplayAction.TapForActionRight); };
-		receiver.GameplayActions[(int)ControlEvents.TOUCH_UP] = delegate(object data, Gesture gesture) { OnAction(GameplayAction.ReleaseForAction); };
+		receiver.GameplayActions[(int)ControlEvents.SWIPE_LEFT] = delegate(object data, Gesture gesture) { m_steering = true; OnAction(GameplayAction.TapForActionLeft); };
+		receiver.GameplayActions[(int)ControlEvents.SWIPE_RIGHT] = delegate(object data, Gesture gesture) { m_steering = true; OnAction(GameplayAction.TapForActionRight); };
+		receiver.GameplayActions[(int)ControlEvents.TOUCH_UP] = delegate(object data, Gesture gesture)
+		{
+			if (!m_steering)
+			{
+				OnAction(GameplayAction.ReleaseForAction);
+			}
+			m_steering = false;
+		};
 	}
 
 	private void OnAction(GameplayAction action)

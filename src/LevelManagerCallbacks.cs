@@ -585,7 +585,7 @@ public class LevelManagerCallbacks : CommonLevelManagerCallbacks
 	/// <summary>
 	/// Sets up an opponent as a ghost. Priority order: the friend challenge ghost JSON, then the
 	/// race setup ghost JSON, then an async fetch by ghostID. If no source is found the opponent
-	/// stays active but has no GhostController.
+	/// is switched off.
 	/// </summary>
 	public override void SetupNonUserPlayer(PlayerSpawn spawnData, GameObject playerObject)
 	{
@@ -638,6 +638,10 @@ public class LevelManagerCallbacks : CommonLevelManagerCallbacks
 				if (!string.IsNullOrEmpty(ghostID))
 				{
 					Singleton<GameManager>.Instance.SavedData.RetrieveGhost(ghostID, nodeId, new SavedData.GhostResponse(RetrieveGhostCallback), playerObject);
+				}
+				else
+				{
+					playerObject.SetActive(false);
 				}
 			}
 		}

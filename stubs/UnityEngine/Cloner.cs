@@ -31,7 +31,7 @@ namespace UnityEngine.Headless
 			{
 				clone = CopyHierarchy(source, null, map);
 				clone.name = source.name + "(Clone)";
-				clone.m_activeSelf = source.m_template || source.m_activeSelf;
+				clone.m_activeSelf = source.m_template ? !source.m_templateInactive : source.m_activeSelf;
 				if (place)
 				{
 					clone.m_transform.position = position;

@@ -12,6 +12,8 @@ namespace UnityEngine
 		internal bool m_activeSelf = true;
 		internal bool m_dontDestroyOnLoad;
 		internal bool m_template;
+		// A prefab saved inactive ('!' on its root): its copies start inactive, as in Unity.
+		internal bool m_templateInactive;
 		string m_tag = "Untagged";
 		int m_layer;
 

@@ -136,9 +136,13 @@ namespace UnityEngine
 			return (T)FindObjectOfType(typeof(T));
 		}
 
+		/// <summary>As Unity's, the array is of the type asked for, so "as GateOpenHelper[]" works.</summary>
 		public static Object[] FindObjectsOfType(Type type)
 		{
-			return EngineLoop.FindObjects(type, false);
+			Object[] found = EngineLoop.FindObjects(type, false);
+			Object[] typed = (Object[])Array.CreateInstance(type, found.Length);
+			Array.Copy(found, typed, found.Length);
+			return typed;
 		}
 
 		public static T[] FindObjectsOfType<T>() where T : Object

@@ -1,7 +1,7 @@
 // Stands in for Unity's UnityEngine: builds scenes (Scenes/NAME.scene) and prefabs (Resources/PATH.prefab) from
 // text, one statement a line ('#' starts a comment line):
 //   Path/Of/Object: ComponentType, ComponentType        an object (parents made as needed) with its components
-//   !Path/Of/Object: ComponentType                      the same, inactive
+//   !Path/Of/Object: ComponentType                      the same, inactive (a prefab's root: its copies too)
 //   Path/Of/Object.ComponentType.field = Other/Path     a reference: that object, or its component of the field's type
 //   Path/Of/Object.ComponentType.field = prefab:Path    a prefab from Resources (or its component of the field's type)
 //   Path/Of/Object.ComponentType.field = value          a string, number, bool or enum; an array or List takes a, b, c
@@ -102,6 +102,7 @@ namespace UnityEngine.Headless
 				}
 				if (template && roots.Count > 0)
 				{
+					roots[0].m_templateInactive = !roots[0].m_activeSelf;
 					roots[0].m_activeSelf = false;
 				}
 			}
