@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 
 namespace Player
 {
@@ -8,12 +9,15 @@ namespace Player
 	{
 		public static int Main(string[] args)
 		{
+			// What the game writes to the console itself (the rules reader's timings) joins its log.
+			TextWriter output = Console.Out;
+			Console.SetOut(Console.Error);
 			GameSession session = new GameSession();
 			string line;
 			while (session.Running && (line = Console.ReadLine()) != null)
 			{
-				Console.Out.Write(session.Execute(line));
-				Console.Out.Flush();
+				output.Write(session.Execute(line));
+				output.Flush();
 			}
 			session.Quit();
 			return 0;
