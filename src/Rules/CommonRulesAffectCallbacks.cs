@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using UnityEngine;
 
 namespace Rules
 {
@@ -10,6 +11,9 @@ namespace Rules
 		public static IEnumerable<IAffectCallback> callbacks = new IAffectCallback[] {
 			new SHOW_POPUP(),
 			new FIRE_EVENT(),
+			new PLAY_SFX(),
+			new ADD_MUSIC_TRIGGER(),
+			new REMOVE_MUSIC_TRIGGER(),
 		};
 
 		/// <summary>
@@ -35,6 +39,45 @@ namespace Rules
 			public void Execute(object source, object target, float value, RuleContext context, Rule rule)
 			{
 				RulesManager.GetRulesMixin(target).OnEvent(rule.valueStr, source, target, context.args);
+			}
+		}
+
+		/// <summary>
+		/// Plays the SFXTrigger named valueStr at the target (the source when the target is no
+		/// object), under the rule's status.
+		/// </summary>
+		public class PLAY_SFX : IAffectCallback
+		{
+			public void Execute(object source, object target, float value, RuleContext context, Rule rule)
+			{
+				GameObject at = (target as GameObject) ?? (source as GameObject);
+				SFXTrigger trigger = RulesManager.instance.GetByName<SFXTrigger>(rule.valueStr);
+				if (at != null && trigger != null)
+				{
+					Audio.AudioManager.Instance.PlaySFX(trigger, at.transform, context.parentStatus, null);
+				}
+			}
+		}
+
+		/// <summary>
+		/// Puts the MusicTrigger named valueStr on top of the music stack: its playlist plays.
+		/// </summary>
+		public class ADD_MUSIC_TRIGGER : IAffectCallback
+		{
+			public void Execute(object source, object target, float value, RuleContext context, Rule rule)
+			{
+				Audio.AudioManager.Instance.AddMusicTrigger(RulesManager.instance.GetByName<MusicTrigger>(rule.valueStr));
+			}
+		}
+
+		/// <summary>
+		/// Takes the MusicTrigger named valueStr off the music stack.
+		/// </summary>
+		public class REMOVE_MUSIC_TRIGGER : IAffectCallback
+		{
+			public void Execute(object source, object target, float value, RuleContext context, Rule rule)
+			{
+				Audio.AudioManager.Instance.RemoveMusicTrigger(RulesManager.instance.GetByName<MusicTrigger>(rule.valueStr));
 			}
 		}
 	}

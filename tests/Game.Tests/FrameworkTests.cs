@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Text;
+using Player;
 using TalviNia;
 using UnityEngine;
 using UnityEngine.Headless;
@@ -9,6 +10,29 @@ using Xunit;
 
 public class FrameworkTests
 {
+	[Fact]
+	public void TransitionSceneWaitsForTheWipeThenFiresItsEventsInOrderAndLoadsTheScene()
+	{
+		GameSession session = new GameSession(Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N")));
+		session.Execute("frames 150");
+		Assert.Equal("LandingScreen", Application.loadedLevelName);
+		List<string> calls = new List<string>();
+		GameManager gm = GameManager.Instance;
+		gm.OnPreTransitionScene += delegate { calls.Add("pre " + Application.loadedLevelName); };
+		gm.OnTransitionScene += delegate { calls.Add("on " + Application.loadedLevelName); };
+		gm.OnPostTransitionScene += delegate { calls.Add("post " + Application.loadedLevelName); };
+
+		gm.TransitionScene("garbage_collector_screen");
+		gm.TransitionScene("LandingScreen");
+		Assert.Equal(new[] { "pre LandingScreen" }, calls);
+		session.Execute("frames 1");
+		Assert.Equal(new[] { "pre LandingScreen" }, calls);
+		session.Execute("frames 2");
+		Assert.Equal(new[] { "pre LandingScreen", "on LandingScreen", "post garbage_collector_screen" }, calls);
+		Assert.Equal("LandingScreen", gm.lastSceneName);
+		session.Quit();
+	}
+
 	[Fact]
 	public void EncryptedSaveReadsBackAndAnOldVersionIsRefused()
 	{
