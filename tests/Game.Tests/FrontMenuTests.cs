@@ -92,7 +92,9 @@ public class FrontMenuTests
 
 		session = StartWithOptions(dataDir);
 		Assert.Equal(LanguageText.Français, LanguageSwitcherManager.Instance.EnabledLanguages[PlayerPrefs.GetInt("Language")]);
-		Assert.Contains(Options + "Music/Name \"Musique\"", session.Execute("show"));
+		shown = session.Execute("show");
+		Assert.Contains(Options + "Music/Name \"Musique\"", shown);
+		Assert.Contains("UI Root/GoRacePanel/StartTutorialButton/Label \"Commencer le tutoriel\"", shown);
 		session.Quit();
 	}
 
