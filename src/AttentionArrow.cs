@@ -3,7 +3,8 @@ using UnityEngine;
 
 /// <summary>
 /// The tutorial's pointer: the rules aim it at a UI element (SET_ATTENTION_ARROW_TARGET) and it
-/// stays on that element until aimed elsewhere. Every arrow in the scene is listed.
+/// stays on that element until aimed elsewhere. Every arrow in the scene is listed; an arrow
+/// without a target hides itself.
 /// </summary>
 public class AttentionArrow : MonoBehaviour
 {
@@ -19,6 +20,10 @@ public class AttentionArrow : MonoBehaviour
 	public void Awake()
 	{
 		AttentionArrowInstances.Add(this);
+		if (m_target == null)
+		{
+			gameObject.SetActive(false);
+		}
 	}
 
 	public void OnDestroy()

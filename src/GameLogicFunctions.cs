@@ -350,7 +350,8 @@ public static class GameLogicFunctions
 	}
 
 	/// <summary>
-	/// Sets the session up for a campaign race given by names, as picking it on the map does.
+	/// Sets the session up for a campaign race given by names, as picking it on the map and the
+	/// pre-race screen do: the mission's medal time is the target, the player races without a ghost.
 	/// </summary>
 	public static void SetupLevel(LevelEntryData entry)
 	{
@@ -373,5 +374,17 @@ public static class GameLogicFunctions
 		session.currentNodeID = node.id;
 		session.currentMission = mission;
 		session.sceneDefinitionName = mission.content;
+
+		SessionData.RaceSetupData raceSetupData = new SessionData.RaceSetupData();
+		raceSetupData.type = SessionData.RaceSetupData.RaceType.Campaign;
+		raceSetupData.enableGhost = false;
+		raceSetupData.targetGoal.mission = mission;
+		raceSetupData.targetGoal.missionType = (GameConst.Enums.MissionTypes)Mathf.Min(node.missionList.IndexOf(mission), (int)GameConst.Enums.MissionTypes.Other);
+		raceSetupData.targetGoal.goalValue = mission.value;
+		session.raceSetupData = raceSetupData;
+		session.raceSessionData = new SessionData.RaceSessionData();
+
+		session.ClearCharacterData();
+		session.SetCharacterData("main_player", "userCharacter");
 	}
 }

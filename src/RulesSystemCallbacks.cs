@@ -25,7 +25,7 @@ public class RulesSystemCallbacks : IGameCallbacks
 	public static void Init()
 	{
 		Instance = new RulesSystemCallbacks();
-		foreach (IAffectCallback affect in CommonRulesAffectCallbacks.callbacks)
+		foreach (IAffectCallback affect in RulesAffectCallbacks.Get())
 		{
 			Instance.m_affects[affect.GetType().Name] = affect;
 		}
