@@ -3,6 +3,8 @@ using System.Collections.Generic;
 using System.IO;
 using System.Text;
 using JsonFx.Json;
+using Player;
+using Rules;
 using TalviNia;
 using UnityEngine;
 using UnityEngine.Headless;
@@ -10,6 +12,164 @@ using Xunit;
 
 public class GameplayTests
 {
+	GameSession m_session;
+
+	/// <summary>
+	/// Boots the player, goes to the race through GameLoaderScreen's debug level and readies it as a
+	/// campaign race on the first node (the pre-race screen's part), up to the start. The rules are
+	/// read afresh, as in a new process.
+	/// </summary>
+	void StartCampaignRace(int campaignProgress = 0)
+	{
+		RulesManager.instance = new RulesManager();
+		m_session = new GameSession(Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N")));
+		m_session.Execute("set GameLoaderScreen.GameLoaderScreen.m_debugSceneDef Prototype_Level");
+		RunUntil(() => LevelManager.Exists);
+		SessionData session = GameManager.Instance.SessionData;
+		session.raceSetupData.type = SessionData.RaceSetupData.RaceType.Campaign;
+		session.currentCampaign = RulesManager.Instance().GetByName<Campaign>("ForgeWorld");
+		session.currentNode = session.currentCampaign.nodeList[0];
+		session.currentMission = session.currentNode.missionList[0];
+		session.raceSetupData.targetGoal.mission = session.currentMission;
+		GameManager.Instance.SavedData.CampaignData.myCampaignProgress = campaignProgress;
+		RunUntil(() => Shown().Contains("HUD/Label_alert \"GO!\""));
+	}
+
+	void RunUntil(Func<bool> done)
+	{
+		for (int i = 0; i < 4000 && !done(); i++)
+		{
+			m_session.Execute("frames 1");
+		}
+	}
+
+	string Shown()
+	{
+		return m_session.Execute("show");
+	}
+
+	float Distance()
+	{
+		return LevelManager.Instance.MainPlayer.GetComponent<MovementController>().TotalDistanceTravelled;
+	}
+
+	void At(string node, float before, string command)
+	{
+		float nodeDistance = GameObject.Find(node).GetComponent<EventNode>().dist;
+		RunUntil(() => nodeDistance - Distance() < before);
+		m_session.Execute(command);
+	}
+
+	[Fact]
+	public void TypedRaceIsGradedAndEndsOnItsResultsFasterThanOneWithNoInput()
+	{
+		StartCampaignRace();
+		m_session.Execute("touch");
+		At("Seg1/StartBoost", 0.7f, "touch");
+		At("Seg1/Jump1", 0.7f, "touch");
+		At("Seg2/TurnLeft", 0.5f, "swipe left");
+		At("Seg2/TurnLeftExit", 1f, "touch");
+		At("Seg3/Jump2", 0.7f, "touch");
+		At("Seg3/TurnRight", 0.5f, "swipe right");
+		At("Seg3/TurnRightExit", 1f, "touch");
+		RunUntil(() => Application.loadedLevelName == "level_results_screen");
+		m_session.Execute("frames 200");
+
+		SessionData.RaceResultsData results = GameManager.Instance.SessionData.raceResultsData;
+		Assert.Equal(100f, results.levelSkillAverage);
+		Assert.Equal(5, results.allObstacleStats.numSuccessfulEvents);
+		Assert.Equal(new[] { 0, 1, 2 }, results.newCompletedRaceIDs);
+		Assert.True(results.setBestTime, "best time");
+		Assert.InRange(results.levelTime, 40f, 55f);
+		string shown = Shown();
+		Assert.Contains("UI Root/Stats/Time/VALUE \"00:" + results.levelTime.ToString("00.000", System.Globalization.CultureInfo.InvariantCulture) + "\"", shown);
+		Assert.Equal(results.levelTime, GameManager.Instance.SavedData.LevelResults[1].bestTime);
+		m_session.Quit();
+
+		StartCampaignRace();
+		RunUntil(() => Application.loadedLevelName == "level_results_screen");
+		SessionData.RaceResultsData slower = GameManager.Instance.SessionData.raceResultsData;
+		Assert.True(slower.levelTime > results.levelTime + 10f, "slower " + slower.levelTime);
+		Assert.True(slower.levelSkillAverage < 50f, "skill " + slower.levelSkillAverage);
+		Assert.DoesNotContain(2, slower.completedRaceIDs);
+		m_session.Quit();
+	}
+
+	[Fact]
+	public void FlowSpendsAStoredBoostThenGoldAndNothingWithoutEither()
+	{
+		StartCampaignRace(1);
+		PlayerData player = GameManager.Instance.SavedData.PersistentPlayerData;
+		player.boosts["f"].Num = 1;
+		player.premiumCurrency = 5;
+
+		m_session.Execute("tap HUD/Slowdown Button");
+		Assert.Equal(0, player.boosts["f"].Num);
+		Assert.Equal(5, player.premiumCurrency);
+		m_session.Execute("frames 10");
+		Assert.Equal(0.5f, GameManager.Instance.GameSpeed);
+		Assert.Contains("HUD/Slowdown Button/Label_flow_number \"0\"", Shown());
+
+		m_session.Execute("tap HUD/Slowdown Button");
+		Assert.Equal(0, player.premiumCurrency);
+		m_session.Execute("tap HUD/Slowdown Button");
+		Assert.Equal(0, player.premiumCurrency);
+		Assert.Equal(2, GameManager.Instance.SessionData.raceSessionData.flowsUsed);
+		m_session.Quit();
+	}
+
+	static void AssertGrade(float penalty, float score, float gotPenalty, float gotScore)
+	{
+		Assert.Equal(penalty, gotPenalty);
+		Assert.Equal(score, gotScore);
+	}
+
+	[Fact]
+	public void ActionsAreGradedByTheirTimingWindowsAndAssistPullsTowardPerfect()
+	{
+		EngineLoop.Reset();
+		RulesManager.instance = new RulesManager();
+		RulesSystemCallbacks.Init();
+		RulesManager.Instance().ReadXMLFile("Data/files.xml");
+		GameplayTuningManager.Create().Initialize();
+		GameplayTuningManager tuning = GameplayTuningManager.Instance;
+		float penalty, score, min, max;
+		Rules.Popup popup, hint;
+		AnimType anim;
+		string state;
+
+		tuning.GetSuccessfulJumpData(95f, 0f, out penalty, out score, out popup, out hint, out anim, out state);
+		AssertGrade(0f, 100f, penalty, score);
+		Assert.Equal("feedback_perfect", popup.popupType);
+		tuning.GetSuccessfulJumpData(75f, 0f, out penalty, out score, out popup, out hint, out anim, out state);
+		AssertGrade(5f, 75f, penalty, score);
+		tuning.GetSuccessfulJumpData(30f, 0f, out penalty, out score, out popup, out hint, out anim, out state);
+		AssertGrade(10f, 25f, penalty, score);
+		Assert.Equal("hintTapLater", hint.name);
+		tuning.GetSuccessfulJumpData(30f, 1f, out penalty, out score, out popup, out hint, out anim, out state);
+		AssertGrade(0f, 100f, penalty, score);
+		tuning.GetMissedJumpData(out penalty, out popup, out hint);
+		Assert.Equal(20f, penalty);
+
+		tuning.GetSuccessfulStartData(0.2f, out penalty, out score, out popup, out hint, out anim, out state);
+		AssertGrade(0f, 100f, penalty, score);
+		tuning.GetSuccessfulStartData(4f, out penalty, out score, out popup, out hint, out anim, out state);
+		AssertGrade(10f, 25f, penalty, score);
+		tuning.GetSuccessfulStartData(6f, out penalty, out score, out popup, out hint, out anim, out state);
+		Assert.Equal(0f, score);
+
+		tuning.GetSuccessfulTurnData(GameplayTuningManager.ActionSegment.Enter, 50f, 0f, out penalty, out score, out popup, out hint, out anim, out state, out min, out max);
+		AssertGrade(0f, 100f, penalty, score);
+		tuning.GetSuccessfulTurnData(GameplayTuningManager.ActionSegment.Enter, 10f, 0f, out penalty, out score, out popup, out hint, out anim, out state, out min, out max);
+		AssertGrade(10f, 25f, penalty, score);
+		tuning.GetSuccessfulTurnData(GameplayTuningManager.ActionSegment.Exit, 65f, 0f, out penalty, out score, out popup, out hint, out anim, out state, out min, out max);
+		AssertGrade(5f, 75f, penalty, score);
+		tuning.GetSuccessfulTurnData(GameplayTuningManager.ActionSegment.Exit, 20f, 0.5f, out penalty, out score, out popup, out hint, out anim, out state, out min, out max);
+		AssertGrade(5f, 75f, penalty, score);
+		Assert.Equal(20f, tuning.GetTurnRange(GameplayTuningManager.ActionSegment.Exit));
+		Assert.Equal(10f, tuning.GetPrepForJumpRange());
+	}
+
 	[Fact]
 	public void LevelEventsSumUpForTheResultsAndRewindDropsTheLaterOnes()
 	{
