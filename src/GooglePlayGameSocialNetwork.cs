@@ -125,7 +125,7 @@ public class GooglePlayGameSocialNetwork : ISocialNetwork
 	public void ReportAchievementProgress(Achievement.AchievementInstance achievement)
 	{
 		if (m_status == SocialNetworkStatus.LOGGED_IN_WITH_ACCESS)
-			Debug.Log("Google Play Games: achievement reported, completed " + achievement.Completed());
+			Debug.Log("Google Play Games: achievement " + achievement.description.name + " reported, progress " + achievement.instanceData.progress + "/" + achievement.description.goal);
 	}
 
 	public void ReportLeaderboardScore(string id, string value)

@@ -74,8 +74,10 @@ public class OnlineTests
 			GameSession third = new GameSession(dataDir);
 			third.Execute("frames 600");
 			Assert.Equal(OnlineState.ONLINE, OnlineManager.Instance.State);
-			OnlineManager.Instance.Logout("f:");
-			third.Execute("frames 60");
+			foreach (string command in new[] { "tap tutorial/CLOSE", "frames 5", "tap OptionsButton", "frames 5", "tap LogoutButton", "tap settings/CLOSE", "frames 5", "tap logout_facebook/OK", "frames 60" })
+			{
+				third.Execute(command);
+			}
 			Assert.Equal(OnlineState.OFFLINE, OnlineManager.Instance.State);
 			Assert.NotEqual(4321, GameManager.Instance.SavedData.PersistentPlayerData.loot);
 			third.Execute("tap FacebookButton");
