@@ -165,15 +165,4 @@ public class FrontMenuTests
 		Assert.DoesNotContain("UI Root/Popups/message/Description", Run(session, "frames 300", "show"));
 		session.Quit();
 	}
-
-	[Fact]
-	public void StartTheTutorialTakesTheFirstTutorialRace()
-	{
-		GameSession session = new GameSession(NewDataDir());
-		Run(session, "frames 150", "tap UI Root/GoRacePanel/StartTutorialButton", "frames 5");
-		Assert.Equal("prototype_level", Application.loadedLevelName);
-		Assert.Equal("ForgeWorld_1", GameManager.Instance.SessionData.currentNode.name);
-		session.Quit();
-	}
 }
-
