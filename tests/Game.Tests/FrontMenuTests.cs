@@ -166,4 +166,3 @@ public class FrontMenuTests
 		session.Quit();
 	}
 }
-
