@@ -8,7 +8,7 @@ namespace Player
 {
 	/// <summary>
 	/// The game run headless: boots the engine stand-in on the boot scene and takes the player's commands
-	/// (frames, tap, send, swipe, touch, show, set, quit). Program.cs feeds it standard input; tests feed it
+	/// (frames, tap, send, swipe, touch, key, show, set, quit). Program.cs feeds it standard input; tests feed it
 	/// lines and read the text each command prints.
 	/// </summary>
 	public partial class GameSession
@@ -80,6 +80,15 @@ namespace Player
 				Touch();
 				EngineLoop.Frame();
 				break;
+			case "key":
+				KeyCode key;
+				if (!Enum.TryParse(arg, true, out key) || key == KeyCode.None)
+				{
+					Print("usage: key NAME (a UnityEngine.KeyCode, e.g. Space)");
+					break;
+				}
+				EngineLoop.PressKey(key);
+				break;
 			case "show":
 				Show();
 				break;
@@ -91,7 +100,7 @@ namespace Player
 				Quit();
 				break;
 			default:
-				Print("unknown command " + words[0] + " (frames N, tap NAME, send METHOD [ARG], swipe up|down|left|right, touch, show, set PATH.Component.field VALUE, quit)");
+				Print("unknown command " + words[0] + " (frames N, tap NAME, send METHOD [ARG], swipe up|down|left|right, touch, key NAME, show, set PATH.Component.field VALUE, quit)");
 				break;
 			}
 			return m_output.ToString();

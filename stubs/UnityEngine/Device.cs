@@ -51,12 +51,15 @@ namespace UnityEngine
 	/// <summary>No keyboard, mouse or touches: the player's commands stand in for input.</summary>
 	public static class Input
 	{
-		public static bool anyKey { get { return false; } }
-		public static bool anyKeyDown { get { return false; } }
+		// The key the player pressed for this frame (the player's `key` command), else none.
+		internal static KeyCode s_pressed = KeyCode.None;
+
+		public static bool anyKey { get { return s_pressed != KeyCode.None; } }
+		public static bool anyKeyDown { get { return s_pressed != KeyCode.None; } }
 		public static int touchCount { get { return 0; } }
 		public static Vector3 mousePosition { get { return Vector3.zero; } }
-		public static bool GetKey(KeyCode key) { return false; }
-		public static bool GetKeyDown(KeyCode key) { return false; }
+		public static bool GetKey(KeyCode key) { return key != KeyCode.None && key == s_pressed; }
+		public static bool GetKeyDown(KeyCode key) { return key != KeyCode.None && key == s_pressed; }
 		public static bool GetKeyUp(KeyCode key) { return false; }
 		public static bool GetMouseButton(int button) { return false; }
 		public static bool GetMouseButtonDown(int button) { return false; }

@@ -68,6 +68,20 @@ namespace UnityEngine.Headless
 
 		/// <summary>Runs one frame: Starts, Update, coroutines and Invokes, LateUpdate, end of frame,
 		/// deferred Destroys, then a requested level load.</summary>
+		/// <summary>Runs one frame with the key held down (Input.GetKeyDown answers true for it).</summary>
+		public static void PressKey(KeyCode key)
+		{
+			Input.s_pressed = key;
+			try
+			{
+				Frame();
+			}
+			finally
+			{
+				Input.s_pressed = KeyCode.None;
+			}
+		}
+
 		public static void Frame()
 		{
 			Time.Advance();
