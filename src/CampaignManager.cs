@@ -95,6 +95,14 @@ public class CampaignManager : Singleton<CampaignManager>
 		else
 		{
 			nodeButton.SetDisabled(mission);
+			// A node the map has reached but whose conditions fail stays tappable: the tap shows
+			// what it lacks (SelectLockedMission).
+			int index = m_campaign.nodeList.IndexOf(node);
+			UIButton button = nodeButton.GetComponent<UIButton>();
+			if (button != null && (index == 0 || IsNodeComplete(m_campaign.nodeList[index - 1])))
+			{
+				button.isEnabled = true;
+			}
 		}
 	}
 

@@ -117,6 +117,7 @@ public class RulesAffectCallbacks
 		new SET_ATTENTION_ARROW_TARGET(),
 		new SAVE_TUTORIAL_DATA(),
 		new HIJACK_TRANSITION_BUTTON(),
+		new RESTORE_TRANSITION_BUTTON(),
 		new UNLOCK(),
 		new SETUP_NEXT_LEVEL(),
 		new HACK_CAMPAIGN_LEVEL(),

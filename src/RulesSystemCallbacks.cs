@@ -13,8 +13,8 @@ public class RulesSystemCallbacks : IGameCallbacks
 	public static RulesSystemCallbacks Instance;
 
 	public static IConditionCallback[] conditionCallbacks = new IConditionCallback[] {
-		new HAS_STATUS_TAG(),
 		new EVENT_ARG(),
+		new GOLD_MEDALS(),
 	};
 
 	private Dictionary<string, IAffectCallback> m_affects = new Dictionary<string, IAffectCallback>(StringComparer.Ordinal);
@@ -103,9 +103,30 @@ public class RulesSystemCallbacks : IGameCallbacks
 		return ((GameObject)target).name;
 	}
 
+	/// <summary>
+	/// The Nth mission of a node is complete once the node's best rating reaches N.
+	/// </summary>
 	public bool IsMissionComplete(object target, string name)
 	{
+		foreach (Campaign campaign in RulesManager.instance.GetAllOfType<Campaign>())
+		{
+			foreach (Node node in campaign.nodeList)
+			{
+				int index = node.missionList.FindIndex(m => m.name == name);
+				if (index >= 0)
+				{
+					return GetNodeRating(node) > index;
+				}
+			}
+		}
 		return false;
+	}
+
+	private static int GetNodeRating(Node node)
+	{
+		LevelResultsStats stats;
+		GameManager.Instance.SavedData.LevelResults.TryGetValue(node.id, out stats);
+		return stats != null ? stats.ratingAchieved : 0;
 	}
 
 	public object GetInstanceController(object target)
@@ -152,7 +173,8 @@ public class RulesSystemCallbacks : IGameCallbacks
 
 	public object SpawnObject(object source, object target, float value, RuleContext context, Rule rule, Rules.Object spawnObject)
 	{
-		return null;
+		Transform at = ((GameObject)target).transform;
+		return Utilities.WorldObjectHelpers.SpawnObject(source as GameObject, spawnObject.gameObjectName, spawnObject, at.position, at.rotation);
 	}
 
 	public void OnStartCall(int callID, object contextData)
@@ -173,8 +195,15 @@ public class RulesSystemCallbacks : IGameCallbacks
 	{
 	}
 
+	/// <summary>
+	/// Stops the sounds the status started.
+	/// </summary>
 	public void OnStatusRemoved(RulesMixin rm, StatusInstance si)
 	{
+		if (Singleton<Audio.AudioManager>.Exists)
+		{
+			Singleton<Audio.AudioManager>.Instance.StatusExpired(si);
+		}
 	}
 
 	public void OnStatusUpdated(RulesMixin rm, StatusInstance si)
@@ -183,18 +212,6 @@ public class RulesSystemCallbacks : IGameCallbacks
 
 	public void OnStatusRestored(RulesMixin rm, StatusInstance si)
 	{
-	}
-
-	/// <summary>
-	/// The number of the condition target's statuses tagged valueStr.
-	/// </summary>
-	public class HAS_STATUS_TAG : IConditionCallback
-	{
-		public float Evaluate(Condition condition, object conditionTarget, object self, ref List<StatusInstance> foundStatus, RuleContext context)
-		{
-			RulesManager.GetRulesMixin(conditionTarget).HasStatusWithTag(condition.valueStr, ref foundStatus);
-			return foundStatus.Count;
-		}
 	}
 
 	/// <summary>
@@ -210,6 +227,26 @@ public class RulesSystemCallbacks : IGameCallbacks
 				return 0.0f;
 			}
 			return Convert.ToSingle(arg);
+		}
+	}
+
+	/// <summary>
+	/// The number of gold medals won on the selected campaign.
+	/// </summary>
+	public class GOLD_MEDALS : IConditionCallback
+	{
+		public float Evaluate(Condition condition, object conditionTarget, object self, ref List<StatusInstance> foundStatus, RuleContext context)
+		{
+			Campaign campaign = RulesManager.instance.GetByName<Campaign>(GameManager.Instance.SessionData.selectedCampaign);
+			int count = 0;
+			foreach (Node node in campaign.nodeList)
+			{
+				if (GetNodeRating(node) >= node.missionList.Count)
+				{
+					count++;
+				}
+			}
+			return count;
 		}
 	}
 }

@@ -1,0 +1,117 @@
+using System;
+using System.IO;
+using Player;
+using UnityEngine;
+using Xunit;
+
+public class CampaignTests
+{
+	static string NewSaveDir()
+	{
+		return Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
+	}
+
+	/// <summary>
+	/// Boots the game with the loader's debug start on the campaign map.
+	/// </summary>
+	static GameSession StartOnTheMap(string saveDir)
+	{
+		GameSession session = new GameSession(saveDir);
+		session.Execute("set GameLoaderScreen.GameLoaderScreen.m_debugSceneDef campaign_screen");
+		session.Execute("frames 200");
+		return session;
+	}
+
+	static PlayerData Player
+	{
+		get { return GameManager.Instance.SavedData.PersistentPlayerData; }
+	}
+
+	[Fact]
+	public void PlayerRacesTheFirstNodeForATicketThatStaysSpent()
+	{
+		string saveDir = NewSaveDir();
+		GameSession session = StartOnTheMap(saveDir);
+		string map = session.Execute("show");
+		Assert.StartsWith("scene campaign_screen\n", map);
+		Assert.Contains("Map/Node1/Label \"Forge Gate\"", map);
+		Assert.Contains("Map/Node3/Label \"Anvil Drop\"", map);
+		Assert.Contains("UI Root/PlayerBar/TICKET_COUNT \"10/10\"", map);
+
+		session.Execute("tap Map/Node1");
+		session.Execute("frames 30");
+		string preRace = session.Execute("show");
+		Assert.StartsWith("scene pre_race_screen\n", preRace);
+		Assert.Contains("UI Root/Title \"Forge Gate\"", preRace);
+		Assert.Contains("UI Root/label_track_cost \"1\"", preRace);
+		Assert.Contains("UI Root/TimeToBeat/VALUE \"01:15.000\"", preRace);
+
+		session.Execute("tap UI Root/RaceButton");
+		session.Execute("frames 30");
+		Assert.StartsWith("scene prototype_level\n", session.Execute("show"));
+		session.Execute("quit");
+
+		session = StartOnTheMap(saveDir);
+		Assert.Contains("UI Root/PlayerBar/TICKET_COUNT \"9/10\"", session.Execute("show"));
+		session.Execute("quit");
+	}
+
+	[Fact]
+	public void RaceWithoutATicketOffersTicketsInstead()
+	{
+		GameSession session = StartOnTheMap(NewSaveDir());
+		session.Execute("tap Map/Node1");
+		session.Execute("frames 30");
+		Player.ticketCount = 0;
+		session.Execute("tap UI Root/RaceButton");
+		session.Execute("frames 30");
+		string shown = session.Execute("show");
+		Assert.StartsWith("scene pre_race_screen\n", shown);
+		Assert.Contains("UI Root/Popups/instant_buy\n", shown);
+		Assert.Equal(0, Player.ticketCount);
+		session.Execute("quit");
+	}
+
+	[Fact]
+	public void NodesOpenInTurnAndAMedalGateSaysWhatItNeeds()
+	{
+		GameSession session = StartOnTheMap(NewSaveDir());
+		session.Execute("tap Map/Node2");
+		Assert.StartsWith("scene campaign_screen\n", session.Execute("show"));
+
+		GameManager.Instance.SavedData.LevelResults[1].ratingAchieved = 1;
+		GameManager.Instance.SavedData.LevelResults[2].ratingAchieved = 2;
+		GameManager.Instance.TransitionScene("campaign_screen");
+		session.Execute("frames 30");
+		string map = session.Execute("show");
+		Assert.Contains("Map/Node2/Won\n", map);
+		Assert.Contains("Map/Node2/Medals/MEDAL_1\n", map);
+		Assert.DoesNotContain("Map/Node2/Medals/MEDAL_2\n", map);
+
+		session.Execute("tap Map/Node3");
+		session.Execute("frames 5");
+		string gate = session.Execute("show");
+		Assert.StartsWith("scene campaign_screen\n", gate);
+		Assert.Contains("UI Root/Popups/message/Title \"Gold medals needed to race at 3\"", gate);
+
+		session.Execute("tap Map/Node2");
+		session.Execute("frames 30");
+		Assert.StartsWith("scene pre_race_screen\n", session.Execute("show"));
+		session.Execute("quit");
+	}
+
+	[Fact]
+	public void TicketsComeBackOneATickWhileTheBarIsShown()
+	{
+		GameSession session = StartOnTheMap(NewSaveDir());
+		Player.ticketCount = 5;
+		Player.lastTicketArrival = DateTime.Now.AddSeconds(-(2 * 600 + 30));
+		session.Execute("frames 1");
+		Assert.Equal(7, Player.ticketCount);
+		session.Execute("frames 1");
+		string shown = session.Execute("show");
+		Assert.Contains("UI Root/PlayerBar/TICKET_COUNT \"7/10\"", shown);
+		Assert.Contains("UI Root/PlayerBar/TICKET_TIMER \"9:", shown);
+		session.Execute("quit");
+	}
+}
