@@ -22,6 +22,16 @@ public class CampaignTests
 		return session;
 	}
 
+	/// <summary>
+	/// Taps, lets the frames run, and returns what the screen shows.
+	/// </summary>
+	static string TapAndShow(GameSession session, string path, int frames)
+	{
+		session.Execute("tap " + path);
+		session.Execute("frames " + frames);
+		return session.Execute("show");
+	}
+
 	static PlayerData Player
 	{
 		get { return GameManager.Instance.SavedData.PersistentPlayerData; }
@@ -38,17 +48,13 @@ public class CampaignTests
 		Assert.Contains("Map/Node3/Label \"Anvil Drop\"", map);
 		Assert.Contains("UI Root/PlayerBar/TICKET_COUNT \"10/10\"", map);
 
-		session.Execute("tap Map/Node1");
-		session.Execute("frames 30");
-		string preRace = session.Execute("show");
+		string preRace = TapAndShow(session, "Map/Node1", 30);
 		Assert.StartsWith("scene pre_race_screen\n", preRace);
 		Assert.Contains("UI Root/Title \"Forge Gate\"", preRace);
 		Assert.Contains("UI Root/label_track_cost \"1\"", preRace);
 		Assert.Contains("UI Root/TimeToBeat/VALUE \"01:15.000\"", preRace);
 
-		session.Execute("tap UI Root/RaceButton");
-		session.Execute("frames 30");
-		Assert.StartsWith("scene prototype_level\n", session.Execute("show"));
+		Assert.StartsWith("scene prototype_level\n", TapAndShow(session, "UI Root/RaceButton", 30));
 		session.Execute("quit");
 
 		session = StartOnTheMap(saveDir);
@@ -60,12 +66,9 @@ public class CampaignTests
 	public void RaceWithoutATicketOffersTicketsInstead()
 	{
 		GameSession session = StartOnTheMap(NewSaveDir());
-		session.Execute("tap Map/Node1");
-		session.Execute("frames 30");
+		TapAndShow(session, "Map/Node1", 30);
 		Player.ticketCount = 0;
-		session.Execute("tap UI Root/RaceButton");
-		session.Execute("frames 30");
-		string shown = session.Execute("show");
+		string shown = TapAndShow(session, "UI Root/RaceButton", 30);
 		Assert.StartsWith("scene pre_race_screen\n", shown);
 		Assert.Contains("UI Root/Popups/instant_buy\n", shown);
 		Assert.Equal(0, Player.ticketCount);
@@ -76,8 +79,7 @@ public class CampaignTests
 	public void NodesOpenInTurnAndAMedalGateSaysWhatItNeeds()
 	{
 		GameSession session = StartOnTheMap(NewSaveDir());
-		session.Execute("tap Map/Node2");
-		Assert.StartsWith("scene campaign_screen\n", session.Execute("show"));
+		Assert.StartsWith("scene campaign_screen\n", TapAndShow(session, "Map/Node2", 5));
 
 		GameManager.Instance.SavedData.LevelResults[1].ratingAchieved = 1;
 		GameManager.Instance.SavedData.LevelResults[2].ratingAchieved = 2;
@@ -88,15 +90,11 @@ public class CampaignTests
 		Assert.Contains("Map/Node2/Medals/MEDAL_1\n", map);
 		Assert.DoesNotContain("Map/Node2/Medals/MEDAL_2\n", map);
 
-		session.Execute("tap Map/Node3");
-		session.Execute("frames 5");
-		string gate = session.Execute("show");
+		string gate = TapAndShow(session, "Map/Node3", 5);
 		Assert.StartsWith("scene campaign_screen\n", gate);
 		Assert.Contains("UI Root/Popups/message/Title \"Gold medals needed to race at 3\"", gate);
 
-		session.Execute("tap Map/Node2");
-		session.Execute("frames 30");
-		Assert.StartsWith("scene pre_race_screen\n", session.Execute("show"));
+		Assert.StartsWith("scene pre_race_screen\n", TapAndShow(session, "Map/Node2", 30));
 		session.Execute("quit");
 	}
 
