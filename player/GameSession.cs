@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Globalization;
 using System.Text;
 using UnityEngine;
@@ -55,7 +56,7 @@ namespace Player
 				}
 				break;
 			case "tap":
-				GameObject target = arg.Length > 0 ? GameObject.Find(arg) : null;
+				GameObject target = arg.Length > 0 ? FindTarget(arg) : null;
 				if (target == null)
 				{
 					Print("no active object " + arg);
@@ -115,6 +116,42 @@ namespace Player
 				EngineLoop.Quit();
 				StopServices();
 			}
+		}
+
+		/// <summary>NAME or PATH, or NAME#N for the N-th active one of that name as show lists them (clones
+		/// share their prefab's name).</summary>
+		static GameObject FindTarget(string arg)
+		{
+			int hash = arg.LastIndexOf('#');
+			int n;
+			if (hash < 0 || !int.TryParse(arg.Substring(hash + 1), NumberStyles.Integer, CultureInfo.InvariantCulture, out n))
+			{
+				return GameObject.Find(arg);
+			}
+			string path = "/" + arg.Substring(0, hash);
+			List<GameObject> roots = EngineLoop.Roots;
+			Stack<Transform> open = new Stack<Transform>();
+			for (int i = roots.Count - 1; i >= 0; i--)
+			{
+				open.Push(roots[i].transform);
+			}
+			while (open.Count > 0)
+			{
+				Transform t = open.Pop();
+				if (!t.gameObject.activeInHierarchy)
+				{
+					continue;
+				}
+				if (("/" + EngineLoop.PathOf(t.gameObject)).EndsWith(path) && --n == 0)
+				{
+					return t.gameObject;
+				}
+				for (int i = t.childCount - 1; i >= 0; i--)
+				{
+					open.Push(t.GetChild(i));
+				}
+			}
+			return null;
 		}
 
 		void Print(string text)

@@ -274,13 +274,14 @@ public class LandingScreenContext : ScreenContext
 	
 	/// <summary>
 	/// Rebuilds the player model and reloads this screen through "garbage_collector_screen", which
-	/// returns to "LandingScreen" afterwards. The pre-transition handlers are removed first so
-	/// achievements and exit events are not fired for this reload.
+	/// returns to "LandingScreen" afterwards. The transition handlers are removed first so
+	/// achievements, exit events and the gear swap are not run for this reload.
 	/// </summary>
 	private void OnQualitySettingsChanged()
 	{
 		m_gameManager.OnPreTransitionScene -= preTransitionScreen;
 		m_gameManager.OnPreTransitionScene -= transitionSceneEvent_OnPreTransitionScene;
+		m_gameManager.OnTransitionScene -= transitionScreen;
 		
 		//We need to rebuild the model
 		m_gameManager.SessionData.CreateInventoryPlayer();

@@ -104,6 +104,7 @@ public class StoreScreenContext : CommonInventoryCallbacks
 	/// </summary>
 	private void StoreSetupComplete(BRADALINInAppPurchaseUtility inAppUtility)
 	{
+		inAppUtility.onSetupComplete -= StoreSetupComplete;
 		AvailableCategories = new List<string>();
 		
 		foreach (CategoryInfoHelper info in categoryInfo)

@@ -322,7 +322,8 @@ namespace UnityEngine.Headless
 				{
 					if (entry.Value <= Time.time)
 					{
-						s_toDestroy.Remove(entry);
+						// By reference: an object already destroyed (by a level load) no longer equals itself.
+						s_toDestroy.RemoveAll(e => ReferenceEquals(e.Key, entry.Key));
 						DestroyNow(entry.Key);
 						any = true;
 					}
