@@ -28,9 +28,13 @@ namespace UnityEngine
 		}
 
 		/// <summary>Text files as TextAsset, .prefab files as inactive GameObject templates; missing art (texture,
-		/// material, font, sound) as a blank placeholder; anything else missing is null.</summary>
+		/// material, font, sound) as a blank placeholder; anything else missing (or a null path) is null.</summary>
 		public static Object Load(string path, Type systemTypeInstance)
 		{
+			if (path == null)
+			{
+				return null;
+			}
 			string file = FindFile(path, systemTypeInstance);
 			Object asset = null;
 			if (file != null && !s_loaded.TryGetValue(file, out asset))
