@@ -38,7 +38,7 @@ public class CampaignTests
 	}
 
 	[Fact]
-	public void PlayerRacesTheFirstNodeForATicketThatStaysSpent()
+	public void PlayerTakesTheWelcomeGiftAndRacesTheFirstNodeForATicketThatStaysSpent()
 	{
 		string saveDir = NewSaveDir();
 		GameSession session = StartOnTheMap(saveDir);
@@ -47,6 +47,9 @@ public class CampaignTests
 		Assert.Contains("Map/Node1/Label \"Forge Gate\"", map);
 		Assert.Contains("Map/Node3/Label \"Anvil Drop\"", map);
 		Assert.Contains("UI Root/PlayerBar/TICKET_COUNT \"10/10\"", map);
+		Assert.Contains("UI Root/Popups/gift/GiftItemModule/ITEM_TITLE_NAME \"3 Wax\"", map);
+		Assert.DoesNotContain("UI Root/Popups/gift\n", TapAndShow(session, "UI Root/Popups/gift/CLOSE", 2));
+		Assert.Equal(3, Player.boosts["w"].Num);
 
 		string preRace = TapAndShow(session, "Map/Node1", 30);
 		Assert.StartsWith("scene pre_race_screen\n", preRace);
