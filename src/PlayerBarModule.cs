@@ -168,7 +168,8 @@ public class PlayerBarModule : ModuleContext {
 	}
 
 	void OnDestroy() {
-		Singleton<OnlineManager>.Instance.loginSucceededEvent -= OnLoginToFacebook;
+		if (OnlineManager.Exists)
+			Singleton<OnlineManager>.Instance.loginSucceededEvent -= OnLoginToFacebook;
 	}
 	
 	private void OnLoginToFacebook(object response, int error)

@@ -28,10 +28,15 @@ public class WargearSorter
     {
         /// <summary>
         /// Picks which price to compare from wg1 alone: loot, then premium, then cash. Equal prices
-        /// return -1, not 0, so equal items may come out in any order.
+        /// return -1, not 0, so equal items may come out in any order; an item is equal to itself,
+        /// or the sort fails.
         /// </summary>
         public int Compare( Rules.Wargear wg1, Rules.Wargear wg2 )
         {
+            if( wg1 == wg2 )
+            {
+                return 0;
+            }
             if( wg1.lootprice != 0 )
             {
                 return wg1.lootprice > wg2.lootprice ? 1 : -1;

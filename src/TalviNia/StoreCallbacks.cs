@@ -29,6 +29,14 @@ namespace TalviNia
 		public abstract void RestoreAllPurchases(string[] productIdentifiers, PurchaseProductCallback callback, AllProductsRestoredCallback callback2);
 		public abstract string GetPaymentProvider();
 
+		/// <summary>
+		/// The plugin goes with its object.
+		/// </summary>
+		void OnDestroy()
+		{
+			Destroy();
+		}
+
 		public virtual void InitializeTransactionDataCallbacks(StoreTransactionDataCallback storeCallback, UpdateTransactionDataCallback updateCallback, SaveTransactionDataCallback saveCallback, SetupForRevalidationCallback revalidationCallback)
 		{
 		}
