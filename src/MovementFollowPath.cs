@@ -1,8 +1,9 @@
 using UnityEngine;
 
 /// <summary>
-/// Moves the racer along its scene node's spline at its forward speed, advancing its speed curve,
-/// and hands it to the next scene node at the end of the path.
+/// Moves the racer along its scene node's spline at its forward speed, and hands it to the next
+/// scene node at the end of the path. Its speed curve advances while it races as its clock runs: a
+/// status tagged "active" and none tagged "pause_time".
 /// </summary>
 [MovementBehaviour.Type]
 public class MovementFollowPath : MovementBehaviour
@@ -19,7 +20,8 @@ public class MovementFollowPath : MovementBehaviour
 
 	public override void UpdateBehaviour()
 	{
-		if (m_owner.SpeedModel != null)
+		Rules.RulesMixin rulesMixin = m_owner.GetComponent<RulesHandle>().RulesMixin;
+		if (m_owner.SpeedModel != null && rulesMixin.HasStatusWithTag("active") && !rulesMixin.HasStatusWithTag("pause_time"))
 		{
 			m_owner.SpeedModel.UpdateCurveTime(Time.deltaTime);
 		}
