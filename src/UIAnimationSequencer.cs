@@ -83,7 +83,8 @@ public class UIAnimationSequencer : MonoBehaviour
 			return;
 		}
 		m_wait -= Time.deltaTime;
-		while (m_wait <= 0f && !m_paused)
+		// One step starts a frame at most, so what a step switches on has started before the next.
+		if (m_wait <= 0f)
 		{
 			if (m_current != null)
 			{
