@@ -88,14 +88,10 @@ public class GameManager : Singleton<GameManager>
 
 	/// <summary>
 	/// immediate loads without waiting for the wipe (the loader and the splash, before any wipe).
-	/// A request while one waits for its wipe is ignored.
+	/// A request made while an earlier one waits for its wipe takes its place.
 	/// </summary>
 	public void TransitionScene(string sceneName, bool immediate = false)
 	{
-		if (m_waitingForSignal)
-		{
-			return;
-		}
 		m_nextSceneName = sceneName;
 
 		InvokeHandlers(OnPreTransitionScene);

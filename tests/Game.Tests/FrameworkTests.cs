@@ -22,13 +22,13 @@ public class FrameworkTests
 		gm.OnTransitionScene += delegate { calls.Add("on " + Application.loadedLevelName); };
 		gm.OnPostTransitionScene += delegate { calls.Add("post " + Application.loadedLevelName); };
 
-		gm.TransitionScene("garbage_collector_screen");
 		gm.TransitionScene("LandingScreen");
-		Assert.Equal(new[] { "pre LandingScreen" }, calls);
+		gm.TransitionScene("garbage_collector_screen");
+		Assert.Equal(new[] { "pre LandingScreen", "pre LandingScreen" }, calls);
 		session.Execute("frames 1");
-		Assert.Equal(new[] { "pre LandingScreen" }, calls);
+		Assert.Equal(2, calls.Count);
 		session.Execute("frames 2");
-		Assert.Equal(new[] { "pre LandingScreen", "on LandingScreen", "post garbage_collector_screen" }, calls);
+		Assert.Equal(new[] { "pre LandingScreen", "pre LandingScreen", "on LandingScreen", "post garbage_collector_screen" }, calls);
 		Assert.Equal("LandingScreen", gm.lastSceneName);
 		session.Quit();
 	}

@@ -165,4 +165,20 @@ public class FrontMenuTests
 		Assert.DoesNotContain("UI Root/Popups/message/Description", Run(session, "frames 300", "show"));
 		session.Quit();
 	}
+
+	[Fact]
+	public void PlayLeavesForTheCampaignMapOnceTheTutorialIsDone()
+	{
+		GameSession session = new GameSession(NewDataDir());
+		session.Execute("frames 150");
+		Tutorial.TutorialManager.Instance.BranchProgression["mainTutorialBranch"] = 1;
+		GameManager.Instance.TransitionScene("LandingScreen");
+		Run(session, "frames 40");
+		Assert.Contains("UI Root/GoRacePanel/PlayButton/Label \"Play\"", session.Execute("show"));
+		Run(session, "tap UI Root/GoRacePanel/PlayButton", "frames 5");
+		Assert.Equal("campaign_screen", Application.loadedLevelName);
+		Assert.Equal("LandingScreen", GameManager.Instance.lastSceneName);
+		session.Quit();
+	}
 }
+
