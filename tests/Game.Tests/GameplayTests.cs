@@ -118,6 +118,136 @@ public class GameplayTests
 		m_session.Quit();
 	}
 
+	/// <summary>
+	/// Shows level_results_screen for a race on ForgeWorld's first node that won all three medals
+	/// (new ones or not) with a perfect run of five actions, as the race leaves its results.
+	/// </summary>
+	void ShowResults(bool newMedals)
+	{
+		SessionData session = GameManager.Instance.SessionData;
+		session.raceSetupData.type = SessionData.RaceSetupData.RaceType.Campaign;
+		session.raceSetupData.enableGhost = false;
+		session.currentCampaign = RulesManager.Instance().GetByName<Campaign>("ForgeWorld");
+		session.currentNode = session.currentCampaign.nodeList[0];
+		session.currentMission = session.currentNode.missionList[2];
+		SessionData.RaceResultsData results = new SessionData.RaceResultsData();
+		results.levelTime = 50f;
+		results.win = true;
+		results.levelSkillAverage = 100f;
+		results.completedRaceIDs = new List<int> { 0, 1, 2 };
+		results.completedMissions = new List<Mission>(session.currentNode.missionList);
+		results.newCompletedRaceIDs = newMedals ? new List<int> { 0, 1, 2 } : new List<int>();
+		results.newCompletedMissions = newMedals ? new List<Mission>(session.currentNode.missionList) : new List<Mission>();
+		results.allObstacleStats = new LevelEventStats();
+		results.allObstacleStats.numEvents = 5;
+		results.allObstacleStats.numSuccessfulEvents = 5;
+		session.raceResultsData = results;
+		GameManager.Instance.SavedData.LevelResults[1].ratingAchieved = 3;
+		GameManager.Instance.SavedData.LevelResults[1].bestTime = 50f;
+		GameManager.Instance.TransitionScene("level_results_screen", false);
+		RunUntil(() => Application.loadedLevelName == "level_results_screen");
+		m_session.Execute("frames 400");
+	}
+
+	[Fact]
+	public void ResultsPayNewMedalsPerfectsAndThePerfectRaceOnceAndKeepThem()
+	{
+		string dataDir = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
+		RulesManager.instance = new RulesManager();
+		m_session = new GameSession(dataDir);
+		m_session.Execute("frames 200");
+		foreach (string unlock in new[] { "Creds", "PerfectRace" })
+		{
+			Tutorial.TutorialManager.Instance.Unlock(unlock);
+		}
+		PlayerData player = GameManager.Instance.SavedData.PersistentPlayerData;
+		int loot = player.loot;
+		int gold = player.premiumCurrency;
+
+		ShowResults(true);
+		Assert.Equal(loot + 100 + 200 + 5 * 50 + 25, player.loot);
+		Assert.Equal(gold + 5, player.premiumCurrency);
+		Assert.Contains("UI Root/Stats/Perfects/COUNTER \"5/5\"", Shown());
+		ShowResults(false);
+		Assert.Equal(loot + 575 + 5 * 50, player.loot);
+		Assert.Equal(gold + 5, player.premiumCurrency);
+		m_session.Quit();
+
+		RulesManager.instance = new RulesManager();
+		m_session = new GameSession(dataDir);
+		m_session.Execute("frames 200");
+		Assert.Equal(loot + 825, GameManager.Instance.SavedData.PersistentPlayerData.loot);
+		m_session.Quit();
+	}
+
+	/// <summary>
+	/// Opens last_chance_screen in the context, as the friend-challenge screens and the race do.
+	/// </summary>
+	string VisitLastChance(LastChanceScreenContext.Context context)
+	{
+		GameManager.Instance.SessionData.friendChallengeData.screenContext = context;
+		GameManager.Instance.TransitionScene("last_chance_screen", false);
+		RunUntil(() => Application.loadedLevelName == "last_chance_screen");
+		m_session.Execute("frames 30");
+		return Shown();
+	}
+
+	[Fact]
+	public void FriendChallengeShowsEachContextAndAWonChallengePaysOnce()
+	{
+		RulesManager.instance = new RulesManager();
+		m_session = new GameSession(Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N")));
+		m_session.Execute("frames 200");
+		SessionData.FriendChallengeData challenge = GameManager.Instance.SessionData.friendChallengeData;
+		BRADALINOnlineUser me = (BRADALINOnlineUser)OnlineManager.Instance.User;
+		BRADALINOnlineUser friend = new BRADALINOnlineUser();
+		friend.username = "Tove";
+		friend.socialID = "f:2";
+		friend.Wins = 1;
+		challenge.user1.user = me;
+		challenge.user1.time = 50.5f;
+		challenge.user2.user = friend;
+		challenge.user2.time = 999.999f;
+		challenge.trackSelected = RulesManager.Instance().GetByID<ChallengeTracks.TrackData>(1);
+		challenge.challengeID = 7;
+
+		string shown = VisitLastChance(LastChanceScreenContext.Context.Sent);
+		Assert.Contains("UI Root/Title \"Challenge Sent\"", shown);
+		Assert.Contains("UI Root/Sent/ActionButton", shown);
+		Assert.DoesNotContain("UI Root/Results", shown);
+		Assert.Contains("UI Root/Prize/VALUE \"500\"", shown);
+		Assert.Contains("UI Root/Player2/TIME \"DNF\"", shown);
+		Assert.Contains("UI Root/TrackTitle \"Forge Gate\"", shown);
+
+		shown = VisitLastChance(LastChanceScreenContext.Context.Created);
+		Assert.Contains("UI Root/MatchRatings/MATCH_RATINGS_OFF", shown);
+		m_session.Execute("tap UI Root/MatchRatings/Toggle");
+		Assert.True(challenge.matchGear);
+		Assert.Contains("UI Root/MatchRatings/MATCH_RATINGS_ON", Shown());
+
+		challenge.ghostData = "{\"versionInfo\":{\"version\":1},\"saveObject\":{\"GhostGear\":[\"skis_racer\",\"helmet_carbon\"]}}";
+		shown = VisitLastChance(LastChanceScreenContext.Context.Accepted);
+		Assert.Contains("UI Root/Title \"Challenge Accepted\"", shown);
+		Assert.Equal(new[] { "skis_racer", "helmet_carbon" }, GameManager.Instance.SessionData.InventoryPlayerObject.GetComponent<WargearManager>().EquipmentModule.GetEquipmentList());
+
+		int loot = GameManager.Instance.SavedData.PersistentPlayerData.loot;
+		challenge.winnerResults = me;
+		shown = VisitLastChance(LastChanceScreenContext.Context.Results);
+		Assert.Contains("\nUI Root/Winner\n", shown);
+		Assert.Equal(loot + 500, GameManager.Instance.SavedData.PersistentPlayerData.loot);
+		Assert.True(challenge.claimReward);
+		challenge.winnerResults = me;
+		VisitLastChance(LastChanceScreenContext.Context.Results);
+		Assert.Equal(loot + 500, GameManager.Instance.SavedData.PersistentPlayerData.loot);
+
+		VisitLastChance(LastChanceScreenContext.Context.Accepted);
+		m_session.Execute("tap UI Root/Accepted/ActionButton");
+		RunUntil(() => LevelManager.Exists);
+		Assert.Equal(SessionData.RaceSetupData.RaceType.Challenge, GameManager.Instance.SessionData.raceSetupData.type);
+		Assert.Equal("ForgeWorld_Track1", GameManager.Instance.SessionData.sceneDefinitionName);
+		m_session.Quit();
+	}
+
 	static void AssertGrade(float penalty, float score, float gotPenalty, float gotScore)
 	{
 		Assert.Equal(penalty, gotPenalty);
