@@ -1,10 +1,13 @@
 using System;
+using System.Globalization;
 using System.IO;
+using System.Threading;
 using System.Net.Http;
 using GameServer;
 using Player;
 using SocialWrapper;
 using UnityEngine;
+using UnityEngine.Headless;
 using Xunit;
 
 public class OnlineTests
@@ -13,11 +16,46 @@ public class OnlineTests
 	static GameSession SignIn(string serverUrl, string dataDir)
 	{
 		Environment.SetEnvironmentVariable("GAME_SERVER_URL", serverUrl);
+		Rules.RulesManager.instance = new Rules.RulesManager();
 		GameSession session = new GameSession(dataDir);
 		session.Execute("frames 600");
 		session.Execute("tap FacebookButton");
 		session.Execute("frames 60");
 		return session;
+	}
+
+	static string Run(GameSession session, params string[] commands)
+	{
+		string output = string.Empty;
+		foreach (string command in commands)
+		{
+			output += session.Execute(command);
+		}
+		return output;
+	}
+
+	// Signs in on a new device, skips the tutorial with the debug tool and opens the global challenge.
+	static GameSession ToTheGlobalChallenge(Server server)
+	{
+		GameSession session = SignIn(server.Url, NewDataDir());
+		Run(session, "set DataDebugHelper.DataDebugHelper.m_openToTrackNum 10", "frames 60", "tap PlayButton", "frames 90", "tap GlobalChallengeButton", "frames 60");
+		Assert.Equal("global_pre_race_screen", Application.loadedLevelName);
+		return session;
+	}
+
+	// Another player's result in the active global challenge, sent as their game would.
+	static void RivalScore(Server server, string socialID, string name, float time)
+	{
+		Post(server.Url, "c=getactiveglobalchallengedata&uat=0");
+		Post(server.Url, "c=login&uat=token&m=" + socialID);
+		Post(server.Url, "c=globalchallengescore&cid=1&m=" + socialID + "&nm=" + name + "&ti=" + time.ToString(CultureInfo.InvariantCulture));
+	}
+
+	static Server ServerWithChallengeOf(double minutes)
+	{
+		Server.Settings settings = Server.LoadSettings(Path.Combine(AppContext.BaseDirectory, "GameServer", "GameServer.json"));
+		settings.DurationMinutes = minutes;
+		return new Server(settings);
 	}
 
 	static string NewDataDir()
@@ -95,6 +133,75 @@ public class OnlineTests
 		Assert.Equal(OnlineState.OFFLINE, OnlineManager.Instance.State);
 		Assert.Equal("LandingScreen", Application.loadedLevelName);
 		session.Execute("quit");
+		Environment.SetEnvironmentVariable("GAME_SERVER_URL", null);
+	}
+
+	[Fact]
+	public void AGlobalRaceIsRankedByTheServerAndItsRewardsAreGrantedOnceAfterTheChallengeEnds()
+	{
+		using (Server server = new Server())
+		{
+			RivalScore(server, "f:900", "Rival", 30f);
+			GameSession session = ToTheGlobalChallenge(server);
+			string dataDir = EngineLoop.DataDir;
+			session.Execute("tap RaceButton");
+			for (int i = 0; i < 4000 && Application.loadedLevelName != "global_race_results_screen"; i++)
+			{
+				session.Execute("frames 1");
+			}
+			string shown = Run(session, "frames 60", "show");
+			Assert.Contains("LEADERBOARD_SELF/RANK \"2\"", shown);
+			Assert.Contains("Grid/0/NAME \"Rival\"", shown);
+			int creds = GameManager.Instance.SavedData.PersistentPlayerData.loot;
+			session.Quit();
+			server.EndGlobalChallenge();
+
+			// Rank 2's prize is 500 creds, granted on the map at the next start, and only once.
+			for (int start = 0; start < 2; start++)
+			{
+				session = new GameSession(dataDir);
+				shown = Run(session, "frames 300", "tap PlayButton", "frames 120", "show");
+				Assert.Equal(start == 0, shown.Contains("PERSONAL_STANDING_TITLE \"You placed 2nd!\""));
+				Assert.Equal(creds + 500, GameManager.Instance.SavedData.PersistentPlayerData.loot);
+				session.Quit();
+			}
+		}
+		Environment.SetEnvironmentVariable("GAME_SERVER_URL", null);
+	}
+
+	[Fact]
+	public void InTheFinalHourTheLeaderboardIsTheOneLastSaved()
+	{
+		using (Server server = ServerWithChallengeOf(30))
+		{
+			RivalScore(server, "f:900", "Rival", 50f);
+			GameSession session = ToTheGlobalChallenge(server);
+			string shown = Run(session, "show");
+			Assert.Contains("UI Root/FinalHour/LEADERBOARD_LOCK", shown);
+			Assert.Contains("Grid/0/NAME \"Rival\"", shown);
+
+			RivalScore(server, "f:901", "Faster", 40f);
+			shown = Run(session, "tap BackButton", "frames 60", "tap GlobalChallengeButton", "frames 60", "show");
+			Assert.Contains("Grid/0/NAME \"Rival\"", shown);
+			Assert.DoesNotContain("Faster", shown);
+			session.Quit();
+		}
+		Environment.SetEnvironmentVariable("GAME_SERVER_URL", null);
+	}
+
+	[Fact]
+	public void AnEndedChallengeCannotBeRacedAndLeadsBackToTheMap()
+	{
+		using (Server server = ServerWithChallengeOf(0.1))
+		{
+			GameSession session = ToTheGlobalChallenge(server);
+			Thread.Sleep(GameManager.Instance.SessionData.globalChallengeEndTime.Value - DateTime.UtcNow + TimeSpan.FromSeconds(1.5));
+			Assert.Contains("UI Root/FinalHour/EXPIRE_TIME \"This challenge has ended\"", Run(session, "frames 2", "show"));
+			Assert.Contains("UI Root/Popups/message/Title \"This challenge has ended\"", Run(session, "tap RaceButton", "frames 5", "show"));
+			Run(session, "tap message/CLOSE", "frames 60");
+			Assert.Equal("campaign_screen", Application.loadedLevelName);
+			session.Quit();
+		}
 		Environment.SetEnvironmentVariable("GAME_SERVER_URL", null);
 	}
 }
