@@ -3,7 +3,7 @@ using UnityEngine;
 
 /// <summary>
 /// Merges a character's equipment meshes into one skinned mesh with one texture atlas. Meshes and
-/// textures are not drawn here, so the merge only gives the render object its renderer.
+/// textures are not drawn here, so the merge only gives the render object its renderer and a blank atlas.
 /// </summary>
 public class CombineMeshesAndTextures
 {
@@ -17,6 +17,6 @@ public class CombineMeshesAndTextures
 
 	public static Texture GenerateTextureAtlas(SkinnedMeshRenderer target, SkinnedMeshRenderer[] sources, EquipmentAtlasLayout[] layouts, int atlasSize, bool keepReadable)
 	{
-		return null;
+		return new Texture2D(atlasSize, atlasSize);
 	}
 }

@@ -326,9 +326,6 @@ public class PlayerData : IPersistentDataObject
                     status.TimeToDeliverStart = System.DateTime.Now;
                     status.TimeToDeliverEnd = System.DateTime.Now;
                     status.uses = 0;
-                    // Appends the status a second time even when it was just added above, so
-                    // inventory may hold the same object twice.
-                    inventory.Add(status);
                 }
             }
         }

@@ -599,7 +599,7 @@ public class StoreScreenContext : CommonInventoryCallbacks
 			// i++ here advances the shared index that later marks where unused buttons begin.
 			AddItemButton(wargearList[i].locName, wargearList[i].locDescription, tierColour, wargearList[i].icon, i++, currencyType);
 			
-			if (i >= wargearList.Count)
+			if (i >= wargearList.Count && i < items.Count)
 			{
 				Debug.Log ("There are more item statuses than gear!");
 			}

@@ -1,6 +1,7 @@
 // Stands in for Prime31 Google In-App Billing: billing answers unpaid; only a test may arm one purchase to succeed.
 using System;
 using System.Collections.Generic;
+using System.IO;
 using UnityEngine;
 
 public static class GoogleIAB
@@ -22,11 +23,24 @@ public static class GoogleIAB
 	{
 	}
 
-	// No product is for sale; only what a test bought is owned.
+	// The products asked for that the game's store listing has (Prime31/products.csv beside the binaries: id, price);
+	// only what a test bought is owned.
 	public static void queryInventory(string[] skus)
 	{
 		List<GooglePurchase> owned = new List<GooglePurchase>(GoogleIABManager.s_owned);
-		GoogleIABManager.Raise(delegate { GoogleIABManager.queryInventorySucceeded(owned, new List<GoogleSkuInfo>()); });
+		List<GoogleSkuInfo> listed = new List<GoogleSkuInfo>();
+		foreach (string line in File.ReadAllLines(Path.Combine(AppContext.BaseDirectory, "Prime31", "products.csv")))
+		{
+			string[] fields = line.Split(',');
+			if (Array.IndexOf(skus, fields[0]) >= 0)
+			{
+				GoogleSkuInfo info = new GoogleSkuInfo();
+				info.productId = fields[0];
+				info.price = fields[1];
+				listed.Add(info);
+			}
+		}
+		GoogleIABManager.Raise(delegate { GoogleIABManager.queryInventorySucceeded(owned, listed); });
 	}
 
 	public static void purchaseProduct(string sku)

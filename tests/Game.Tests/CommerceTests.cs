@@ -144,7 +144,7 @@ public class CommerceTests
 		string store = session.Execute("show");
 		Assert.Contains("UI Root/Items/Grid/StoreItem(Clone)/Label \"Mad Money\"", store);
 		Assert.Contains("UI Root/Items/Grid/StoreItem(Clone)/state_locked", store);
-		Assert.Contains("UI Root/Details/label_cost_num \"Unavailable\"", store);
+		Assert.Contains("UI Root/Details/label_cost_num \"$0.99\"", store);
 		Assert.Equal(StoredTransactionState.Failed, GameManager.Instance.SavedData.StoredTransactionData.transactions[0].state);
 
 		Assert.Contains("UI Root/Popups/store_confirmation/Title \"Transaction Failed\"", Run(session, "tap BuyButton", "frames 5"));
@@ -220,6 +220,7 @@ public class CommerceTests
 		Assert.Contains("drawer/state_equipped/Status \"Equipped\"", Run(session, "tap Button", "frames 2"));
 		Assert.Equal((int)CommonInventoryManager.InventoryStates.Equipped, Owned("skis_carver").state);
 		Assert.Equal((int)CommonInventoryManager.InventoryStates.Owned, Owned("skis_rental").state);
+		Assert.Single(Player.inventory, s => s.name == "skis_rental");
 		Run(session, "tap ExitButton", "frames 60");
 		session.Execute("quit");
 

@@ -127,6 +127,28 @@ public class OnlineTests
 	}
 
 	[Fact]
+	public void ARaceLeadsTheTracksLeaderboardWhoseRowPicksItsGhostToRaceAgainst()
+	{
+		StringWriter log = new StringWriter();
+		EngineLoop.LogOutput = log;
+		using (Server server = new Server())
+		{
+			GameSession session = SignIn(server.Url, NewDataDir());
+			string board = Run(session, "tap StartTutorialButton", "frames 150", "touch", "frames 3000", "tap UI Root/RetryButton", "frames 120", "show");
+			Assert.Contains("Grid/0/NAME \"Local Player\"", board);
+			Assert.Contains("Grid/0/GHOST", board);
+
+			string race = Run(session, "tap UI Root/Leaderboard/ScrollView/Grid/0", "frames 60", "tap UI Root/RaceButton", "frames 200", "touch", "frames 300", "show");
+			Assert.Contains("HUD/Speed/GHOST_DISTANCE_DISPLAY/DISTANCE_TEXT", race);
+			Assert.True(UnityEngine.Object.FindObjectOfType<GhostController>().GetComponent<MovementController>().TotalDistanceTravelled > 50f);
+			Assert.DoesNotContain("Exception", log.ToString());
+			session.Quit();
+		}
+		EngineLoop.LogOutput = Console.Error;
+		Environment.SetEnvironmentVariable("GAME_SERVER_URL", null);
+	}
+
+	[Fact]
 	public void WithTheServerUnreachableTheGameGoesOfflineAndStaysOnTheMenu()
 	{
 		GameSession session = SignIn("http://127.0.0.1:9/command.php", NewDataDir());
