@@ -168,8 +168,7 @@ public class PlayerBarModule : ModuleContext {
 	}
 
 	void OnDestroy() {
-		if (OnlineManager.Exists)
-			Singleton<OnlineManager>.Instance.loginSucceededEvent -= OnLoginToFacebook;
+		Singleton<OnlineManager>.Instance.loginSucceededEvent -= OnLoginToFacebook;
 	}
 	
 	private void OnLoginToFacebook(object response, int error)

@@ -145,13 +145,17 @@ namespace UnityEngine.Headless
 			}
 		}
 
+		// As in Unity, the loaded scene's objects go first, then those kept by DontDestroyOnLoad.
 		static void DestroyAll()
 		{
-			foreach (GameObject go in s_objects.ToArray())
+			foreach (bool kept in new[] { false, true })
 			{
-				if (!go.m_destroyed && go.m_transform.m_parent == null)
+				foreach (GameObject go in s_objects.ToArray())
 				{
-					DestroyNow(go);
+					if (!go.m_destroyed && go.m_transform.m_parent == null && go.m_dontDestroyOnLoad == kept)
+					{
+						DestroyNow(go);
+					}
 				}
 			}
 		}
