@@ -18,11 +18,13 @@ namespace Player
 
 		StringBuilder m_output;
 
-		/// <summary>Resets the engine, starts the services and loads the boot scene (one frame runs).
+		/// <summary>Resets the engine and the rules, starts the services and loads the boot scene (one frame runs).
 		/// dataDir, when given, is persistentDataPath (saves, PlayerPrefs) for this session.</summary>
 		public GameSession(string dataDir = null)
 		{
 			EngineLoop.Reset();
+			// The rules are read afresh, as in a new process.
+			Rules.RulesManager.instance = new Rules.RulesManager();
 			EngineLoop.DataDir = dataDir;
 			Running = true;
 			StartServices();

@@ -11,7 +11,6 @@ public class DebugToolsTests
 	[Fact]
 	public void DataDebugHelperGrantsCurrencyBoostsGearAndTracksThenSkipsTheTutorialToThatTrack()
 	{
-		RulesManager.instance = new RulesManager();
 		GameSession session = new GameSession(Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N")));
 		session.Execute("frames 300");
 		foreach (string field in new[] { "m_giveDebugTickets 25", "m_giveDebugPremium 500", "m_giveDebugLoot 700",

@@ -21,7 +21,6 @@ public class GameplayTests
 	/// </summary>
 	void StartCampaignRace(int campaignProgress = 0)
 	{
-		RulesManager.instance = new RulesManager();
 		m_session = new GameSession(Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N")));
 		m_session.Execute("set GameLoaderScreen.GameLoaderScreen.m_debugSceneDef Prototype_Level");
 		RunUntil(() => LevelManager.Exists);
@@ -153,7 +152,6 @@ public class GameplayTests
 	public void ResultsPayNewMedalsPerfectsAndThePerfectRaceOnceAndKeepThem()
 	{
 		string dataDir = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
-		RulesManager.instance = new RulesManager();
 		m_session = new GameSession(dataDir);
 		m_session.Execute("frames 200");
 		foreach (string unlock in new[] { "Creds", "PerfectRace" })
@@ -173,7 +171,6 @@ public class GameplayTests
 		Assert.Equal(gold + 5, player.premiumCurrency);
 		m_session.Quit();
 
-		RulesManager.instance = new RulesManager();
 		m_session = new GameSession(dataDir);
 		m_session.Execute("frames 200");
 		Assert.Equal(loot + 825, GameManager.Instance.SavedData.PersistentPlayerData.loot);
@@ -195,7 +192,6 @@ public class GameplayTests
 	[Fact]
 	public void FriendChallengeShowsEachContextAndAWonChallengePaysOnce()
 	{
-		RulesManager.instance = new RulesManager();
 		m_session = new GameSession(Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N")));
 		m_session.Execute("frames 200");
 		SessionData.FriendChallengeData challenge = GameManager.Instance.SessionData.friendChallengeData;

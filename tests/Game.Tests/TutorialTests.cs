@@ -17,7 +17,6 @@ public class TutorialTests
 	/// <summary>A new start of the game: a new process, so the rules are read afresh.</summary>
 	static GameSession Start(string dataDir)
 	{
-		Rules.RulesManager.instance = new Rules.RulesManager();
 		return new GameSession(dataDir);
 	}
 
