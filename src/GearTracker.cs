@@ -76,6 +76,7 @@ public class GearTracker : MonoBehaviour {
 
         // Divide all the outgoing values by 100 for use in the program
         m_topSpeed = Mathf.Clamp(topSpd / 100, 0.0f, 1.0f);
+        gameObject.GetComponent<SpeedModel>().m_speedBlend = m_topSpeed;
 
         if (stats != null)
         {
