@@ -62,7 +62,10 @@ public class CampaignTests
 
 		session = StartOnTheMap(saveDir);
 		Assert.Contains("UI Root/PlayerBar/TICKET_COUNT \"9/10\"", session.Execute("show"));
+		string exception = null;
+		Application.RegisterLogCallback((text, stack, type) => { if (type == LogType.Exception) exception = text; });
 		session.Execute("quit");
+		Assert.Null(exception);
 	}
 
 	[Fact]

@@ -63,6 +63,8 @@ public class GameplayTests
 	public void TypedRaceIsGradedAndEndsOnItsResultsFasterThanOneWithNoInput()
 	{
 		StartCampaignRace();
+		// The rental skis' top speed (5 %) picks the speed between the slow and fast columns.
+		Assert.Equal(0.05f, LevelManager.Instance.MainPlayer.GetComponent<SpeedModel>().m_speedBlend);
 		m_session.Execute("touch");
 		At("Seg1/StartBoost", 0.7f, "touch");
 		At("Seg1/Jump1", 0.7f, "touch");

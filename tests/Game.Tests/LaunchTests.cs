@@ -28,6 +28,7 @@ public class LaunchTests
 		Assert.Equal("LandingScreen", Application.loadedLevelName);
 		Assert.True(PlayerPrefs.HasKey("Quality") && PlayerPrefs.HasKey("Language"));
 		Assert.True(GameManager.Instance.SavedData.PersistentPlayerData.SavedDataExists);
+		Assert.Single(Rules.RulesManager.Instance().GetAllOfType<Rules.Campaign>());
 		second.Execute("quit");
 	}
 }
