@@ -56,6 +56,7 @@ public class TutorialTests
 		Assert.True(TutorialManager.Instance.IsUnlocked(UnlockType.Retry.ToString()));
 		Assert.Contains("UI Root/GoRacePanel/PlayButton\n", shown);
 		Assert.DoesNotContain("StartTutorialButton", shown);
+		Assert.DoesNotContain("Pick the next track", shown);
 		Assert.True(AchievementManager.Instance.AchievementInstances["firstFinish"].Completed());
 		Assert.False(AchievementManager.Instance.AchievementInstances["tenFinishes"].Completed());
 		session.Execute("quit");
