@@ -132,7 +132,9 @@ namespace Tutorial
 		}
 
 		/// <summary>
-		/// Makes the step the active one of its branch and fires "activate" on its rules.
+		/// Makes the step the active one of its branch and fires "activate" on its rules. The
+		/// branch's progress is the number of its steps before this one, as if they were done (so a
+		/// step made active by DataDebugHelper leaves LandingScreen on Play).
 		/// </summary>
 		public void ActivateTutorialStep(TutorialStepDesc step)
 		{
@@ -143,10 +145,7 @@ namespace Tutorial
 			}
 
 			m_activeTutorialSteps[step.branch] = step;
-			if (!m_branchProgression.ContainsKey(step.branch))
-			{
-				m_branchProgression.Add(step.branch, 0);
-			}
+			m_branchProgression[step.branch] = RulesManager.Instance().GetAllOfType<TutorialStepDesc>().FindAll(s => s.branch == step.branch).IndexOf(step);
 			m_tutorialCallbacks.FireRulesEvent("activate", step);
 		}
 

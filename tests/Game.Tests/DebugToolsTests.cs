@@ -22,6 +22,7 @@ public class DebugToolsTests
 
 		PlayerData player = GameManager.Instance.SavedData.PersistentPlayerData;
 		Assert.Equal("LandingScreen", Application.loadedLevelName);
+		Assert.Contains("UI Root/GoRacePanel/PlayButton\n", session.Execute("show"));
 		Assert.Equal(new[] { 25, 500, 700, 3 }, new[] { player.ticketCount, player.premiumCurrency, player.loot, player.boosts["w"].Num });
 		Assert.Equal(RulesManager.Instance().GetAllOfType<Wargear>().FindAll(w => w.statusList.Count > 0).Count, player.inventory.Count);
 		Assert.Equal(2, GameManager.Instance.SavedData.CampaignData.myCampaignProgress);
