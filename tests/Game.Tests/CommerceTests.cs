@@ -145,6 +145,7 @@ public class CommerceTests
 		Assert.Contains("UI Root/Items/Grid/StoreItem(Clone)/Label \"Mad Money\"", store);
 		Assert.Contains("UI Root/Items/Grid/StoreItem(Clone)/state_locked", store);
 		Assert.Contains("UI Root/Details/label_cost_num \"$0.99\"", store);
+		Assert.Contains("UI Root/SeasonOpener/OFFER_PRICE_MODULE/VALUE \"$2.99\"", store);
 		Assert.Equal(StoredTransactionState.Failed, GameManager.Instance.SavedData.StoredTransactionData.transactions[0].state);
 
 		Assert.Contains("UI Root/Popups/store_confirmation/Title \"Transaction Failed\"", Run(session, "tap BuyButton", "frames 5"));
@@ -153,6 +154,7 @@ public class CommerceTests
 		Assert.Equal(StoredTransactionState.Failed, bought.state);
 
 		Run(session, "tap RestoreButton", "frames 5");
+		Assert.Contains("store_confirmation/Description \"Season Opener Sale\"", Run(session, "frames 200", "tap UI Root/SeasonOpener/BuyOffer", "frames 5"));
 		Assert.Equal(0, Player.premiumCurrency);
 		Assert.Equal(0, Player.numPurchases);
 		Assert.Equal(10, Player.maxTicketCount);
