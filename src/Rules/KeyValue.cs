@@ -11,16 +11,6 @@ namespace Rules
 		public string value;
 		public string type;
 
-		public KeyValue()
-		{
-		}
-
-		public KeyValue(string key, string value)
-		{
-			this.key = key;
-			this.value = value;
-		}
-
 		public string GetString()
 		{
 			return value;
