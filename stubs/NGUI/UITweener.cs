@@ -1,11 +1,8 @@
-// Stands in for NGUI 2.x UITweener, TweenPosition and SpringPosition: tweens run over frames and report their end.
+// Stands in for NGUI 2.x UITweener, TweenPosition and SpringPosition: tweens run over frames and stop at their end.
 using UnityEngine;
 
 public abstract class UITweener : MonoBehaviour
 {
-	public delegate void OnFinished(UITweener tween);
-
-	public OnFinished onFinished;
 	public float duration = 1f;
 
 	float m_factor = 0f;
@@ -18,10 +15,6 @@ public abstract class UITweener : MonoBehaviour
 			m_factor = 1f;
 			Sample(1f, true);
 			enabled = false;
-			if (onFinished != null)
-			{
-				onFinished(this);
-			}
 		}
 		else
 		{
@@ -82,11 +75,8 @@ public class TweenPosition : UITweener
 
 public class SpringPosition : MonoBehaviour
 {
-	public delegate void OnFinished();
-
 	public Vector3 target = Vector3.zero;
 	public float strength = 10f;
-	public OnFinished onFinished;
 
 	void Update()
 	{
@@ -97,10 +87,6 @@ public class SpringPosition : MonoBehaviour
 		{
 			pos = target;
 			enabled = false;
-			if (onFinished != null)
-			{
-				onFinished();
-			}
 		}
 		transform.localPosition = pos;
 	}
