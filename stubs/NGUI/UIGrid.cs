@@ -1,22 +1,12 @@
-// Stands in for NGUI 2.x UIGrid: lays its children out in cells, in rows or columns.
+// Stands in for NGUI 2.x UIGrid: lays its active children out in a row of cells (the scenes set no other arrangement).
 using System.Collections.Generic;
 using UnityEngine;
 
 public class UIGrid : MonoBehaviour
 {
-	public enum Arrangement
-	{
-		Horizontal,
-		Vertical,
-	}
-
-	public Arrangement arrangement = Arrangement.Horizontal;
-	public int maxPerLine = 0;
 	public float cellWidth = 200f;
-	public float cellHeight = 200f;
 	public bool repositionNow = false;
 	public bool sorted = false;
-	public bool hideInactive = true;
 
 	bool m_begun = false;
 
@@ -46,7 +36,7 @@ public class UIGrid : MonoBehaviour
 		for (int i = 0; i < transform.childCount; ++i)
 		{
 			Transform child = transform.GetChild(i);
-			if (!hideInactive || NGUITools.GetActive(child.gameObject))
+			if (NGUITools.GetActive(child.gameObject))
 			{
 				children.Add(child);
 			}
@@ -55,19 +45,9 @@ public class UIGrid : MonoBehaviour
 		{
 			children.Sort(delegate(Transform a, Transform b) { return string.Compare(a.name, b.name); });
 		}
-		int x = 0;
-		int y = 0;
-		foreach (Transform t in children)
+		for (int x = 0; x < children.Count; ++x)
 		{
-			float depth = t.localPosition.z;
-			t.localPosition = (arrangement == Arrangement.Horizontal) ?
-				new Vector3(cellWidth * x, -cellHeight * y, depth) :
-				new Vector3(cellWidth * y, -cellHeight * x, depth);
-			if (++x >= maxPerLine && maxPerLine > 0)
-			{
-				x = 0;
-				++y;
-			}
+			children[x].localPosition = new Vector3(cellWidth * x, 0f, children[x].localPosition.z);
 		}
 	}
 }
