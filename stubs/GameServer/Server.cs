@@ -155,6 +155,11 @@ namespace GameServer
 			return int.Parse(Field(form, key), CultureInfo.InvariantCulture);
 		}
 
+		private static string Stamp(DateTime time)
+		{
+			return time.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture);
+		}
+
 		private Account Find(string socialID)
 		{
 			Account account;
@@ -187,7 +192,7 @@ namespace GameServer
 				case "getactiveglobalchallengedata":
 					return GlobalChallengeRows(ActiveGlobalChallenge());
 				case "getactiveglobalchallengeendtime":
-					return Row("result", ActiveGlobalChallenge().End.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture));
+					return Row("result", Stamp(ActiveGlobalChallenge().End));
 				case "getpreviousglobalchallengedata":
 					ActiveGlobalChallenge();
 					return Row("ChallengeID", m_globalChallenges.Count > 1 ? m_globalChallenges[m_globalChallenges.Count - 2].ChallengeID : 0);
@@ -441,8 +446,8 @@ namespace GameServer
 		{
 			Dictionary<string, object> row = new Dictionary<string, object>(challenge.Row);
 			row["ChallengeID"] = challenge.ChallengeID;
-			row["StartTime"] = challenge.Start.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture);
-			row["EndTime"] = challenge.End.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture);
+			row["StartTime"] = Stamp(challenge.Start);
+			row["EndTime"] = Stamp(challenge.End);
 			List<object> rows = new List<object> { row };
 			rows.AddRange(challenge.Rewards);
 			return rows;
@@ -475,7 +480,7 @@ namespace GameServer
 		private static Dictionary<string, object> GlobalRow(GlobalScore score, int position, bool withGhost)
 		{
 			Dictionary<string, object> row = Row("PID", score.PID, "Time", score.Time, "Name", score.Name, "Position", position,
-				"TimeUpdated", score.Updated.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture));
+				"TimeUpdated", Stamp(score.Updated));
 			if (withGhost)
 				row["Ghost"] = score.Ghost;
 			return row;
