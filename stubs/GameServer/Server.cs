@@ -343,9 +343,7 @@ namespace GameServer
 			{
 				if (Find(friend.Key) == null)
 					continue;
-				int[] winLoss;
-				if (!player.WinLoss.TryGetValue(friend.Key, out winLoss))
-					winLoss = new int[2];
+				int[] winLoss = WinLoss(player, friend.Key);
 				rows.Add(Row("FriendSocialID", friend.Key, "Wins", winLoss[0].ToString(), "Losses", winLoss[1].ToString(),
 					"MatchCount", (winLoss[0] + winLoss[1]).ToString(), "RecentMatches", 0, "Hidden", friend.Value ? "1" : "0"));
 			}
