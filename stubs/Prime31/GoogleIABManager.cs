@@ -1,5 +1,6 @@
 // Stands in for Prime31 GoogleIABManager: raises the billing events, each on a frame after its request.
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -18,7 +19,6 @@ public class GoogleIABManager : Prime31.AbstractManager
 	internal static List<GooglePurchase> s_owned = new List<GooglePurchase>();
 
 	static GoogleIABManager s_instance;
-	static List<KeyValuePair<int, Action>> s_pending = new List<KeyValuePair<int, Action>>();
 
 	void Awake()
 	{
@@ -33,23 +33,19 @@ public class GoogleIABManager : Prime31.AbstractManager
 		}
 	}
 
-	void Update()
-	{
-		List<KeyValuePair<int, Action>> due = s_pending.FindAll(delegate(KeyValuePair<int, Action> p) { return p.Key < Time.frameCount; });
-		s_pending.RemoveAll(delegate(KeyValuePair<int, Action> p) { return p.Key < Time.frameCount; });
-		foreach (KeyValuePair<int, Action> p in due)
-		{
-			p.Value();
-		}
-	}
-
 	// Answers reach the game through the manager object, as the plugin's do; without one they are lost.
 	internal static void Raise(Action answer)
 	{
 		if (s_instance != null)
 		{
-			s_pending.Add(new KeyValuePair<int, Action>(Time.frameCount, answer));
+			s_instance.StartCoroutine(AnswerNextFrame(answer));
 		}
+	}
+
+	static IEnumerator AnswerNextFrame(Action answer)
+	{
+		yield return null;
+		answer();
 	}
 
 	internal static void billingSupported()
