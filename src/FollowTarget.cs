@@ -1,18 +1,9 @@
 using UnityEngine;
 
 /// <summary>
-/// Keeps this object on its target, at the offset it had when the target was set.
+/// Marks an object that follows another (CullingCamera's anchor); a culled object's is removed
+/// when it is restored.
 /// </summary>
 public class FollowTarget : MonoBehaviour
 {
-	public Transform target;
-	public Vector3 offset = Vector3.zero;
-
-	void LateUpdate()
-	{
-		if (target != null)
-		{
-			transform.position = target.position + offset;
-		}
-	}
 }
