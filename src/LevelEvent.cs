@@ -11,11 +11,6 @@ public class LevelEvent
 	public int Index { get; set; }
 	public Dictionary<string, object> MetaData { get; set; }
 
-	public LevelEvent()
-	{
-		MetaData = new Dictionary<string, object>();
-	}
-
 	public LevelEvent(string id, float progress, int index, Dictionary<string, object> metaData)
 	{
 		ID = id;
