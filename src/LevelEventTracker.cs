@@ -98,7 +98,7 @@ public class LevelEventTracker : MonoBehaviour
 		foreach (string key in keys)
 		{
 			LevelEventStats keyStats = new LevelEventStats();
-			foreach (LevelEvent levelEvent in OrderedEvents())
+			foreach (LevelEvent levelEvent in m_data.m_levelEvents.Values)
 			{
 				if (levelEvent.MetaData.ContainsKey(key))
 				{
