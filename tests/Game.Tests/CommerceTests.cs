@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using PelreTor;
 using Player;
-using Rules;
 using TalviNia;
 using UnityEngine;
 using UnityEngine.Headless;
@@ -69,20 +68,11 @@ public class CommerceTests
 	}
 
 	/// <summary>
-	/// The rules are read afresh, as in a new process.
-	/// </summary>
-	static GameSession Boot(string saveDir)
-	{
-		RulesManager.instance = new RulesManager();
-		return new GameSession(saveDir);
-	}
-
-	/// <summary>
 	/// Boots to the front menu, lets the test set the player up, then opens the screen.
 	/// </summary>
 	static GameSession StartOn(string scene, string saveDir, Action setUp = null)
 	{
-		GameSession session = Boot(saveDir);
+		GameSession session = new GameSession(saveDir);
 		session.Execute("frames 600");
 		if (setUp != null)
 		{
@@ -181,7 +171,7 @@ public class CommerceTests
 		Assert.Contains("UI Root/Popups/store_confirmation/Title \"Transaction Failed\"", Run(session, "frames 200", "tap BuyButton", "frames 5"));
 		session.Execute("quit");
 
-		session = Boot(saveDir);
+		session = new GameSession(saveDir);
 		session.Execute("frames 600");
 		Assert.Equal("LandingScreen", Application.loadedLevelName);
 		Assert.Equal(new int[] { gold, creds, tickets, ullrs, 1 }, new int[] { Player.premiumCurrency, Player.loot, Player.ticketCount, Player.boosts["u"].Num, Player.numPurchases });
@@ -226,7 +216,7 @@ public class CommerceTests
 		Run(session, "tap ExitButton", "frames 60");
 		session.Execute("quit");
 
-		session = Boot(saveDir);
+		session = new GameSession(saveDir);
 		session.Execute("frames 600");
 		Assert.Equal((int)CommonInventoryManager.InventoryStates.Equipped, Owned("skis_carver").state);
 		Assert.Contains("skis_carver", GameManager.Instance.SessionData.InventoryPlayerObject.GetComponent<WargearManager>().EquipmentModule.GetEquipmentList());

@@ -16,7 +16,6 @@ public class OnlineTests
 	static GameSession SignIn(string serverUrl, string dataDir)
 	{
 		Environment.SetEnvironmentVariable("GAME_SERVER_URL", serverUrl);
-		Rules.RulesManager.instance = new Rules.RulesManager();
 		GameSession session = new GameSession(dataDir);
 		session.Execute("frames 600");
 		session.Execute("tap FacebookButton");

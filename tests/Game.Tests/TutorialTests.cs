@@ -14,12 +14,6 @@ public class TutorialTests
 		return Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
 	}
 
-	/// <summary>A new start of the game: a new process, so the rules are read afresh.</summary>
-	static GameSession Start(string dataDir)
-	{
-		return new GameSession(dataDir);
-	}
-
 	static string ActiveStep()
 	{
 		return TutorialManager.Instance.ActiveTutorialSteps["mainTutorialBranch"].name;
@@ -29,7 +23,7 @@ public class TutorialTests
 	public void TutorialRunsItsStepsOnTheTapsItAsksForUnlocksAndResumesAfterANewStartWithTheRaceAchievements()
 	{
 		string dataDir = NewDataDir();
-		GameSession session = Start(dataDir);
+		GameSession session = new GameSession(dataDir);
 		string shown = session.Execute("frames 400") + session.Execute("show");
 		Assert.Equal("welcomeToFreeride", ActiveStep());
 		Assert.Contains("UI Root/Popups/tutorial/Title \"Welcome to Freeride!\"", shown);
@@ -49,7 +43,7 @@ public class TutorialTests
 		Assert.True(AchievementManager.Instance.AchievementInstances["firstFinish"].Completed());
 		session.Execute("quit");
 
-		session = Start(dataDir);
+		session = new GameSession(dataDir);
 		shown = session.Execute("frames 400") + session.Execute("show");
 		Assert.Equal("gameplay2-1", ActiveStep());
 		Assert.Equal(1, TutorialManager.Instance.BranchProgression["mainTutorialBranch"]);
@@ -75,7 +69,7 @@ public class TutorialTests
 	[Fact]
 	public void AchievementGrantsStopAtTheGoalWaitWhileHeldBackAndExportOnlyWhenAllowed()
 	{
-		GameSession session = Start(NewDataDir());
+		GameSession session = new GameSession(NewDataDir());
 		session.Execute("frames 300");
 		RecordingCallbacks callbacks = new RecordingCallbacks();
 		AchievementManager manager = AchievementManager.Instance;
