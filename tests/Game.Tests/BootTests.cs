@@ -1,18 +1,17 @@
-using System;
 using System.Collections.Generic;
-using System.IO;
 using PelreTor;
 using Player;
 using UnityEngine;
 using UnityEngine.Headless;
 using Xunit;
+using static TestSupport;
 
 public class BootTests
 {
 	[Fact]
 	public void PlayerBootsTheLoaderSceneAndShowsIt()
 	{
-		GameSession session = new GameSession(Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N")));
+		GameSession session = new GameSession(NewDataDir());
 		Assert.Equal("", session.Execute("frames 5"));
 		string shown = session.Execute("show");
 		Assert.StartsWith("scene gameloader\n", shown);

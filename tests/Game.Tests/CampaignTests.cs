@@ -1,16 +1,11 @@
 using System;
-using System.IO;
 using Player;
 using UnityEngine;
 using Xunit;
+using static TestSupport;
 
 public class CampaignTests
 {
-	static string NewSaveDir()
-	{
-		return Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
-	}
-
 	/// <summary>
 	/// Boots the game with the loader's debug start on the campaign map.
 	/// </summary>
@@ -40,7 +35,7 @@ public class CampaignTests
 	[Fact]
 	public void PlayerTakesTheWelcomeGiftAndRacesTheFirstNodeForATicketThatStaysSpent()
 	{
-		string saveDir = NewSaveDir();
+		string saveDir = NewDataDir();
 		GameSession session = StartOnTheMap(saveDir);
 		string map = session.Execute("show");
 		Assert.StartsWith("scene campaign_screen\n", map);
@@ -71,7 +66,7 @@ public class CampaignTests
 	[Fact]
 	public void RaceWithoutATicketOffersTicketsInstead()
 	{
-		GameSession session = StartOnTheMap(NewSaveDir());
+		GameSession session = StartOnTheMap(NewDataDir());
 		TapAndShow(session, "Map/Node1", 30);
 		Player.ticketCount = 0;
 		string shown = TapAndShow(session, "UI Root/RaceButton", 30);
@@ -84,7 +79,7 @@ public class CampaignTests
 	[Fact]
 	public void NodesOpenInTurnAndAMedalGateSaysWhatItNeeds()
 	{
-		GameSession session = StartOnTheMap(NewSaveDir());
+		GameSession session = StartOnTheMap(NewDataDir());
 		Assert.StartsWith("scene campaign_screen\n", TapAndShow(session, "Map/Node2", 5));
 
 		GameManager.Instance.SavedData.LevelResults[1].ratingAchieved = 1;
@@ -107,7 +102,7 @@ public class CampaignTests
 	[Fact]
 	public void TicketsComeBackOneATickWhileTheBarIsShown()
 	{
-		GameSession session = StartOnTheMap(NewSaveDir());
+		GameSession session = StartOnTheMap(NewDataDir());
 		Player.ticketCount = 5;
 		Player.lastTicketArrival = DateTime.Now.AddSeconds(-(2 * 600 + 30));
 		session.Execute("frames 1");

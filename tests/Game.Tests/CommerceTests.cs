@@ -6,13 +6,14 @@ using TalviNia;
 using UnityEngine;
 using UnityEngine.Headless;
 using Xunit;
+using static TestSupport;
 
 public class CommerceTests
 {
 	static void ResetEngine()
 	{
 		EngineLoop.Reset();
-		EngineLoop.DataDir = Path.Combine(Path.GetTempPath(), "commerce-tests-" + Guid.NewGuid().ToString("N"));
+		EngineLoop.DataDir = NewDataDir();
 		Directory.CreateDirectory(EngineLoop.DataDir);
 	}
 
@@ -57,11 +58,6 @@ public class CommerceTests
 		Assert.Equal(4.99f, UserSpend(), 3);
 	}
 
-	static string NewSaveDir()
-	{
-		return Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
-	}
-
 	static PlayerData Player
 	{
 		get { return GameManager.Instance.SavedData.PersistentPlayerData; }
@@ -104,7 +100,7 @@ public class CommerceTests
 		EngineLoop.LogOutput = log;
 		try
 		{
-			GameSession session = StartOn("ad", NewSaveDir(), delegate
+			GameSession session = StartOn("ad", NewDataDir(), delegate
 			{
 				GameManager.Instance.SessionData.adScreenSetup.playVideo = true;
 				GameManager.Instance.SessionData.adScreenSetup.zoneKey = "results_video";
@@ -127,7 +123,7 @@ public class CommerceTests
 	[Fact]
 	public void StoreListsItsProductsAndAPurchaseOrARestoreEndsUnpaidWithNothingGranted()
 	{
-		GameSession session = StartOn("store_screen", NewSaveDir(), delegate
+		GameSession session = StartOn("store_screen", NewDataDir(), delegate
 		{
 			GameManager.Instance.SavedData.StoredTransactionData.AddTransaction(new StoredTransaction("gold_m", "", "gold_m", "GoogleStore", StoredTransactionState.InProgress));
 		});
@@ -161,7 +157,7 @@ public class CommerceTests
 	{
 		GoogleIAB.armTestPurchase(product);
 		GoogleIAB.purchaseProduct(product);
-		string saveDir = NewSaveDir();
+		string saveDir = NewDataDir();
 		GameSession session = StartOn("store_screen", saveDir, delegate { Player.ticketCount = 3; });
 		session.Execute("tap StoreCategory(Clone)#" + category);
 
@@ -181,7 +177,7 @@ public class CommerceTests
 	[Fact]
 	public void AShortageOffersTheSmallestCoveringPackWhichThenEndsUnpaid()
 	{
-		GameSession session = StartOn("inventory_screen", NewSaveDir(), delegate { GameManager.Instance.SavedData.CampaignData.myCampaignProgress = 2; });
+		GameSession session = StartOn("inventory_screen", NewDataDir(), delegate { GameManager.Instance.SavedData.CampaignData.myCampaignProgress = 2; });
 		string offer = Run(session, "tap 001_Carver_Skis_item_button", "tap Button", "frames 2");
 		Assert.Contains("UI Root/Popups/instant_buy/Title \"Play Money\"", offer);
 		Assert.Contains("UI Root/Popups/instant_buy/ExtraInfo2 \"NOT ENOUGH CREDS!\"", offer);
@@ -195,7 +191,7 @@ public class CommerceTests
 	[Fact]
 	public void GearBoughtWithCredsArrivesAfterItsDeliveryAndStaysEquippedAfterARestart()
 	{
-		string saveDir = NewSaveDir();
+		string saveDir = NewDataDir();
 		GameSession session = StartOn("inventory_screen", saveDir, delegate
 		{
 			GameManager.Instance.SavedData.CampaignData.myCampaignProgress = 2;
@@ -226,7 +222,7 @@ public class CommerceTests
 	[Fact]
 	public void GearBoughtWithGoldCanBeRushedForGoldByTheMinute()
 	{
-		GameSession session = StartOn("inventory_screen", NewSaveDir(), delegate
+		GameSession session = StartOn("inventory_screen", NewDataDir(), delegate
 		{
 			GameManager.Instance.SavedData.CampaignData.myCampaignProgress = 3;
 			Player.premiumCurrency = 100;

@@ -1,17 +1,16 @@
-using System;
-using System.IO;
 using Player;
 using Rules;
 using Tutorial;
 using UnityEngine;
 using Xunit;
+using static TestSupport;
 
 public class DebugToolsTests
 {
 	[Fact]
 	public void DataDebugHelperGrantsCurrencyBoostsGearAndTracksThenSkipsTheTutorialToThatTrack()
 	{
-		GameSession session = new GameSession(Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N")));
+		GameSession session = new GameSession(NewDataDir());
 		session.Execute("frames 300");
 		foreach (string field in new[] { "m_giveDebugTickets 25", "m_giveDebugPremium 500", "m_giveDebugLoot 700",
 			"m_giveDebugBoostType w", "m_giveDebugBoostAmount 3", "m_giveAllGear true", "m_openToTrackNum 2" })

@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Text;
@@ -7,13 +6,14 @@ using TalviNia;
 using UnityEngine;
 using UnityEngine.Headless;
 using Xunit;
+using static TestSupport;
 
 public class FrameworkTests
 {
 	[Fact]
 	public void TransitionSceneWaitsForTheWipeThenFiresItsEventsInOrderAndLoadsTheScene()
 	{
-		GameSession session = new GameSession(Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N")));
+		GameSession session = new GameSession(NewDataDir());
 		session.Execute("frames 150");
 		Assert.Equal("LandingScreen", Application.loadedLevelName);
 		List<string> calls = new List<string>();
@@ -36,12 +36,7 @@ public class FrameworkTests
 	[Fact]
 	public void EncryptedSaveReadsBackAndAnOldVersionIsRefused()
 	{
-		EngineLoop.Reset();
-		EngineLoop.DataDir = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
-		PersistenceManager.Create();
-		PersistenceManager.Instance.Initialize();
-		PersistenceManager.UseEncryption(true, false, "key", "salt");
-		string path = PersistenceManager.Instance.GetPath() + "3_levelResultsStats.dat";
+		string path = EncryptedSaves() + "3_levelResultsStats.dat";
 
 		LevelResultsStats saved = new LevelResultsStats();
 		saved.bestTime = 61.25f;

@@ -6,6 +6,7 @@ using TalviNia;
 using UnityEngine;
 using UnityEngine.Headless;
 using Xunit;
+using static TestSupport;
 
 /// <summary>
 /// The front menu's options, run from the player; each choice is read back after a new start.
@@ -13,11 +14,6 @@ using Xunit;
 public class FrontMenuTests
 {
 	const string Options = "UI Root/Popups/settings/";
-
-	static string NewDataDir()
-	{
-		return Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
-	}
 
 	/// <summary>Starts the game on its front menu, with the options dialog open.</summary>
 	static GameSession StartWithOptions(string dataDir)
@@ -27,16 +23,6 @@ public class FrontMenuTests
 		Assert.Equal("LandingScreen", Application.loadedLevelName);
 		Run(session, "tap UI Root/OptionsButton", "frames 2");
 		return session;
-	}
-
-	static string Run(GameSession session, params string[] lines)
-	{
-		string output = string.Empty;
-		foreach (string line in lines)
-		{
-			output += session.Execute(line);
-		}
-		return output;
 	}
 
 	[Fact]

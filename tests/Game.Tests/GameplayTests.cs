@@ -9,6 +9,7 @@ using TalviNia;
 using UnityEngine;
 using UnityEngine.Headless;
 using Xunit;
+using static TestSupport;
 
 public class GameplayTests
 {
@@ -21,9 +22,9 @@ public class GameplayTests
 	/// </summary>
 	void StartCampaignRace(int campaignProgress = 0)
 	{
-		m_session = new GameSession(Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N")));
+		m_session = new GameSession(NewDataDir());
 		m_session.Execute("set GameLoaderScreen.GameLoaderScreen.m_debugSceneDef Prototype_Level");
-		RunUntil(() => LevelManager.Exists);
+		RunUntil(m_session, () => LevelManager.Exists);
 		SessionData session = GameManager.Instance.SessionData;
 		session.raceSetupData.type = SessionData.RaceSetupData.RaceType.Campaign;
 		session.currentCampaign = RulesManager.Instance().GetByName<Campaign>("ForgeWorld");
@@ -31,15 +32,7 @@ public class GameplayTests
 		session.currentMission = session.currentNode.missionList[0];
 		session.raceSetupData.targetGoal.mission = session.currentMission;
 		GameManager.Instance.SavedData.CampaignData.myCampaignProgress = campaignProgress;
-		RunUntil(() => Shown().Contains("HUD/Label_alert \"GO!\""));
-	}
-
-	void RunUntil(Func<bool> done)
-	{
-		for (int i = 0; i < 4000 && !done(); i++)
-		{
-			m_session.Execute("frames 1");
-		}
+		RunUntil(m_session, () => Shown().Contains("HUD/Label_alert \"GO!\""));
 	}
 
 	string Shown()
@@ -55,7 +48,7 @@ public class GameplayTests
 	void At(string node, float before, string command)
 	{
 		float nodeDistance = GameObject.Find(node).GetComponent<EventNode>().dist;
-		RunUntil(() => nodeDistance - Distance() < before);
+		RunUntil(m_session, () => nodeDistance - Distance() < before);
 		m_session.Execute(command);
 	}
 
@@ -73,7 +66,7 @@ public class GameplayTests
 		At("Seg3/Jump2", 0.7f, "touch");
 		At("Seg3/TurnRight", 0.5f, "swipe right");
 		At("Seg3/TurnRightExit", 1f, "touch");
-		RunUntil(() => Application.loadedLevelName == "level_results_screen");
+		RunUntil(m_session, () => Application.loadedLevelName == "level_results_screen");
 		m_session.Execute("frames 200");
 
 		SessionData.RaceResultsData results = GameManager.Instance.SessionData.raceResultsData;
@@ -88,7 +81,7 @@ public class GameplayTests
 		m_session.Quit();
 
 		StartCampaignRace();
-		RunUntil(() => Application.loadedLevelName == "level_results_screen");
+		RunUntil(m_session, () => Application.loadedLevelName == "level_results_screen");
 		SessionData.RaceResultsData slower = GameManager.Instance.SessionData.raceResultsData;
 		Assert.True(slower.levelTime > results.levelTime + 10f, "slower " + slower.levelTime);
 		Assert.True(slower.levelSkillAverage < 50f, "skill " + slower.levelSkillAverage);
@@ -146,14 +139,14 @@ public class GameplayTests
 		GameManager.Instance.SavedData.LevelResults[1].ratingAchieved = 3;
 		GameManager.Instance.SavedData.LevelResults[1].bestTime = 50f;
 		GameManager.Instance.TransitionScene("level_results_screen", false);
-		RunUntil(() => Application.loadedLevelName == "level_results_screen");
+		RunUntil(m_session, () => Application.loadedLevelName == "level_results_screen");
 		m_session.Execute("frames 400");
 	}
 
 	[Fact]
 	public void ResultsPayNewMedalsPerfectsAndThePerfectRaceOnceAndKeepThem()
 	{
-		string dataDir = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
+		string dataDir = NewDataDir();
 		m_session = new GameSession(dataDir);
 		m_session.Execute("frames 200");
 		foreach (string unlock in new[] { "Creds", "PerfectRace" })
@@ -186,7 +179,7 @@ public class GameplayTests
 	{
 		GameManager.Instance.SessionData.friendChallengeData.screenContext = context;
 		GameManager.Instance.TransitionScene("last_chance_screen", false);
-		RunUntil(() => Application.loadedLevelName == "last_chance_screen");
+		RunUntil(m_session, () => Application.loadedLevelName == "last_chance_screen");
 		m_session.Execute("frames 30");
 		return Shown();
 	}
@@ -194,7 +187,7 @@ public class GameplayTests
 	[Fact]
 	public void FriendChallengeShowsEachContextAndAWonChallengePaysOnce()
 	{
-		m_session = new GameSession(Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N")));
+		m_session = new GameSession(NewDataDir());
 		m_session.Execute("frames 200");
 		SessionData.FriendChallengeData challenge = GameManager.Instance.SessionData.friendChallengeData;
 		BRADALINOnlineUser me = (BRADALINOnlineUser)OnlineManager.Instance.User;
@@ -240,7 +233,7 @@ public class GameplayTests
 
 		VisitLastChance(LastChanceScreenContext.Context.Accepted);
 		m_session.Execute("tap UI Root/Accepted/ActionButton");
-		RunUntil(() => LevelManager.Exists);
+		RunUntil(m_session, () => LevelManager.Exists);
 		Assert.Equal(SessionData.RaceSetupData.RaceType.Challenge, GameManager.Instance.SessionData.raceSetupData.type);
 		Assert.Equal("ForgeWorld_Track1", GameManager.Instance.SessionData.sceneDefinitionName);
 		m_session.Quit();
@@ -329,12 +322,7 @@ public class GameplayTests
 	[Fact]
 	public void GhostGoesToItsFileAndOnlineAndComesBackFromBoth()
 	{
-		EngineLoop.Reset();
-		EngineLoop.DataDir = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
-		PersistenceManager.Create();
-		PersistenceManager.Instance.Initialize();
-		PersistenceManager.UseEncryption(true, false, "key", "salt");
-		string path = PersistenceManager.Instance.GetPath() + "1";
+		string path = EncryptedSaves() + "1";
 
 		GhostCreator ghost = new GhostCreator(path);
 		ghost.SetInputEvents(new List<LevelEvent> { new LevelEvent("input_start", 0f, 0, new Dictionary<string, object> { { "SET", 0.5f } }), new LevelEvent("iOTFA_200", 37.5f, 4, new Dictionary<string, object> { { "IE", "OTFA" }, { "SMCS", "11.25" }, { "CT", "6.5" }, { "CSP", "0.25" } }) });

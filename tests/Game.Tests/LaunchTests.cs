@@ -1,18 +1,17 @@
-using System;
-using System.IO;
 using Achievement;
 using Player;
 using TalviNia;
 using Tutorial;
 using UnityEngine;
 using Xunit;
+using static TestSupport;
 
 public class LaunchTests
 {
 	[Fact]
 	public void PlayerBootsToTheLandingScreenAndASecondStartFindsTheFirstOnesSettingsAndSave()
 	{
-		string dataDir = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
+		string dataDir = NewDataDir();
 		GameSession first = new GameSession(dataDir);
 		first.Execute("frames 600");
 		string shown = first.Execute("show");

@@ -9,6 +9,7 @@ using SocialWrapper;
 using UnityEngine;
 using UnityEngine.Headless;
 using Xunit;
+using static TestSupport;
 
 public class OnlineTests
 {
@@ -21,16 +22,6 @@ public class OnlineTests
 		session.Execute("tap FacebookButton");
 		session.Execute("frames 60");
 		return session;
-	}
-
-	static string Run(GameSession session, params string[] commands)
-	{
-		string output = string.Empty;
-		foreach (string command in commands)
-		{
-			output += session.Execute(command);
-		}
-		return output;
 	}
 
 	// Signs in on a new device, skips the tutorial with the debug tool and opens the global challenge.
@@ -55,11 +46,6 @@ public class OnlineTests
 		Server.Settings settings = Server.LoadSettings(Path.Combine(AppContext.BaseDirectory, "GameServer", "GameServer.json"));
 		settings.DurationMinutes = minutes;
 		return new Server(settings);
-	}
-
-	static string NewDataDir()
-	{
-		return Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
 	}
 
 	static string Post(string url, string form)
@@ -166,10 +152,7 @@ public class OnlineTests
 			GameSession session = ToTheGlobalChallenge(server);
 			string dataDir = EngineLoop.DataDir;
 			session.Execute("tap RaceButton");
-			for (int i = 0; i < 4000 && Application.loadedLevelName != "global_race_results_screen"; i++)
-			{
-				session.Execute("frames 1");
-			}
+			RunUntil(session, () => Application.loadedLevelName == "global_race_results_screen");
 			string shown = Run(session, "frames 60", "show");
 			Assert.Contains("LEADERBOARD_SELF/RANK \"2\"", shown);
 			Assert.Contains("Grid/0/NAME \"Rival\"", shown);

@@ -1,19 +1,13 @@
-using System;
 using System.Collections.Generic;
-using System.IO;
 using Achievement;
 using Player;
 using Tutorial;
 using UnityEngine;
 using Xunit;
+using static TestSupport;
 
 public class TutorialTests
 {
-	static string NewDataDir()
-	{
-		return Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
-	}
-
 	static string ActiveStep()
 	{
 		return TutorialManager.Instance.ActiveTutorialSteps["mainTutorialBranch"].name;
