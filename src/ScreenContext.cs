@@ -87,10 +87,7 @@ public class ScreenContext : NGUIHelper
 
 		int enterSceneCount = RulesEventsTracker.GetEventCount(level, "enter_scene");
 		m_rulesHandle.FireEventWithArgs("enter_scene", gameObject, gameObject, new string[] { "enterSceneCount" }, new object[] { enterSceneCount });
-		if (TutorialManager.Exists)
-		{
-			TutorialManager.Instance.SendEvent("enter_scene");
-		}
+		TutorialManager.TrySendEvent("enter_scene");
 
 		m_gameManager.OnPreTransitionScene += transitionSceneEvent_OnPreTransitionScene;
 	}
