@@ -30,11 +30,7 @@ public class Singleton<T> : MonoBehaviour where T : MonoBehaviour
 
 	public static T Create()
 	{
-		if (m_instance == null)
-		{
-			m_instance = FindObjectOfType(typeof(T)) as T;
-		}
-		if (m_instance == null)
+		if (Instance == null)
 		{
 			GameObject go = new GameObject(typeof(T).Name);
 			T component = go.AddComponent<T>();
