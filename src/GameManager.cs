@@ -166,17 +166,13 @@ public class GameManager : Singleton<GameManager>
 	}
 
 	/// <summary>
-	/// Handlers may unsubscribe while they run, so a copy of the list is invoked.
+	/// Handlers may unsubscribe while they run: the delegate passed in is a fixed copy of the list.
 	/// </summary>
 	private void InvokeHandlers(TransitionSceneEventHandler handlers)
 	{
-		if (handlers == null)
+		if (handlers != null)
 		{
-			return;
-		}
-		foreach (TransitionSceneEventHandler handler in handlers.GetInvocationList())
-		{
-			handler();
+			handlers();
 		}
 	}
 }
