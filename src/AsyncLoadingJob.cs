@@ -8,13 +8,11 @@ public class AsyncLoadingJob
 {
 	private AsyncLoadingJobType m_type;
 	private string m_path;
-	private float m_weight;
 
 	public AsyncLoadingJob(AsyncLoadingJobType type, string path, float weight)
 	{
 		m_type = type;
 		m_path = path;
-		m_weight = weight;
 	}
 
 	public IEnumerator Run()
