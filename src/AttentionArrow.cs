@@ -12,11 +12,6 @@ public class AttentionArrow : MonoBehaviour
 
 	private UIElementTag m_target;
 
-	public UIElementTag Target
-	{
-		get { return m_target; }
-	}
-
 	public void Awake()
 	{
 		AttentionArrowInstances.Add(this);
