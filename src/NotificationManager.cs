@@ -14,26 +14,14 @@ public class NotificationManager : Singleton<NotificationManager>
 	public delegate void AddNotificationIDsDelegate(ref List<int> notificationIDs);
 	public delegate void SaveNotificationIDsDelegate(List<int> notificationIDs);
 
-	/// <summary>
-	/// A scheduled notification: the device keeps these; here they are only recorded.
-	/// </summary>
-	class ScheduledNotification
-	{
-		public int id;
-		public DateTime fireTime;
-		public LocalNotificationData data;
-	}
-
 	private AddNotificationsDelegate m_addNotifications;
 	private AddNotificationIDsDelegate m_addNotificationIDs;
 	private SaveNotificationIDsDelegate m_saveNotificationIDs;
 
-	private Dictionary<int, ScheduledNotification> m_scheduled = new Dictionary<int, ScheduledNotification>();
 	private int m_nextID = 1;
 
 	public void Initialize()
 	{
-		m_scheduled.Clear();
 	}
 
 	public void RegisterAddNotificationsDelegate(AddNotificationsDelegate addNotifications)
@@ -66,10 +54,6 @@ public class NotificationManager : Singleton<NotificationManager>
 		{
 			CancelNotification(id);
 		}
-		foreach (int id in new List<int>(m_scheduled.Keys))
-		{
-			CancelNotification(id);
-		}
 
 		List<LocalNotificationData> notifications = new List<LocalNotificationData>();
 		if (m_addNotifications != null)
@@ -91,18 +75,16 @@ public class NotificationManager : Singleton<NotificationManager>
 
 	int ScheduleNotification(LocalNotificationData data)
 	{
-		ScheduledNotification notification = new ScheduledNotification();
-		notification.id = m_nextID++;
-		notification.fireTime = DateTime.Now.AddSeconds(data.secondsFromNow);
-		notification.data = data;
-		m_scheduled[notification.id] = notification;
-		Debug.Log("Local notification " + notification.id + " scheduled for " + notification.fireTime + ": " + data.subtitle);
-		return notification.id;
+		int id = m_nextID++;
+		Debug.Log("Local notification " + id + " scheduled for " + DateTime.Now.AddSeconds(data.secondsFromNow) + ": " + data.subtitle);
+		return id;
 	}
 
+	/// <summary>
+	/// The device drops the notification; here only its id is kept from reuse.
+	/// </summary>
 	void CancelNotification(int id)
 	{
-		m_scheduled.Remove(id);
 		m_nextID = Math.Max(m_nextID, id + 1);
 	}
 
