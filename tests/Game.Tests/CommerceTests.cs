@@ -2,18 +2,18 @@ using System;
 using System.IO;
 using PelreTor;
 using Player;
-using Rules;
 using TalviNia;
 using UnityEngine;
 using UnityEngine.Headless;
 using Xunit;
+using static TestSupport;
 
 public class CommerceTests
 {
 	static void ResetEngine()
 	{
 		EngineLoop.Reset();
-		EngineLoop.DataDir = Path.Combine(Path.GetTempPath(), "commerce-tests-" + Guid.NewGuid().ToString("N"));
+		EngineLoop.DataDir = NewDataDir();
 		Directory.CreateDirectory(EngineLoop.DataDir);
 	}
 
@@ -58,23 +58,9 @@ public class CommerceTests
 		Assert.Equal(4.99f, UserSpend(), 3);
 	}
 
-	static string NewSaveDir()
-	{
-		return Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
-	}
-
 	static PlayerData Player
 	{
 		get { return GameManager.Instance.SavedData.PersistentPlayerData; }
-	}
-
-	/// <summary>
-	/// The rules are read afresh, as in a new process.
-	/// </summary>
-	static GameSession Boot(string saveDir)
-	{
-		RulesManager.instance = new RulesManager();
-		return new GameSession(saveDir);
 	}
 
 	/// <summary>
@@ -82,7 +68,7 @@ public class CommerceTests
 	/// </summary>
 	static GameSession StartOn(string scene, string saveDir, Action setUp = null)
 	{
-		GameSession session = Boot(saveDir);
+		GameSession session = new GameSession(saveDir);
 		session.Execute("frames 600");
 		if (setUp != null)
 		{
@@ -114,7 +100,7 @@ public class CommerceTests
 		EngineLoop.LogOutput = log;
 		try
 		{
-			GameSession session = StartOn("ad", NewSaveDir(), delegate
+			GameSession session = StartOn("ad", NewDataDir(), delegate
 			{
 				GameManager.Instance.SessionData.adScreenSetup.playVideo = true;
 				GameManager.Instance.SessionData.adScreenSetup.zoneKey = "results_video";
@@ -137,7 +123,7 @@ public class CommerceTests
 	[Fact]
 	public void StoreListsItsProductsAndAPurchaseOrARestoreEndsUnpaidWithNothingGranted()
 	{
-		GameSession session = StartOn("store_screen", NewSaveDir(), delegate
+		GameSession session = StartOn("store_screen", NewDataDir(), delegate
 		{
 			GameManager.Instance.SavedData.StoredTransactionData.AddTransaction(new StoredTransaction("gold_m", "", "gold_m", "GoogleStore", StoredTransactionState.InProgress));
 		});
@@ -171,7 +157,7 @@ public class CommerceTests
 	{
 		GoogleIAB.armTestPurchase(product);
 		GoogleIAB.purchaseProduct(product);
-		string saveDir = NewSaveDir();
+		string saveDir = NewDataDir();
 		GameSession session = StartOn("store_screen", saveDir, delegate { Player.ticketCount = 3; });
 		session.Execute("tap StoreCategory(Clone)#" + category);
 
@@ -181,7 +167,7 @@ public class CommerceTests
 		Assert.Contains("UI Root/Popups/store_confirmation/Title \"Transaction Failed\"", Run(session, "frames 200", "tap BuyButton", "frames 5"));
 		session.Execute("quit");
 
-		session = Boot(saveDir);
+		session = new GameSession(saveDir);
 		session.Execute("frames 600");
 		Assert.Equal("LandingScreen", Application.loadedLevelName);
 		Assert.Equal(new int[] { gold, creds, tickets, ullrs, 1 }, new int[] { Player.premiumCurrency, Player.loot, Player.ticketCount, Player.boosts["u"].Num, Player.numPurchases });
@@ -191,7 +177,7 @@ public class CommerceTests
 	[Fact]
 	public void AShortageOffersTheSmallestCoveringPackWhichThenEndsUnpaid()
 	{
-		GameSession session = StartOn("inventory_screen", NewSaveDir(), delegate { GameManager.Instance.SavedData.CampaignData.myCampaignProgress = 2; });
+		GameSession session = StartOn("inventory_screen", NewDataDir(), delegate { GameManager.Instance.SavedData.CampaignData.myCampaignProgress = 2; });
 		string offer = Run(session, "tap 001_Carver_Skis_item_button", "tap Button", "frames 2");
 		Assert.Contains("UI Root/Popups/instant_buy/Title \"Play Money\"", offer);
 		Assert.Contains("UI Root/Popups/instant_buy/ExtraInfo2 \"NOT ENOUGH CREDS!\"", offer);
@@ -205,7 +191,7 @@ public class CommerceTests
 	[Fact]
 	public void GearBoughtWithCredsArrivesAfterItsDeliveryAndStaysEquippedAfterARestart()
 	{
-		string saveDir = NewSaveDir();
+		string saveDir = NewDataDir();
 		GameSession session = StartOn("inventory_screen", saveDir, delegate
 		{
 			GameManager.Instance.SavedData.CampaignData.myCampaignProgress = 2;
@@ -226,7 +212,7 @@ public class CommerceTests
 		Run(session, "tap ExitButton", "frames 60");
 		session.Execute("quit");
 
-		session = Boot(saveDir);
+		session = new GameSession(saveDir);
 		session.Execute("frames 600");
 		Assert.Equal((int)CommonInventoryManager.InventoryStates.Equipped, Owned("skis_carver").state);
 		Assert.Contains("skis_carver", GameManager.Instance.SessionData.InventoryPlayerObject.GetComponent<WargearManager>().EquipmentModule.GetEquipmentList());
@@ -236,7 +222,7 @@ public class CommerceTests
 	[Fact]
 	public void GearBoughtWithGoldCanBeRushedForGoldByTheMinute()
 	{
-		GameSession session = StartOn("inventory_screen", NewSaveDir(), delegate
+		GameSession session = StartOn("inventory_screen", NewDataDir(), delegate
 		{
 			GameManager.Instance.SavedData.CampaignData.myCampaignProgress = 3;
 			Player.premiumCurrency = 100;
