@@ -66,8 +66,6 @@ namespace UnityEngine.Headless
 			DataDir = null;
 		}
 
-		/// <summary>Runs one frame: Starts, Update, coroutines and Invokes, LateUpdate, end of frame,
-		/// deferred Destroys, then a requested level load.</summary>
 		/// <summary>Runs one frame with the key held down (Input.GetKeyDown answers true for it).</summary>
 		public static void PressKey(KeyCode key)
 		{
@@ -82,6 +80,8 @@ namespace UnityEngine.Headless
 			}
 		}
 
+		/// <summary>Runs one frame: Starts, Update, coroutines and Invokes, LateUpdate, end of frame,
+		/// deferred Destroys, then a requested level load.</summary>
 		public static void Frame()
 		{
 			Time.Advance();
