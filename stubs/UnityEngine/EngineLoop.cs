@@ -86,22 +86,10 @@ namespace UnityEngine.Headless
 		{
 			Time.Advance();
 			RunStarts();
-			foreach (MonoBehaviour mb in s_behaviours.ToArray())
-			{
-				if (mb.m_started && mb.m_enabled && !mb.m_destroyed && mb.m_gameObject.activeInHierarchy)
-				{
-					Messages.Call(mb, "Update");
-				}
-			}
+			SendToStarted("Update");
 			Coroutines.Resume(false);
 			Invokes.Run();
-			foreach (MonoBehaviour mb in s_behaviours.ToArray())
-			{
-				if (mb.m_started && mb.m_enabled && !mb.m_destroyed && mb.m_gameObject.activeInHierarchy)
-				{
-					Messages.Call(mb, "LateUpdate");
-				}
-			}
+			SendToStarted("LateUpdate");
 			Coroutines.Resume(true);
 			RunDestroys();
 			if (s_levelToLoad != null)
@@ -109,6 +97,18 @@ namespace UnityEngine.Headless
 				string level = s_levelToLoad;
 				s_levelToLoad = null;
 				LoadLevelNow(level, s_levelAdditive);
+			}
+		}
+
+		// Update and LateUpdate: to every script started, enabled and active.
+		static void SendToStarted(string message)
+		{
+			foreach (MonoBehaviour mb in s_behaviours.ToArray())
+			{
+				if (mb.m_started && mb.m_enabled && !mb.m_destroyed && mb.m_gameObject.activeInHierarchy)
+				{
+					Messages.Call(mb, message);
+				}
 			}
 		}
 
