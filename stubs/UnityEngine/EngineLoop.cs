@@ -140,7 +140,7 @@ namespace UnityEngine.Headless
 			{
 				if (!mb.m_destroyed && mb.m_gameObject.activeInHierarchy)
 				{
-					Messages.Call(mb, message, arg, arg != null);
+					Messages.Invoke(mb, message, arg, arg != null);
 				}
 			}
 		}

@@ -64,11 +64,6 @@ namespace UnityEngine.Headless
 			return Invoke(target, name, null, false);
 		}
 
-		internal static object Call(MonoBehaviour target, string name, object value, bool hasArg)
-		{
-			return Invoke(target, name, value, hasArg);
-		}
-
 		/// <summary>Calls the message; an exception is logged and the caller goes on.</summary>
 		internal static object Invoke(MonoBehaviour target, string name, object value, bool hasArg)
 		{
