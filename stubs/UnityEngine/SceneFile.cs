@@ -347,13 +347,18 @@ namespace UnityEngine.Headless
 			{
 				return;
 			}
-			foreach (FieldInfo f in Serialized.Fields(c.GetType()))
+			FillFields(c, c.GetType(), c.m_gameObject, depth, 0);
+		}
+
+		static void FillFields(object target, Type type, GameObject owner, int depth, int nesting)
+		{
+			foreach (FieldInfo f in Serialized.Fields(type))
 			{
-				object value = f.GetValue(c);
-				object filled = FillValue(value, f.FieldType, f.Name, c.m_gameObject, depth, 0);
+				object value = f.GetValue(target);
+				object filled = FillValue(value, f.FieldType, f.Name, owner, depth, nesting);
 				if (!ReferenceEquals(filled, value))
 				{
-					f.SetValue(c, filled);
+					f.SetValue(target, filled);
 				}
 			}
 		}
@@ -399,15 +404,7 @@ namespace UnityEngine.Headless
 				{
 					value = Serialized.New(type);
 				}
-				foreach (FieldInfo f in Serialized.Fields(type))
-				{
-					object v = f.GetValue(value);
-					object filled = FillValue(v, f.FieldType, f.Name, owner, depth, nesting + 1);
-					if (!ReferenceEquals(filled, v))
-					{
-						f.SetValue(value, filled);
-					}
-				}
+				FillFields(value, type, owner, depth, nesting + 1);
 			}
 			return value;
 		}
