@@ -40,7 +40,6 @@ namespace UnityEngine
 
 		public T GetComponent<T>() { return m_gameObject.GetComponent<T>(); }
 		public Component GetComponent(Type type) { return m_gameObject.GetComponent(type); }
-		public Component GetComponent(string type) { return m_gameObject.GetComponent(type); }
 		public T[] GetComponents<T>() { return m_gameObject.GetComponents<T>(); }
 		public Component[] GetComponents(Type type) { return m_gameObject.GetComponents(type); }
 		public T GetComponentInChildren<T>() { return m_gameObject.GetComponentInChildren<T>(); }
@@ -50,21 +49,13 @@ namespace UnityEngine
 		public Component[] GetComponentsInChildren(Type type) { return m_gameObject.GetComponentsInChildren(type); }
 		public Component[] GetComponentsInChildren(Type type, bool includeInactive) { return m_gameObject.GetComponentsInChildren(type, includeInactive); }
 
-		public void SendMessage(string methodName) { m_gameObject.SendMessage(methodName); }
-		public void SendMessage(string methodName, object value) { m_gameObject.SendMessage(methodName, value); }
 		public void SendMessage(string methodName, SendMessageOptions options) { m_gameObject.SendMessage(methodName, options); }
 		public void SendMessage(string methodName, object value, SendMessageOptions options) { m_gameObject.SendMessage(methodName, value, options); }
-		public void BroadcastMessage(string methodName) { m_gameObject.BroadcastMessage(methodName); }
-		public void BroadcastMessage(string methodName, object parameter) { m_gameObject.BroadcastMessage(methodName, parameter); }
-		public void BroadcastMessage(string methodName, SendMessageOptions options) { m_gameObject.BroadcastMessage(methodName, options); }
-		public void BroadcastMessage(string methodName, object parameter, SendMessageOptions options) { m_gameObject.BroadcastMessage(methodName, parameter, options); }
 
 		public Renderer renderer { get { return m_gameObject.renderer; } }
 		public Camera camera { get { return m_gameObject.camera; } }
 		public Animation animation { get { return m_gameObject.animation; } }
 		public Collider collider { get { return m_gameObject.collider; } }
-		public Rigidbody rigidbody { get { return m_gameObject.rigidbody; } }
-		public ParticleSystem particleSystem { get { return m_gameObject.particleSystem; } }
 	}
 
 	public class Behaviour : Component
@@ -82,11 +73,6 @@ namespace UnityEngine
 					EngineLoop.EnabledChanged(this);
 				}
 			}
-		}
-
-		public bool isActiveAndEnabled
-		{
-			get { return m_enabled && m_gameObject.activeInHierarchy; }
 		}
 	}
 }

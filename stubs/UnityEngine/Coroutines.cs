@@ -10,8 +10,6 @@ namespace UnityEngine.Headless
 		class Routine
 		{
 			public MonoBehaviour owner;
-			public string methodName;
-			public IEnumerator root;
 			public readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
 			public object waitFor;
 			public int yieldFrame;
@@ -26,7 +24,7 @@ namespace UnityEngine.Headless
 			s_routines.Clear();
 		}
 
-		internal static Coroutine Start(MonoBehaviour owner, IEnumerator routine, string methodName)
+		internal static Coroutine Start(MonoBehaviour owner, IEnumerator routine)
 		{
 			if (routine == null)
 			{
@@ -40,19 +38,17 @@ namespace UnityEngine.Headless
 			}
 			Routine r = new Routine();
 			r.owner = owner;
-			r.methodName = methodName;
-			r.root = routine;
 			r.stack.Push(routine);
 			s_routines.Add(r);
 			Step(r);
 			return r.handle;
 		}
 
-		internal static void Stop(MonoBehaviour owner, string methodName, IEnumerator routine)
+		internal static void Stop(MonoBehaviour owner)
 		{
 			foreach (Routine r in s_routines.ToArray())
 			{
-				if (r.owner == owner && (methodName == null || r.methodName == methodName) && (routine == null || r.root == routine))
+				if (r.owner == owner)
 				{
 					Finish(r);
 				}

@@ -120,27 +120,21 @@ namespace UnityEngine.Headless
 			}
 		}
 
-		/// <summary>The application is paused or resumed: OnApplicationPause(paused) to every active script.</summary>
-		public static void ApplicationPause(bool paused)
-		{
-			SendToAll("OnApplicationPause", paused);
-		}
-
 		/// <summary>The application quits: OnApplicationQuit, every object destroyed, PlayerPrefs saved.</summary>
 		public static void Quit()
 		{
-			SendToAll("OnApplicationQuit", null);
+			SendToAll("OnApplicationQuit");
 			DestroyAll();
 			PlayerPrefs.Save();
 		}
 
-		static void SendToAll(string message, object arg)
+		static void SendToAll(string message)
 		{
 			foreach (MonoBehaviour mb in s_behaviours.ToArray())
 			{
 				if (!mb.m_destroyed && mb.m_gameObject.activeInHierarchy)
 				{
-					Messages.Invoke(mb, message, arg, arg != null);
+					Messages.Call(mb, message);
 				}
 			}
 		}
@@ -299,7 +293,7 @@ namespace UnityEngine.Headless
 				else if (!active)
 				{
 					Deactivate(mb);
-					Coroutines.Stop(mb, null, null);
+					Coroutines.Stop(mb);
 				}
 			}
 			foreach (Transform child in go.m_transform.m_children.ToArray())
@@ -399,7 +393,7 @@ namespace UnityEngine.Headless
 
 		static void Forget(MonoBehaviour mb)
 		{
-			Coroutines.Stop(mb, null, null);
+			Coroutines.Stop(mb);
 			Invokes.Cancel(mb, null);
 			s_behaviours.Remove(mb);
 			s_pendingStart.Remove(mb);
@@ -506,21 +500,12 @@ namespace UnityEngine.Headless
 			return path;
 		}
 
-		internal static void SendMessage(GameObject go, string methodName, object value, SendMessageOptions options, bool broadcast)
+		internal static void SendMessage(GameObject go, string methodName, object value, SendMessageOptions options)
 		{
 			if (!go.activeInHierarchy)
 			{
 				return;
 			}
-			bool received = Send(go, methodName, value, broadcast);
-			if (!received && options == SendMessageOptions.RequireReceiver)
-			{
-				Debug.LogError("SendMessage " + methodName + " has no receiver!");
-			}
-		}
-
-		static bool Send(GameObject go, string methodName, object value, bool broadcast)
-		{
 			bool received = false;
 			foreach (Component c in go.m_components.ToArray())
 			{
@@ -530,17 +515,10 @@ namespace UnityEngine.Headless
 					Messages.Invoke((MonoBehaviour)c, methodName, value, true);
 				}
 			}
-			if (broadcast)
+			if (!received && options == SendMessageOptions.RequireReceiver)
 			{
-				foreach (Transform child in go.m_transform.m_children.ToArray())
-				{
-					if (child.m_gameObject.activeInHierarchy)
-					{
-						received |= Send(child.m_gameObject, methodName, value, true);
-					}
-				}
+				Debug.LogError("SendMessage " + methodName + " has no receiver!");
 			}
-			return received;
 		}
 
 		internal static void Log(string message, string stackTrace, LogType type)

@@ -34,14 +34,6 @@ namespace UnityEngine
 			}
 		}
 
-		public GameObject(string name, params Type[] components) : this(name)
-		{
-			foreach (Type t in components)
-			{
-				AddComponent(t);
-			}
-		}
-
 		public Transform transform { get { return m_transform; } }
 		public GameObject gameObject { get { return this; } }
 		public bool activeSelf { get { return m_activeSelf; } }
@@ -155,18 +147,6 @@ namespace UnityEngine
 			return null;
 		}
 
-		public Component GetComponent(string type)
-		{
-			foreach (Component c in m_components)
-			{
-				if (c.GetType().Name == type)
-				{
-					return c;
-				}
-			}
-			return null;
-		}
-
 		public T[] GetComponents<T>()
 		{
 			List<T> result = new List<T>();
@@ -261,67 +241,24 @@ namespace UnityEngine
 			}
 		}
 
-		public void SendMessage(string methodName)
-		{
-			EngineLoop.SendMessage(this, methodName, null, SendMessageOptions.RequireReceiver, false);
-		}
-
-		public void SendMessage(string methodName, object value)
-		{
-			EngineLoop.SendMessage(this, methodName, value, SendMessageOptions.RequireReceiver, false);
-		}
-
 		public void SendMessage(string methodName, SendMessageOptions options)
 		{
-			EngineLoop.SendMessage(this, methodName, null, options, false);
+			EngineLoop.SendMessage(this, methodName, null, options);
 		}
 
 		public void SendMessage(string methodName, object value, SendMessageOptions options)
 		{
-			EngineLoop.SendMessage(this, methodName, value, options, false);
-		}
-
-		public void BroadcastMessage(string methodName)
-		{
-			EngineLoop.SendMessage(this, methodName, null, SendMessageOptions.RequireReceiver, true);
-		}
-
-		public void BroadcastMessage(string methodName, object parameter)
-		{
-			EngineLoop.SendMessage(this, methodName, parameter, SendMessageOptions.RequireReceiver, true);
-		}
-
-		public void BroadcastMessage(string methodName, SendMessageOptions options)
-		{
-			EngineLoop.SendMessage(this, methodName, null, options, true);
-		}
-
-		public void BroadcastMessage(string methodName, object parameter, SendMessageOptions options)
-		{
-			EngineLoop.SendMessage(this, methodName, parameter, options, true);
+			EngineLoop.SendMessage(this, methodName, value, options);
 		}
 
 		public Renderer renderer { get { return GetComponent<Renderer>(); } }
 		public Camera camera { get { return GetComponent<Camera>(); } }
 		public Animation animation { get { return GetComponent<Animation>(); } }
 		public Collider collider { get { return GetComponent<Collider>(); } }
-		public Rigidbody rigidbody { get { return GetComponent<Rigidbody>(); } }
-		public ParticleSystem particleSystem { get { return GetComponent<ParticleSystem>(); } }
 
 		public static GameObject Find(string name)
 		{
 			return EngineLoop.Find(name, false);
-		}
-
-		public static GameObject FindWithTag(string tag)
-		{
-			GameObject[] found = FindGameObjectsWithTag(tag);
-			return found.Length > 0 ? found[0] : null;
-		}
-
-		public static GameObject FindGameObjectWithTag(string tag)
-		{
-			return FindWithTag(tag);
 		}
 
 		public static GameObject[] FindGameObjectsWithTag(string tag)

@@ -10,38 +10,9 @@ namespace UnityEngine
 		internal bool m_started;
 		internal bool m_onEnableCalled;
 
-		public bool useGUILayout { get; set; }
-
 		public Coroutine StartCoroutine(IEnumerator routine)
 		{
-			return Coroutines.Start(this, routine, null);
-		}
-
-		public Coroutine StartCoroutine(string methodName)
-		{
-			return StartCoroutine(methodName, null);
-		}
-
-		public Coroutine StartCoroutine(string methodName, object value)
-		{
-			object result = Messages.Invoke(this, methodName, value, value != null);
-			IEnumerator routine = result as IEnumerator;
-			return routine == null ? null : Coroutines.Start(this, routine, methodName);
-		}
-
-		public void StopCoroutine(string methodName)
-		{
-			Coroutines.Stop(this, methodName, null);
-		}
-
-		public void StopCoroutine(IEnumerator routine)
-		{
-			Coroutines.Stop(this, null, routine);
-		}
-
-		public void StopAllCoroutines()
-		{
-			Coroutines.Stop(this, null, null);
+			return Coroutines.Start(this, routine);
 		}
 
 		public void Invoke(string methodName, float time)
@@ -72,11 +43,6 @@ namespace UnityEngine
 		public bool IsInvoking(string methodName)
 		{
 			return Invokes.IsInvoking(this, methodName);
-		}
-
-		public static void print(object message)
-		{
-			Debug.Log(message);
 		}
 	}
 

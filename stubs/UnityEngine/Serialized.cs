@@ -40,19 +40,6 @@ namespace UnityEngine.Headless
 			return found;
 		}
 
-		internal static FieldInfo Field(Type type, string name)
-		{
-			for (Type t = type; t != null; t = t.BaseType)
-			{
-				FieldInfo f = t.GetField(name, Declared);
-				if (f != null)
-				{
-					return f;
-				}
-			}
-			return null;
-		}
-
 		internal static bool IsSerializable(Type t, bool allowCollection)
 		{
 			if (t.IsPrimitive || t.IsEnum || t == typeof(string) || typeof(Object).IsAssignableFrom(t))
