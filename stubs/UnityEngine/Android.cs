@@ -27,10 +27,7 @@ namespace UnityEngine
 		public T Call<T>(string methodName, params object[] args) { return Result<T>(); }
 		public void CallStatic(string methodName, params object[] args) { }
 		public T CallStatic<T>(string methodName, params object[] args) { return Result<T>(); }
-		public T Get<T>(string fieldName) { return Result<T>(); }
 		public T GetStatic<T>(string fieldName) { return Result<T>(); }
-		public void Set<T>(string fieldName, T val) { }
-		public void SetStatic<T>(string fieldName, T val) { }
 		public void Dispose() { }
 	}
 
@@ -44,6 +41,5 @@ namespace UnityEngine
 	public static class AndroidJNI
 	{
 		public static int AttachCurrentThread() { return 0; }
-		public static int DetachCurrentThread() { return 0; }
 	}
 }

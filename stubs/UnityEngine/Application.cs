@@ -21,7 +21,6 @@ namespace UnityEngine
 
 		public static string loadedLevelName { get { return s_loadedLevelName; } }
 		public static bool isEditor { get { return false; } }
-		public static bool isPlaying { get { return true; } }
 		public static RuntimePlatform platform { get { return RuntimePlatform.Android; } }
 		public static SystemLanguage systemLanguage { get { return SystemLanguage.English; } }
 		public static bool runInBackground { get; set; }
@@ -108,8 +107,6 @@ namespace UnityEngine
 
 	public static class Debug
 	{
-		public static bool isDebugBuild { get { return true; } }
-
 		public static void Log(object message) { EngineLoop.Log(Text(message), "", LogType.Log); }
 		public static void Log(object message, Object context) { Log(message); }
 		public static void LogWarning(object message) { EngineLoop.Log(Text(message), "", LogType.Warning); }

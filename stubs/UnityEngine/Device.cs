@@ -55,15 +55,9 @@ namespace UnityEngine
 		internal static KeyCode s_pressed = KeyCode.None;
 
 		public static bool anyKey { get { return s_pressed != KeyCode.None; } }
-		public static bool anyKeyDown { get { return s_pressed != KeyCode.None; } }
 		public static int touchCount { get { return 0; } }
-		public static Vector3 mousePosition { get { return Vector3.zero; } }
-		public static bool GetKey(KeyCode key) { return key != KeyCode.None && key == s_pressed; }
 		public static bool GetKeyDown(KeyCode key) { return key != KeyCode.None && key == s_pressed; }
-		public static bool GetKeyUp(KeyCode key) { return false; }
-		public static bool GetMouseButton(int button) { return false; }
 		public static bool GetMouseButtonDown(int button) { return false; }
-		public static bool GetMouseButtonUp(int button) { return false; }
 	}
 
 	public static class QualitySettings
@@ -78,11 +72,6 @@ namespace UnityEngine
 		public static int GetQualityLevel()
 		{
 			return s_level;
-		}
-
-		public static void SetQualityLevel(int index)
-		{
-			SetQualityLevel(index, true);
 		}
 
 		public static void SetQualityLevel(int index, bool applyExpensiveChanges)

@@ -16,16 +16,7 @@ namespace UnityEngine
 			this.height = height;
 		}
 
-		public float xMin { get { return x; } }
-		public float yMin { get { return y; } }
-		public float xMax { get { return x + width; } }
 		public float yMax { get { return y + height; } }
-		public Vector2 center { get { return new Vector2(x + width * 0.5f, y + height * 0.5f); } }
-
-		public bool Contains(Vector2 point)
-		{
-			return point.x >= x && point.x < xMax && point.y >= y && point.y < yMax;
-		}
 	}
 
 	public struct Bounds
@@ -62,12 +53,6 @@ namespace UnityEngine
 		{
 			Encapsulate(bounds.min);
 			Encapsulate(bounds.max);
-		}
-
-		public bool Contains(Vector3 point)
-		{
-			Vector3 lo = min, hi = max;
-			return point.x >= lo.x && point.x <= hi.x && point.y >= lo.y && point.y <= hi.y && point.z >= lo.z && point.z <= hi.z;
 		}
 	}
 }

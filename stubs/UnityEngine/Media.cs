@@ -8,9 +8,7 @@ namespace UnityEngine
 		public bool Play() { return false; }
 		public bool Play(string animation) { return false; }
 		public bool IsPlaying(string name) { return false; }
-		public bool isPlaying { get { return false; } }
 		public void Rewind() { }
-		public void Stop() { }
 	}
 
 	public sealed class AnimationClip : Object
@@ -22,18 +20,11 @@ namespace UnityEngine
 	{
 		public bool isPlaying { get { return false; } }
 		public void Play() { }
-		public void Stop() { }
 		public void Clear(bool withChildren) { }
-	}
-
-	public sealed class AudioClip : Object
-	{
-		public float length { get { return 0f; } }
 	}
 
 	public sealed class AudioLowPassFilter : Behaviour
 	{
-		public float cutoffFrequency = 5000f;
 	}
 
 	public static class Handheld

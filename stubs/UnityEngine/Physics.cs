@@ -47,11 +47,6 @@ namespace UnityEngine
 			return string.IsNullOrEmpty(layerName) ? -1 : System.Array.IndexOf(s_names, layerName);
 		}
 
-		public static string LayerToName(int layer)
-		{
-			return layer >= 0 && layer < s_names.Length ? s_names[layer] : "";
-		}
-
 		public static implicit operator int(LayerMask mask) { return mask.value; }
 		public static implicit operator LayerMask(int intVal) { LayerMask m; m.value = intVal; return m; }
 	}

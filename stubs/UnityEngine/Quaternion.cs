@@ -38,35 +38,6 @@ namespace UnityEngine
 			return Euler(euler.x, euler.y, euler.z);
 		}
 
-		public Vector3 eulerAngles
-		{
-			get
-			{
-				float m00 = 1f - 2f * (y * y + z * z), m02 = 2f * (x * z + w * y);
-				float m10 = 2f * (x * y + w * z), m11 = 1f - 2f * (x * x + z * z), m12 = 2f * (y * z - w * x);
-				float m20 = 2f * (x * z - w * y), m22 = 1f - 2f * (x * x + y * y);
-				float ex = (float)Math.Asin(Mathf.Clamp(-m12, -1f, 1f));
-				float ey, ez;
-				if (Math.Abs(m12) < 0.9999f)
-				{
-					ey = (float)Math.Atan2(m02, m22);
-					ez = (float)Math.Atan2(m10, m11);
-				}
-				else
-				{
-					ey = (float)Math.Atan2(-m20, m00);
-					ez = 0f;
-				}
-				return new Vector3(Degrees(ex), Degrees(ey), Degrees(ez));
-			}
-		}
-
-		static float Degrees(float radians)
-		{
-			float d = radians * Mathf.Rad2Deg;
-			return d < 0f ? d + 360f : d;
-		}
-
 		public static Quaternion LookRotation(Vector3 forward)
 		{
 			return LookRotation(forward, Vector3.up);
@@ -122,43 +93,6 @@ namespace UnityEngine
 		public static float Dot(Quaternion a, Quaternion b)
 		{
 			return a.x * b.x + a.y * b.y + a.z * b.z + a.w * b.w;
-		}
-
-		public static float Angle(Quaternion a, Quaternion b)
-		{
-			float dot = Math.Min(Math.Abs(Dot(a, b)), 1f);
-			return (float)Math.Acos(dot) * 2f * Mathf.Rad2Deg;
-		}
-
-		public static Quaternion Slerp(Quaternion from, Quaternion to, float t)
-		{
-			t = Mathf.Clamp01(t);
-			float dot = Dot(from, to);
-			if (dot < 0f)
-			{
-				to = new Quaternion(-to.x, -to.y, -to.z, -to.w);
-				dot = -dot;
-			}
-			if (dot > 0.9995f)
-			{
-				return Lerp(from, to, t);
-			}
-			double theta = Math.Acos(dot);
-			float a = (float)(Math.Sin((1 - t) * theta) / Math.Sin(theta));
-			float b = (float)(Math.Sin(t * theta) / Math.Sin(theta));
-			return new Quaternion(from.x * a + to.x * b, from.y * a + to.y * b, from.z * a + to.z * b, from.w * a + to.w * b);
-		}
-
-		public static Quaternion Lerp(Quaternion from, Quaternion to, float t)
-		{
-			t = Mathf.Clamp01(t);
-			if (Dot(from, to) < 0f)
-			{
-				to = new Quaternion(-to.x, -to.y, -to.z, -to.w);
-			}
-			Quaternion q = new Quaternion(from.x + (to.x - from.x) * t, from.y + (to.y - from.y) * t, from.z + (to.z - from.z) * t, from.w + (to.w - from.w) * t);
-			float n = (float)Math.Sqrt(Dot(q, q));
-			return new Quaternion(q.x / n, q.y / n, q.z / n, q.w / n);
 		}
 
 		public static Quaternion operator *(Quaternion a, Quaternion b)

@@ -7,13 +7,7 @@ namespace UnityEngine
 	public class Camera : Behaviour
 	{
 		public float fieldOfView = 60f;
-		public float nearClipPlane = 0.3f;
 		public float farClipPlane = 1000f;
-		public float depth;
-		public bool orthographic;
-		public float orthographicSize = 5f;
-		public int cullingMask = -1;
-		public Color backgroundColor = Color.black;
 
 		/// <summary>The enabled camera tagged MainCamera on an active object.</summary>
 		public static Camera main
@@ -36,18 +30,12 @@ namespace UnityEngine
 		{
 			return new Vector3(position.x / Screen.width, position.y / Screen.height, position.z);
 		}
-
-		public Vector3 ViewportToScreenPoint(Vector3 position)
-		{
-			return new Vector3(position.x * Screen.width, position.y * Screen.height, position.z);
-		}
 	}
 
 	public class Renderer : Component
 	{
 		Material[] m_materials = { new Material((Shader)null) };
 
-		public bool enabled = true;
 		public bool castShadows = true;
 		public bool receiveShadows = true;
 
@@ -93,12 +81,6 @@ namespace UnityEngine
 			this.shader = shader;
 		}
 
-		public Material(Material source)
-		{
-			shader = source.shader;
-			m_properties = new Dictionary<string, object>(source.m_properties);
-		}
-
 		internal Material() : this((Shader)null)
 		{
 		}
@@ -126,12 +108,6 @@ namespace UnityEngine
 		{
 			object v;
 			return m_properties.TryGetValue(propertyName, out v) && v is Color ? (Color)v : Color.white;
-		}
-
-		public float GetFloat(string propertyName)
-		{
-			object v;
-			return m_properties.TryGetValue(propertyName, out v) && v is float ? (float)v : 0f;
 		}
 
 		public Texture GetTexture(string propertyName)
@@ -189,20 +165,10 @@ namespace UnityEngine
 		{
 			return data != null && data.Length > 0;
 		}
-
-		public void Apply()
-		{
-		}
 	}
 
 	public sealed class RenderTexture : Texture
 	{
-		public RenderTexture(int width, int height, int depth)
-		{
-			m_width = width;
-			m_height = height;
-		}
-
 		public bool IsCreated()
 		{
 			return false;
@@ -216,7 +182,6 @@ namespace UnityEngine
 
 	public struct CharacterInfo
 	{
-		public int index;
 	}
 
 	public class GUI

@@ -22,13 +22,8 @@ namespace UnityEngine
 			return Load(path, typeof(Object));
 		}
 
-		public static T Load<T>(string path) where T : Object
-		{
-			return Load(path, typeof(T)) as T;
-		}
-
 		/// <summary>Text files as TextAsset, .prefab files as inactive GameObject templates; missing art (texture,
-		/// material, font, sound) as a blank placeholder; anything else missing (or a null path) is null.</summary>
+		/// material, font, shader, clip) as a blank placeholder; anything else missing (or a null path) is null.</summary>
 		public static Object Load(string path, Type systemTypeInstance)
 		{
 			if (path == null)
@@ -94,11 +89,11 @@ namespace UnityEngine
 			return null;
 		}
 
-		/// <summary>A blank stand-in for missing art (textures, materials, fonts, sounds, clips); null for other types.</summary>
+		/// <summary>A blank stand-in for missing art (textures, materials, fonts, shaders, animation clips); null for other types.</summary>
 		internal static Object Placeholder(Type type, string name)
 		{
 			bool art = typeof(Texture).IsAssignableFrom(type) || typeof(Material).IsAssignableFrom(type) || typeof(Font).IsAssignableFrom(type)
-				|| typeof(AudioClip).IsAssignableFrom(type) || typeof(AnimationClip).IsAssignableFrom(type) || typeof(Shader).IsAssignableFrom(type);
+				|| typeof(AnimationClip).IsAssignableFrom(type) || typeof(Shader).IsAssignableFrom(type);
 			if (!art)
 			{
 				return null;
