@@ -160,20 +160,15 @@ namespace UnityEngine
 			return result.ToArray();
 		}
 
-		public Component[] GetComponents(Type type)
-		{
-			return Collect(type, false, false).ToArray();
-		}
-
 		public T GetComponentInChildren<T>()
 		{
-			List<Component> found = Collect(typeof(T), true, false);
+			List<Component> found = Collect(typeof(T), false);
 			return found.Count > 0 ? (T)(object)found[0] : default(T);
 		}
 
 		public Component GetComponentInChildren(Type type)
 		{
-			List<Component> found = Collect(type, true, false);
+			List<Component> found = Collect(type, false);
 			return found.Count > 0 ? found[0] : null;
 		}
 
@@ -184,7 +179,7 @@ namespace UnityEngine
 
 		public T[] GetComponentsInChildren<T>(bool includeInactive)
 		{
-			List<Component> found = Collect(typeof(T), true, includeInactive);
+			List<Component> found = Collect(typeof(T), includeInactive);
 			T[] result = new T[found.Count];
 			for (int i = 0; i < found.Count; i++)
 			{
@@ -193,30 +188,10 @@ namespace UnityEngine
 			return result;
 		}
 
-		public Component[] GetComponentsInChildren(Type type)
-		{
-			return GetComponentsInChildren(type, false);
-		}
-
-		public Component[] GetComponentsInChildren(Type type, bool includeInactive)
-		{
-			return Collect(type, true, includeInactive).ToArray();
-		}
-
-		List<Component> Collect(Type type, bool children, bool includeInactive)
+		List<Component> Collect(Type type, bool includeInactive)
 		{
 			List<Component> result = new List<Component>();
-			if (!children)
-			{
-				foreach (Component c in m_components)
-				{
-					if (type.IsInstanceOfType(c))
-					{
-						result.Add(c);
-					}
-				}
-			}
-			else if (includeInactive || activeInHierarchy)
+			if (includeInactive || activeInHierarchy)
 			{
 				CollectInChildren(this, type, includeInactive, result);
 			}
