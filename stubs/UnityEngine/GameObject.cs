@@ -34,14 +34,6 @@ namespace UnityEngine
 			}
 		}
 
-		public GameObject(string name, params Type[] components) : this(name)
-		{
-			foreach (Type t in components)
-			{
-				AddComponent(t);
-			}
-		}
-
 		public Transform transform { get { return m_transform; } }
 		public GameObject gameObject { get { return this; } }
 		public bool activeSelf { get { return m_activeSelf; } }
@@ -155,18 +147,6 @@ namespace UnityEngine
 			return null;
 		}
 
-		public Component GetComponent(string type)
-		{
-			foreach (Component c in m_components)
-			{
-				if (c.GetType().Name == type)
-				{
-					return c;
-				}
-			}
-			return null;
-		}
-
 		public T[] GetComponents<T>()
 		{
 			List<T> result = new List<T>();
@@ -180,20 +160,15 @@ namespace UnityEngine
 			return result.ToArray();
 		}
 
-		public Component[] GetComponents(Type type)
-		{
-			return Collect(type, false, false).ToArray();
-		}
-
 		public T GetComponentInChildren<T>()
 		{
-			List<Component> found = Collect(typeof(T), true, false);
+			List<Component> found = Collect(typeof(T), false);
 			return found.Count > 0 ? (T)(object)found[0] : default(T);
 		}
 
 		public Component GetComponentInChildren(Type type)
 		{
-			List<Component> found = Collect(type, true, false);
+			List<Component> found = Collect(type, false);
 			return found.Count > 0 ? found[0] : null;
 		}
 
@@ -204,7 +179,7 @@ namespace UnityEngine
 
 		public T[] GetComponentsInChildren<T>(bool includeInactive)
 		{
-			List<Component> found = Collect(typeof(T), true, includeInactive);
+			List<Component> found = Collect(typeof(T), includeInactive);
 			T[] result = new T[found.Count];
 			for (int i = 0; i < found.Count; i++)
 			{
@@ -213,30 +188,10 @@ namespace UnityEngine
 			return result;
 		}
 
-		public Component[] GetComponentsInChildren(Type type)
-		{
-			return GetComponentsInChildren(type, false);
-		}
-
-		public Component[] GetComponentsInChildren(Type type, bool includeInactive)
-		{
-			return Collect(type, true, includeInactive).ToArray();
-		}
-
-		List<Component> Collect(Type type, bool children, bool includeInactive)
+		List<Component> Collect(Type type, bool includeInactive)
 		{
 			List<Component> result = new List<Component>();
-			if (!children)
-			{
-				foreach (Component c in m_components)
-				{
-					if (type.IsInstanceOfType(c))
-					{
-						result.Add(c);
-					}
-				}
-			}
-			else if (includeInactive || activeInHierarchy)
+			if (includeInactive || activeInHierarchy)
 			{
 				CollectInChildren(this, type, includeInactive, result);
 			}
@@ -261,67 +216,24 @@ namespace UnityEngine
 			}
 		}
 
-		public void SendMessage(string methodName)
-		{
-			EngineLoop.SendMessage(this, methodName, null, SendMessageOptions.RequireReceiver, false);
-		}
-
-		public void SendMessage(string methodName, object value)
-		{
-			EngineLoop.SendMessage(this, methodName, value, SendMessageOptions.RequireReceiver, false);
-		}
-
 		public void SendMessage(string methodName, SendMessageOptions options)
 		{
-			EngineLoop.SendMessage(this, methodName, null, options, false);
+			EngineLoop.SendMessage(this, methodName, null, options);
 		}
 
 		public void SendMessage(string methodName, object value, SendMessageOptions options)
 		{
-			EngineLoop.SendMessage(this, methodName, value, options, false);
-		}
-
-		public void BroadcastMessage(string methodName)
-		{
-			EngineLoop.SendMessage(this, methodName, null, SendMessageOptions.RequireReceiver, true);
-		}
-
-		public void BroadcastMessage(string methodName, object parameter)
-		{
-			EngineLoop.SendMessage(this, methodName, parameter, SendMessageOptions.RequireReceiver, true);
-		}
-
-		public void BroadcastMessage(string methodName, SendMessageOptions options)
-		{
-			EngineLoop.SendMessage(this, methodName, null, options, true);
-		}
-
-		public void BroadcastMessage(string methodName, object parameter, SendMessageOptions options)
-		{
-			EngineLoop.SendMessage(this, methodName, parameter, options, true);
+			EngineLoop.SendMessage(this, methodName, value, options);
 		}
 
 		public Renderer renderer { get { return GetComponent<Renderer>(); } }
 		public Camera camera { get { return GetComponent<Camera>(); } }
 		public Animation animation { get { return GetComponent<Animation>(); } }
 		public Collider collider { get { return GetComponent<Collider>(); } }
-		public Rigidbody rigidbody { get { return GetComponent<Rigidbody>(); } }
-		public ParticleSystem particleSystem { get { return GetComponent<ParticleSystem>(); } }
 
 		public static GameObject Find(string name)
 		{
 			return EngineLoop.Find(name, false);
-		}
-
-		public static GameObject FindWithTag(string tag)
-		{
-			GameObject[] found = FindGameObjectsWithTag(tag);
-			return found.Length > 0 ? found[0] : null;
-		}
-
-		public static GameObject FindGameObjectWithTag(string tag)
-		{
-			return FindWithTag(tag);
 		}
 
 		public static GameObject[] FindGameObjectsWithTag(string tag)
