@@ -3,7 +3,8 @@ using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
-/// Keeps the device's local notifications in step with the game. The game registers delegates that
+/// The device's local notifications, as a plain stand-in: bookkeeping only, nothing is shown on a
+/// device. It keeps the game's notification ids in step with the game. The game registers delegates that
 /// list the notifications to schedule, the ids scheduled earlier and where to store the new ids.
 /// Cancelling clears the earlier ids and schedules the game's current list again; leaving the app
 /// does the same, so the reminders count from the last time the game was used.

@@ -5,8 +5,8 @@ using UnityEngine;
 
 /// <summary>
 /// Posts a command form to the game server and hands the parsed JSON reply to the callback, on a
-/// later frame. Every call is answered once: no connection, a timeout, an error status, an
-/// unreadable body or an {"error":N} reply give (null, N or 1).
+/// later frame. Every call is answered once: no connection, an error status, an unreadable body or
+/// an {"error":N} reply give (null, N or 1).
 /// </summary>
 public class WWWCallHelper : MonoBehaviour
 {

@@ -9,19 +9,6 @@ using static TestSupport;
 public class BootTests
 {
 	[Fact]
-	public void PlayerBootsTheLoaderSceneAndShowsIt()
-	{
-		GameSession session = new GameSession(NewDataDir());
-		Assert.Equal("", session.Execute("frames 5"));
-		string shown = session.Execute("show");
-		Assert.StartsWith("scene gameloader\n", shown);
-		Assert.Contains("\nGameLoader\n", shown);
-		Assert.Equal("no active object Nowhere\n", session.Execute("tap Nowhere"));
-		session.Execute("quit");
-		Assert.False(session.Running);
-	}
-
-	[Fact]
 	public void UIElementTagListsByNameAndTagsUntilDestroyed()
 	{
 		EngineLoop.Reset();

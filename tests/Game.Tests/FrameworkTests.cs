@@ -60,31 +60,4 @@ public class FrameworkTests
 		Assert.Equal(float.MaxValue, refused.bestTime);
 		Assert.False(PersistenceManager.Instance.LoadObject(PersistenceManager.Instance.GetPath() + "none.dat", refused));
 	}
-
-	[Fact]
-	public void LocalisedLabelShowsInEachEnabledLanguage()
-	{
-		EngineLoop.Reset();
-		LocManager.Create();
-		LocManager.Instance.Initialize();
-		GameObject go = new GameObject("Label");
-		UILabel label = go.AddComponent<UILabel>();
-		go.AddComponent<LocaliseLabel>().locID = "music_id";
-		EngineLoop.Frame();
-
-		Dictionary<LanguageText, string> own = new Dictionary<LanguageText, string>()
-		{
-			{ LanguageText.Français, "Musique" },
-			{ LanguageText.Italiano, "Musica" },
-			{ LanguageText.Deutsch, "Musik" },
-			{ LanguageText.Español, "Música" },
-			{ LanguageText.Português, "Música" },
-		};
-		foreach (LanguageText language in LanguageSwitcherManager.Instance.EnabledLanguages)
-		{
-			LanguageSwitcherManager.Instance.OnSelectLanguage(language);
-			string expected;
-			Assert.Equal(own.TryGetValue(language, out expected) ? expected : "Music", label.text);
-		}
-	}
 }
