@@ -42,6 +42,7 @@ public class CampaignTests
 		Assert.Contains("Map/Node1/Label \"Forge Gate\"", map);
 		Assert.Contains("Map/Node3/Label \"Anvil Drop\"", map);
 		Assert.Contains("UI Root/PlayerBar/TICKET_COUNT \"10/10\"", map);
+		Assert.DoesNotContain("UI Root/GearButton", map);
 		Assert.Contains("UI Root/Popups/gift/GiftItemModule/ITEM_TITLE_NAME \"3 Wax\"", map);
 		Assert.DoesNotContain("UI Root/Popups/gift\n", TapAndShow(session, "UI Root/Popups/gift/CLOSE", 2));
 		Assert.Equal(3, Player.boosts["w"].Num);

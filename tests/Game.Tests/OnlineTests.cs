@@ -119,7 +119,8 @@ public class OnlineTests
 		using (Server server = new Server())
 		{
 			GameSession session = SignIn(server.Url, NewDataDir());
-			string board = Run(session, "tap StartTutorialButton", "frames 150", "touch", "frames 3000", "tap UI Root/RetryButton", "frames 120", "show");
+			string board = Run(session, "tap StartTutorialButton", "frames 150", "touch", "frames 3000", "tap UI Root/ContinueButton", "frames 200", "tap ExitButton", "frames 200",
+				"set DataDebugHelper.DataDebugHelper.m_openToTrackNum 7", "frames 60", "tap PlayButton", "frames 120", "tap Map/Node1", "frames 120", "show");
 			Assert.Contains("Grid/0/NAME \"Local Player\"", board);
 			Assert.Contains("Grid/0/GHOST", board);
 

@@ -28,8 +28,9 @@ public class TutorialTests
 		Assert.StartsWith("scene prototype_level\n", shown);
 		Assert.Contains("Popups/tutorial/Description \"Touch the screen when the gate opens to set off.\"", shown);
 		Assert.False(TutorialManager.Instance.IsUnlocked(UnlockType.HUDTimeToBeat.ToString()));
+		Assert.DoesNotContain("HUD/Time/TimeToBeat", shown);
 
-		session.Execute("touch");
+		Assert.Contains("HUD/Time/TimeToBeat/TARGET_TIME_DISPLAY/TARGET_TIME_TEXT \"75.00\"", session.Execute("touch") + session.Execute("show"));
 		Assert.Equal("gameplay2-1", ActiveStep());
 		Assert.True(TutorialManager.Instance.IsUnlocked(UnlockType.Retry.ToString()));
 		Assert.True(TutorialManager.Instance.IsUnlocked(UnlockType.HUDTimeToBeat.ToString()));
