@@ -107,7 +107,8 @@ public static class GameLogicFunctions
 
 	/// <summary>
 	/// Gives currencies as GiveCurrency does; other entries are boosts (by boost key or by the
-	/// wargear the boost stands for) or gear, which goes to the inventory as owned.
+	/// wargear the boost stands for) or gear, which goes to the inventory as owned; then saves
+	/// them, and the rule counts that offered them (the map's visits), so a quit keeps both.
 	/// </summary>
 	public static void GiveRewards(KeyValueData data, bool capTickets)
 	{
@@ -160,6 +161,8 @@ public static class GameLogicFunctions
 				Debug.LogError("GiveRewards: unknown reward " + kv.key);
 			}
 		}
+		Singleton<GameManager>.Instance.SavedData.SavePlayerData();
+		RulesEventsTracker.Instance.ExportData();
 	}
 
 	/// <summary>

@@ -64,6 +64,19 @@ public class CampaignTests
 	}
 
 	[Fact]
+	public void TheWelcomeGiftIsKeptAfterAQuitAndGivenOnce()
+	{
+		string saveDir = NewDataDir();
+		GameSession session = StartOnTheMap(saveDir);
+		TapAndShow(session, "UI Root/Popups/gift/CLOSE", 2);
+		session.Execute("quit");
+		session = StartOnTheMap(saveDir);
+		Assert.DoesNotContain("UI Root/Popups/gift\n", session.Execute("show"));
+		Assert.Equal(3, Player.boosts["w"].Num);
+		session.Execute("quit");
+	}
+
+	[Fact]
 	public void RaceWithoutATicketOffersTicketsInstead()
 	{
 		GameSession session = StartOnTheMap(NewDataDir());
