@@ -6,8 +6,9 @@ using Tutorial;
 
 /// <summary>
 /// Game rules shared by the screens: prices and rewards kept as KeyValueData by currency
-/// ("Ticket", "Currency" = creds, "PremiumCurrency" = gold), the player's gear rating, medal counts,
-/// equipping the character models, and setting up a level by name.
+/// ("Ticket", "Currency" = creds, "PremiumCurrency" = gold; costs also by the server's names "tickets",
+/// "creds", "gold"), the player's gear rating, medal counts, equipping the character models, and
+/// setting up a level by name.
 /// </summary>
 public static class GameLogicFunctions
 {
@@ -184,18 +185,21 @@ public static class GameLogicFunctions
 			switch (kv.key)
 			{
 			case GameConst.CurrencyTypes.TICKET:
+			case GameConst.GlobalChallengeItems.TICKETS:
 				if (player.ticketCount < quantity)
 				{
 					fails.Add(CostFailType.Not_Enough_Tickets);
 				}
 				break;
 			case GameConst.CurrencyTypes.CURRENCY:
+			case GameConst.GlobalChallengeItems.CREDS:
 				if (player.loot < quantity)
 				{
 					fails.Add(CostFailType.Not_Enough_Credits);
 				}
 				break;
 			case GameConst.CurrencyTypes.PREMIUM_CURRENCY:
+			case GameConst.GlobalChallengeItems.GOLD:
 				if (player.premiumCurrency < quantity)
 				{
 					fails.Add(CostFailType.Not_Enough_Gold);
@@ -221,6 +225,7 @@ public static class GameLogicFunctions
 			switch (kv.key)
 			{
 			case GameConst.CurrencyTypes.TICKET:
+			case GameConst.GlobalChallengeItems.TICKETS:
 				// Spending from a full stock starts the refill clock.
 				if (player.ticketCount >= player.maxTicketCount)
 				{
@@ -229,9 +234,11 @@ public static class GameLogicFunctions
 				player.ticketCount -= quantity;
 				break;
 			case GameConst.CurrencyTypes.CURRENCY:
+			case GameConst.GlobalChallengeItems.CREDS:
 				player.loot -= quantity;
 				break;
 			case GameConst.CurrencyTypes.PREMIUM_CURRENCY:
+			case GameConst.GlobalChallengeItems.GOLD:
 				player.premiumCurrency -= quantity;
 				break;
 			}

@@ -156,6 +156,7 @@ public class OnlineTests
 			string shown = Run(session, "frames 60", "show");
 			Assert.Contains("LEADERBOARD_SELF/RANK \"2\"", shown);
 			Assert.Contains("Grid/0/NAME \"Rival\"", shown);
+			Assert.Equal(9, GameManager.Instance.SavedData.PersistentPlayerData.ticketCount);
 			int creds = GameManager.Instance.SavedData.PersistentPlayerData.loot;
 			session.Quit();
 			server.EndGlobalChallenge();
@@ -169,6 +170,20 @@ public class OnlineTests
 				Assert.Equal(creds + 500, GameManager.Instance.SavedData.PersistentPlayerData.loot);
 				session.Quit();
 			}
+		}
+		Environment.SetEnvironmentVariable("GAME_SERVER_URL", null);
+	}
+
+	[Fact]
+	public void AGlobalRaceWithoutATicketOffersTicketsInstead()
+	{
+		using (Server server = new Server())
+		{
+			GameSession session = ToTheGlobalChallenge(server);
+			GameManager.Instance.SavedData.PersistentPlayerData.ticketCount = 0;
+			Assert.Contains("UI Root/Popups/instant_buy\n", Run(session, "tap RaceButton", "frames 30", "show"));
+			Assert.Equal("global_pre_race_screen", Application.loadedLevelName);
+			session.Quit();
 		}
 		Environment.SetEnvironmentVariable("GAME_SERVER_URL", null);
 	}
