@@ -6,8 +6,9 @@ using Tutorial;
 
 /// <summary>
 /// Game rules shared by the screens: prices and rewards kept as KeyValueData by currency
-/// ("Ticket", "Currency" = creds, "PremiumCurrency" = gold), the player's gear rating, medal counts,
-/// equipping the character models, and setting up a level by name.
+/// ("Ticket", "Currency" = creds, "PremiumCurrency" = gold; costs also by the server's names "tickets",
+/// "creds", "gold"), the player's gear rating, medal counts, equipping the character models, and
+/// setting up a level by name.
 /// </summary>
 public static class GameLogicFunctions
 {
@@ -107,7 +108,8 @@ public static class GameLogicFunctions
 
 	/// <summary>
 	/// Gives currencies as GiveCurrency does; other entries are boosts (by boost key or by the
-	/// wargear the boost stands for) or gear, which goes to the inventory as owned.
+	/// wargear the boost stands for) or gear, which goes to the inventory as owned; then saves
+	/// them, and the rule counts that offered them (the map's visits), so a quit keeps both.
 	/// </summary>
 	public static void GiveRewards(KeyValueData data, bool capTickets)
 	{
@@ -160,6 +162,8 @@ public static class GameLogicFunctions
 				Debug.LogError("GiveRewards: unknown reward " + kv.key);
 			}
 		}
+		Singleton<GameManager>.Instance.SavedData.SavePlayerData();
+		RulesEventsTracker.Instance.ExportData();
 	}
 
 	/// <summary>
@@ -181,18 +185,21 @@ public static class GameLogicFunctions
 			switch (kv.key)
 			{
 			case GameConst.CurrencyTypes.TICKET:
+			case GameConst.GlobalChallengeItems.TICKETS:
 				if (player.ticketCount < quantity)
 				{
 					fails.Add(CostFailType.Not_Enough_Tickets);
 				}
 				break;
 			case GameConst.CurrencyTypes.CURRENCY:
+			case GameConst.GlobalChallengeItems.CREDS:
 				if (player.loot < quantity)
 				{
 					fails.Add(CostFailType.Not_Enough_Credits);
 				}
 				break;
 			case GameConst.CurrencyTypes.PREMIUM_CURRENCY:
+			case GameConst.GlobalChallengeItems.GOLD:
 				if (player.premiumCurrency < quantity)
 				{
 					fails.Add(CostFailType.Not_Enough_Gold);
@@ -218,6 +225,7 @@ public static class GameLogicFunctions
 			switch (kv.key)
 			{
 			case GameConst.CurrencyTypes.TICKET:
+			case GameConst.GlobalChallengeItems.TICKETS:
 				// Spending from a full stock starts the refill clock.
 				if (player.ticketCount >= player.maxTicketCount)
 				{
@@ -226,9 +234,11 @@ public static class GameLogicFunctions
 				player.ticketCount -= quantity;
 				break;
 			case GameConst.CurrencyTypes.CURRENCY:
+			case GameConst.GlobalChallengeItems.CREDS:
 				player.loot -= quantity;
 				break;
 			case GameConst.CurrencyTypes.PREMIUM_CURRENCY:
+			case GameConst.GlobalChallengeItems.GOLD:
 				player.premiumCurrency -= quantity;
 				break;
 			}
