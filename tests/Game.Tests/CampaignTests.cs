@@ -77,6 +77,27 @@ public class CampaignTests
 	}
 
 	[Fact]
+	public void TheLastCallSellsWaxForGoldOrOffersGoldThatCanBeDeclined()
+	{
+		GameSession session = StartOnTheMap(NewDataDir());
+		Tutorial.TutorialManager.Instance.Unlock("Wax");
+		TapAndShow(session, "Map/Node1", 30);
+		Player.premiumCurrency = 30;
+		Assert.Contains("UI Root/Popups/last_call/ExtraInfo \"20\"", TapAndShow(session, "UI Root/RaceButton", 5));
+		Assert.Contains("UI Root/Popups/boost_confirmation/Description \"Wax x5\"", TapAndShow(session, "UI Root/Popups/last_call/OK", 2));
+		Assert.Equal(new[] { 10, 5 }, new[] { Player.premiumCurrency, Player.boosts["w"].Num });
+
+		Player.boosts["w"].Num = 0;
+		GameManager.Instance.SessionData.preRaceScreenSetupData.displayBoostPopup = true;
+		GameManager.Instance.SessionData.preRaceScreenSetupData.reminderCountdown = 0;
+		Assert.Contains("UI Root/Popups/last_call\n", TapAndShow(session, "UI Root/RaceButton", 5));
+		Assert.Contains("UI Root/Popups/instant_buy/Description \"A bag of gold\"", TapAndShow(session, "UI Root/Popups/last_call/OK", 5));
+		Assert.DoesNotContain("UI Root/Popups/instant_buy\n", TapAndShow(session, "UI Root/Popups/instant_buy/CANCEL", 2));
+		Assert.Equal(new[] { 10, 0 }, new[] { Player.premiumCurrency, Player.boosts["w"].Num });
+		session.Execute("quit");
+	}
+
+	[Fact]
 	public void NodesOpenInTurnAndAMedalGateSaysWhatItNeeds()
 	{
 		GameSession session = StartOnTheMap(NewDataDir());
