@@ -53,6 +53,7 @@ public class CampaignTests
 		Assert.Contains("UI Root/label_track_cost \"1\"", preRace);
 		Assert.Contains("UI Root/TimeToBeat/VALUE \"01:15.000\"", preRace);
 
+		Tutorial.TutorialManager.Instance.Unlock("Wax");
 		session.Execute("tap UI Root/WaxToggleButton");
 		Assert.StartsWith("scene prototype_level\n", TapAndShow(session, "UI Root/RaceButton", 30));
 		Assert.Equal(3, Player.boosts["w"].Num);
