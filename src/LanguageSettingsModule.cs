@@ -154,13 +154,8 @@ public class LanguageSettingsModule : ModuleContext {
 		currentLanguageID = languageID;
 
 		LanguageText languageText = LanguageSwitcherManager.Instance.EnabledLanguages[currentLanguageID];
-		// The choice is only saved and applied when it is not English. Selecting English leaves
-		// both the stored "Language" and the active language as they were.
-		if(languageText != LanguageText.English)
-		{
-			PlayerPrefs.SetInt("Language", currentLanguageID);
-			LanguageSwitcherManager.Instance.OnSelectLanguage(languageText);
-		}
+		PlayerPrefs.SetInt("Language", currentLanguageID);
+		LanguageSwitcherManager.Instance.OnSelectLanguage(languageText);
 		
 		if(settingsController != null)
 		{
