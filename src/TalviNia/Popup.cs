@@ -42,6 +42,23 @@ namespace TalviNia
 			{
 				UIEventListener.Get(Close.gameObject).onClick += OnCloseClicked;
 			}
+			LocManager.Instance.RegisterOnUpdateDelegate(OnLanguageChanged);
+		}
+
+		public void OnDestroy()
+		{
+			LocManager.Instance.DeregisterOnUpdateDelegate(OnLanguageChanged);
+		}
+
+		/// <summary>
+		/// A rules popup's title follows a change of language.
+		/// </summary>
+		private void OnLanguageChanged()
+		{
+			if (Title != null && locTitleId.Length > 0)
+			{
+				Title.text = new LocString(locTitleId, Title.text).text;
+			}
 		}
 
 		public void Update()

@@ -74,13 +74,21 @@ public class FrontMenuTests
 		string shown = Run(session, "tap " + Options + "Language/Right", "show");
 		Assert.Contains(Options + "Music/Name \"Musique\"", shown);
 		Assert.Contains(Options + "Music/Value \"Activé\"", shown);
+		Assert.Contains(Options + "Title \"Opzioni\"", Run(session, "tap " + Options + "Language/Right", "show"));
 		Run(session, "tap " + Options + "CLOSE", "frames 2", "quit");
 
 		session = StartWithOptions(dataDir);
-		Assert.Equal(LanguageText.Français, LanguageSwitcherManager.Instance.EnabledLanguages[PlayerPrefs.GetInt("Language")]);
+		Assert.Equal(LanguageText.Italiano, LanguageSwitcherManager.Instance.EnabledLanguages[PlayerPrefs.GetInt("Language")]);
 		shown = session.Execute("show");
-		Assert.Contains(Options + "Music/Name \"Musique\"", shown);
-		Assert.Contains("UI Root/GoRacePanel/StartTutorialButton/Label \"Commencer le tutoriel\"", shown);
+		Assert.Contains(Options + "Title \"Opzioni\"", shown);
+		Assert.Contains("UI Root/GoRacePanel/StartTutorialButton/Label \"Inizia il tutorial\"", shown);
+		shown = Run(session, "tap " + Options + "Language/Left", "tap " + Options + "Language/Left", "show");
+		Assert.Contains(Options + "Music/Name \"Music\"", shown);
+		Assert.Contains(Options + "Title \"Options\"", shown);
+		Run(session, "tap " + Options + "CLOSE", "frames 2", "quit");
+
+		session = StartWithOptions(dataDir);
+		Assert.Contains("UI Root/GoRacePanel/StartTutorialButton/Label \"Start the tutorial\"", session.Execute("show"));
 		session.Quit();
 	}
 
