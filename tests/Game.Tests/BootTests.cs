@@ -1,10 +1,8 @@
 using System.Collections.Generic;
 using PelreTor;
-using Player;
 using UnityEngine;
 using UnityEngine.Headless;
 using Xunit;
-using static TestSupport;
 
 public class BootTests
 {

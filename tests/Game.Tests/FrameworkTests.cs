@@ -4,7 +4,6 @@ using System.Text;
 using Player;
 using TalviNia;
 using UnityEngine;
-using UnityEngine.Headless;
 using Xunit;
 using static TestSupport;
 
