@@ -4,7 +4,7 @@ using SocialWrapper;
 
 /// <summary>
 /// One friend challenge, read from a server row (getchallenges, login). The details field ("cd")
-/// carries the challenge track's id.
+/// carries the challenge track's id; the challenger's ghost comes with it.
 /// </summary>
 public class ChallengeData
 {
@@ -15,6 +15,7 @@ public class ChallengeData
 	public int challengeGear;
 	public float challengeTime;
 	public bool matchedGear;
+	public string ghostData;
 
 	public ChallengeData(Dictionary<string, object> row)
 	{
@@ -25,6 +26,7 @@ public class ChallengeData
 		challengeGear = Convert.ToInt32(row["Gear"]);
 		challengeTime = Convert.ToSingle(row["Time"]);
 		matchedGear = Convert.ToInt32(row["MatchGear"]) == 1;
+		ghostData = Convert.ToString(row["Ghost"]);
 	}
 
 	public static string SerializeChallengeDetails(int trackDataId)

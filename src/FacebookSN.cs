@@ -4,9 +4,10 @@ using SocialWrapper;
 using UnityEngine;
 
 /// <summary>
-/// Facebook sign-in, as a plain stand-in: it signs in one local player, who has no friends. The
-/// session is kept in PlayerPrefs, as the SDK keeps its own, so the player is still signed in at
-/// the next start until DoLogout.
+/// Facebook sign-in, as a plain stand-in: it signs in one local player, whose one friend who plays
+/// the game is the Google Play Games stand-in's local player (o:200001). The session is kept in
+/// PlayerPrefs, as the SDK keeps its own, so the player is still signed in at the next start until
+/// DoLogout.
 /// </summary>
 public class FacebookSN : MonoBehaviour, ISocialNetwork
 {
@@ -107,7 +108,16 @@ public class FacebookSN : MonoBehaviour, ISocialNetwork
 	public void RetrieveFriends(OnlineUserFactory onlineUserFactory)
 	{
 		if (m_status == SocialNetworkStatus.LOGGED_IN_WITH_ACCESS && FriendListReady != null)
-			FriendListReady(this, new Dictionary<string, OnlineUser>(), new Dictionary<string, object>());
+		{
+			// The Google Play Games stand-in's local player, a friend who plays the game.
+			OnlineUser friend = onlineUserFactory();
+			friend.socialID = "o:200001";
+			friend.username = "Local Player";
+			friend.FriendType = OnlineUser.eFriendType.SocialOnly;
+			Dictionary<string, OnlineUser> friends = new Dictionary<string, OnlineUser>();
+			friends[friend.socialID] = friend;
+			FriendListReady(this, friends, new Dictionary<string, object>());
+		}
 	}
 
 	public void DoLogout()

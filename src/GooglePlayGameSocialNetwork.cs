@@ -4,9 +4,10 @@ using SocialWrapper;
 using UnityEngine;
 
 /// <summary>
-/// Google Play Games sign-in, as a plain stand-in: it signs in one local player, who has no
-/// friends, and logs the achievements reported and shown. The session is kept in PlayerPrefs, as
-/// the service keeps its own, so the player is still signed in at the next start until DoLogout.
+/// Google Play Games sign-in, as a plain stand-in: it signs in one local player, whose one friend
+/// who plays the game is the Facebook stand-in's local player (f:100001), and logs the achievements
+/// reported and shown. The session is kept in PlayerPrefs, as the service keeps its own, so the
+/// player is still signed in at the next start until DoLogout.
 /// </summary>
 public class GooglePlayGameSocialNetwork : ISocialNetwork
 {
@@ -106,7 +107,16 @@ public class GooglePlayGameSocialNetwork : ISocialNetwork
 	public void RetrieveFriends(OnlineUserFactory onlineUserFactory)
 	{
 		if (m_status == SocialNetworkStatus.LOGGED_IN_WITH_ACCESS && FriendListReady != null)
-			FriendListReady(this, new Dictionary<string, OnlineUser>(), new Dictionary<string, object>());
+		{
+			// The Facebook stand-in's local player, a friend who plays the game.
+			OnlineUser friend = onlineUserFactory();
+			friend.socialID = "f:100001";
+			friend.username = "Local Player";
+			friend.FriendType = OnlineUser.eFriendType.SocialOnly;
+			Dictionary<string, OnlineUser> friends = new Dictionary<string, OnlineUser>();
+			friends[friend.socialID] = friend;
+			FriendListReady(this, friends, new Dictionary<string, object>());
+		}
 	}
 
 	public void DoLogout()

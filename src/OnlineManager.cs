@@ -577,6 +577,7 @@ public class OnlineManager : Singleton<OnlineManager>
 		mFriends.Clear();
 		mUserRawData = null;
 		mFriendRawData = null;
+		mPrimarySocialNetworkID = null;
 	}
 
 	public virtual void CallLoginCommand(ISocialNetwork me, Dictionary<string, string> additionalFields)
