@@ -224,4 +224,53 @@ public class OnlineTests
 		}
 		Environment.SetEnvironmentVariable("GAME_SERVER_URL", null);
 	}
+	[Fact]
+	public void AReceivedFriendChallengeIsTakenUpFromTheListAndItsWinPaysOnceThenARematchIsSent()
+	{
+		using (Server server = new Server())
+		{
+			// The friend's side goes straight to the server: a DNF on track 1 with matched gear.
+			string ghost = "{\"versionInfo\":{\"version\":1},\"saveObject\":{\"versionNumber\":6,\"GhostGear\":[\"skis_racer\",\"helmet_carbon\"]}}";
+			Post(server.Url, "c=login&uat=token&m=f:100001");
+			Post(server.Url, "c=challenge&m=f:100001&fsid=o:200001&cd=1&sc=999.999&gr=0&mg=1&g=" + Uri.EscapeDataString(ghost));
+
+			Environment.SetEnvironmentVariable("GAME_SERVER_URL", server.Url);
+			GameSession session = new GameSession(NewDataDir());
+			Run(session, "frames 600", "tap GooglePlayButton", "frames 60", "set DataDebugHelper.DataDebugHelper.m_openToTrackNum 10", "frames 60", "tap PlayButton", "frames 120");
+			Assert.Contains("INDICATOR_NUMBER \"1\"", Run(session, "show"));
+			string shown = Run(session, "tap UI Root/ChallengesButton", "frames 60", "show");
+			Assert.Contains("Grid/0/STATUS \"Challenge Received\"", shown);
+
+			shown = Run(session, "tap UI Root/Challenges/ScrollView/Grid/0", "frames 60", "show");
+			Assert.Contains("UI Root/Title \"Challenge Accepted\"", shown);
+			Assert.Contains("UI Root/Player2/TIME \"DNF\"", shown);
+			Assert.Equal(new[] { "skis_racer", "helmet_carbon" }, GameManager.Instance.SessionData.InventoryPlayerObject.GetComponent<WargearManager>().EquipmentModule.GetEquipmentList());
+			Assert.Contains("\"Status\":\"Accepted\"", Post(server.Url, "c=getchallenges&m=o:200001"));
+
+			int loot = GameManager.Instance.SavedData.PersistentPlayerData.loot;
+			session.Execute("tap UI Root/Accepted/ActionButton");
+			RunUntil(session, () => Application.loadedLevelName == "prototype_level");
+			RunUntil(session, () => Application.loadedLevelName == "last_chance_screen");
+			shown = Run(session, "frames 30", "show");
+			Assert.Contains("UI Root/Title \"Challenge Results\"", shown);
+			Assert.Contains("\nUI Root/Winner\n", shown);
+			Assert.Equal(loot + 500, GameManager.Instance.SavedData.PersistentPlayerData.loot);
+
+			// A rematch: the friend and a track chosen make a new challenge, raced and sent with matched gear.
+			Run(session, "tap UI Root/RematchButton", "frames 60", "tap BackButton", "frames 60");
+			Assert.DoesNotContain("Grid/0", Run(session, "show"));
+			Assert.Equal("[]", Post(server.Url, "c=getchallenges&m=f:100001"));
+			Run(session, "tap CreateButton", "frames 60", "tap UI Root/Friends/ScrollView/Grid/0", "tap UI Root/Tracks/ScrollView/Grid/1", "frames 60");
+			Assert.Contains("UI Root/Title \"Challenge Created\"", Run(session, "tap UI Root/MatchRatings/Toggle", "show"));
+			session.Execute("tap UI Root/Created/ActionButton");
+			RunUntil(session, () => Application.loadedLevelName == "prototype_level");
+			RunUntil(session, () => Application.loadedLevelName == "last_chance_screen");
+			Assert.Contains("UI Root/Title \"Challenge Sent\"", Run(session, "frames 30", "show"));
+			Assert.Contains("\"OtherSocialID\":\"o:200001\",\"Details\":\"2\"", Post(server.Url, "c=getchallenges&m=f:100001"));
+			Assert.Contains("\"MatchGear\":1", Post(server.Url, "c=getchallenges&m=f:100001"));
+			Assert.Equal(loot + 500, GameManager.Instance.SavedData.PersistentPlayerData.loot);
+			session.Quit();
+		}
+		Environment.SetEnvironmentVariable("GAME_SERVER_URL", null);
+	}
 }
