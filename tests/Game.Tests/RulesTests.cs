@@ -21,6 +21,9 @@ public class RulesTests
 		Application.RegisterLogCallback((text, stack, type) => { if (type != LogType.Log) m_errors.Add(text); });
 		RulesManager.instance = new RulesManager();
 		RulesSystemCallbacks.Init();
+		// Popups read their text through the localisation, which the game's loader creates first.
+		LocManager.Create();
+		LocManager.Instance.Initialize();
 		IEnumerator reading = RulesManager.Instance().ReadXMLFileCoroutine("Data/files.xml", new XMLReader());
 		while (reading.MoveNext())
 		{
