@@ -224,6 +224,7 @@ public class OnlineTests
 		}
 		Environment.SetEnvironmentVariable("GAME_SERVER_URL", null);
 	}
+
 	[Fact]
 	public void AReceivedFriendChallengeIsTakenUpFromTheListAndItsWinPaysOnceThenARematchIsSent()
 	{
@@ -266,8 +267,9 @@ public class OnlineTests
 			RunUntil(session, () => Application.loadedLevelName == "prototype_level");
 			RunUntil(session, () => Application.loadedLevelName == "last_chance_screen");
 			Assert.Contains("UI Root/Title \"Challenge Sent\"", Run(session, "frames 30", "show"));
-			Assert.Contains("\"OtherSocialID\":\"o:200001\",\"Details\":\"2\"", Post(server.Url, "c=getchallenges&m=f:100001"));
-			Assert.Contains("\"MatchGear\":1", Post(server.Url, "c=getchallenges&m=f:100001"));
+			string received = Post(server.Url, "c=getchallenges&m=f:100001");
+			Assert.Contains("\"OtherSocialID\":\"o:200001\",\"Details\":\"2\"", received);
+			Assert.Contains("\"MatchGear\":1", received);
 			Assert.Equal(loot + 500, GameManager.Instance.SavedData.PersistentPlayerData.loot);
 			session.Quit();
 		}
