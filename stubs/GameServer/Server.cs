@@ -31,6 +31,8 @@ namespace GameServer
 		// Every social ID, primary or alias, points at its account.
 		private readonly Dictionary<string, Account> m_accounts = new Dictionary<string, Account>();
 		private readonly List<FriendChallenge> m_challenges = new List<FriendChallenge>();
+		// Challenges closed with the challenged friend's win, each claimable once.
+		private readonly HashSet<int> m_wonChallenges = new HashSet<int>();
 		private readonly List<GlobalChallenge> m_globalChallenges = new List<GlobalChallenge>();
 
 		/// <summary>The command URL, http://127.0.0.1:PORT/command.php.</summary>
@@ -275,20 +277,21 @@ namespace GameServer
 					return Row("ChallengeID", challenge.ChallengeID);
 				case "getchallenges":
 					return ChallengeRows(player);
+				case "claimchallengereward":
+					return m_wonChallenges.Remove(Integer(form, "cid")) ? done : null;
 				case "acceptchallenge":
 				case "setchallengedetails":
-				case "claimchallengereward":
 				case "rejectchallenge":
 				case "withdrawchallenge":
 				case "clearchallenges":
 					FriendChallenge found = m_challenges.Find(c => c.ChallengeID == Integer(form, "cid"));
 					if (found == null)
-						return command == "claimchallengereward" ? null : done;
+						return done;
 					if (command == "acceptchallenge")
 						found.Accepted = true;
 					else if (command == "setchallengedetails")
 						found.Details = Field(form, "cd");
-					else if (command != "claimchallengereward")
+					else
 						m_challenges.Remove(found);
 					return done;
 				case "globalchallengescore":
@@ -398,6 +401,8 @@ namespace GameServer
 			WinLoss(player, challenge.Challenger)[won ? 0 : 1]++;
 			WinLoss(challenger, challenge.Challengee)[won ? 1 : 0]++;
 			m_challenges.Remove(challenge);
+			if (won)
+				m_wonChallenges.Add(challengeID);
 		}
 
 		private static int[] WinLoss(Account player, string friend)
