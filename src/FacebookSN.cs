@@ -108,16 +108,21 @@ public class FacebookSN : MonoBehaviour, ISocialNetwork
 	public void RetrieveFriends(OnlineUserFactory onlineUserFactory)
 	{
 		if (m_status == SocialNetworkStatus.LOGGED_IN_WITH_ACCESS && FriendListReady != null)
-		{
-			// The Google Play Games stand-in's local player, a friend who plays the game.
-			OnlineUser friend = onlineUserFactory();
-			friend.socialID = "o:200001";
-			friend.username = "Local Player";
-			friend.FriendType = OnlineUser.eFriendType.SocialOnly;
-			Dictionary<string, OnlineUser> friends = new Dictionary<string, OnlineUser>();
-			friends[friend.socialID] = friend;
-			FriendListReady(this, friends, new Dictionary<string, object>());
-		}
+			FriendListReady(this, LocalFriend(onlineUserFactory, "o:200001"), new Dictionary<string, object>());
+	}
+
+	/// <summary>
+	/// The other sign-in stand-in's local player, as a friend who plays the game; both stand-ins report theirs.
+	/// </summary>
+	public static Dictionary<string, OnlineUser> LocalFriend(OnlineUserFactory onlineUserFactory, string socialID)
+	{
+		OnlineUser friend = onlineUserFactory();
+		friend.socialID = socialID;
+		friend.username = "Local Player";
+		friend.FriendType = OnlineUser.eFriendType.SocialOnly;
+		Dictionary<string, OnlineUser> friends = new Dictionary<string, OnlineUser>();
+		friends[friend.socialID] = friend;
+		return friends;
 	}
 
 	public void DoLogout()

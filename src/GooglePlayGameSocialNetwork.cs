@@ -107,16 +107,7 @@ public class GooglePlayGameSocialNetwork : ISocialNetwork
 	public void RetrieveFriends(OnlineUserFactory onlineUserFactory)
 	{
 		if (m_status == SocialNetworkStatus.LOGGED_IN_WITH_ACCESS && FriendListReady != null)
-		{
-			// The Facebook stand-in's local player, a friend who plays the game.
-			OnlineUser friend = onlineUserFactory();
-			friend.socialID = "f:100001";
-			friend.username = "Local Player";
-			friend.FriendType = OnlineUser.eFriendType.SocialOnly;
-			Dictionary<string, OnlineUser> friends = new Dictionary<string, OnlineUser>();
-			friends[friend.socialID] = friend;
-			FriendListReady(this, friends, new Dictionary<string, object>());
-		}
+			FriendListReady(this, FacebookSN.LocalFriend(onlineUserFactory, "f:100001"), new Dictionary<string, object>());
 	}
 
 	public void DoLogout()
