@@ -65,14 +65,9 @@ public class FriendChallengesScreenContext : ScreenContext
 		}
 
 		SessionData.FriendChallengeData data = new SessionData.FriendChallengeData();
-		data.challengeID = challenge.challengeID;
+		data.ReadChallenge( challenge );
 		data.user1.user = (BRADALINOnlineUser)BRADALINOnlineManager.BRADALINInstance.User;
 		data.user1.rating = data.user1.user.Rating;
-		data.user2.user = (BRADALINOnlineUser)BRADALINOnlineManager.BRADALINInstance.Friends[challenge.otherSocialID];
-		data.user2.rating = challenge.challengeGear;
-		data.user2.time = challenge.challengeTime;
-		data.trackSelected = Rules.RulesManager.Instance().GetByID<Rules.ChallengeTracks.TrackData>( challenge.challengeTrackID );
-		data.matchGear = challenge.matchedGear;
 		data.ghostData = challenge.ghostData;
 		data.screenContext = LastChanceScreenContext.Context.Accepted;
 		m_gameManager.SessionData.friendChallengeData = data;

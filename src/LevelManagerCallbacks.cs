@@ -817,13 +817,8 @@ public class LevelManagerCallbacks : CommonLevelManagerCallbacks
 					// This expects the incoming challenge and the friend to exist in the online
 					// lists. If no challenge matches, incomingChallenge is null and this line
 					// throws.
-					BRADALINOnlineUser friendUser = (BRADALINOnlineUser)BRADALINOnlineManager.BRADALINInstance.Friends[Convert.ToString(incomingChallenge.otherSocialID)];
-					friendChallengeData.user2.user = friendUser;
-					friendChallengeData.user2.rating = incomingChallenge.challengeGear;
-					friendChallengeData.user2.time = incomingChallenge.challengeTime;
-					friendChallengeData.challengeID = incomingChallenge.challengeID;
-					friendChallengeData.trackSelected = RulesManager.Instance().GetByID<Rules.ChallengeTracks.TrackData>(incomingChallenge.challengeTrackID);
-					friendChallengeData.matchGear = incomingChallenge.matchedGear;
+					friendChallengeData.ReadChallenge(incomingChallenge);
+					BRADALINOnlineUser friendUser = friendChallengeData.user2.user;
 
 					// Lower time wins. A tie goes to the friend.
 					if (friendChallengeData.user1.time.Value < friendChallengeData.user2.time.Value)

@@ -481,6 +481,19 @@ public class SessionData
         public bool claimReward = false;
         public bool errorSending = false;
 
+        /// <summary>
+        /// Reads a challenge from the server's list: its ID, the friend with the gear and time raced,
+        /// the track and whether gear is matched. The friend must be in the player's Friends.
+        /// </summary>
+        public void ReadChallenge(ChallengeData challenge)
+        {
+            challengeID = challenge.challengeID;
+            user2.user = (BRADALINOnlineUser)BRADALINOnlineManager.BRADALINInstance.Friends[challenge.otherSocialID];
+            user2.rating = challenge.challengeGear;
+            user2.time = challenge.challengeTime;
+            trackSelected = Rules.RulesManager.Instance().GetByID<Rules.ChallengeTracks.TrackData>(challenge.challengeTrackID);
+            matchGear = challenge.matchedGear;
+        }
     }    
 
     /// <summary>
