@@ -346,12 +346,15 @@ namespace Audio
 		
 				public void StopSoundAlter( SoundAlterInstance alterInstance )
 				{
+						if ( !m_activeSoundAlters.Remove( alterInstance ) )
+						{
+								return;
+						}
 						alterInstance.Stop();
 						alterInstance.ResetInstance();
 						m_activeSoundAltersCount--;
-						m_activeSoundAlters.Remove( alterInstance );
 		
-						foreach ( string tag in alterInstance.Definition.tags )
+						foreach ( string tag in alterInstance.Definition.affectedTags )
 						{
 								if ( m_soundAltersByTags.ContainsKey( tag ) )
 								{
