@@ -123,6 +123,7 @@ public class CharacterManager : EntityComponent
         {
             GameObject.Destroy(m_model);
         }
+        m_boneCache.Clear();
 
         m_model = new GameObject();
         m_model.transform.position = this.transform.position;
@@ -268,11 +269,11 @@ public class CharacterManager : EntityComponent
 
                     var instantiatedObject = UnityEngine.Object.Instantiate(gameObject) as GameObject;
 
+                    gameObjectArray.Add(instantiatedObject);
                     SkinnedMeshRenderer renderer = instantiatedObject.GetComponentInChildren<SkinnedMeshRenderer>();
                     if (renderer != null)
                     {
                         skinnedMeshRendererArray.Add(renderer);
-                        gameObjectArray.Add(instantiatedObject);
                     }
 
                     if (string.IsNullOrEmpty(modelData.texture)) { continue; }
@@ -327,17 +328,20 @@ public class CharacterManager : EntityComponent
                     Debug.Log("WARNING: texture atlas is null");
                 }
 
-                //Destroy the instantiated meshes
-                foreach (GameObject go in gameObjectArray)
-                {
-                    GameObject.Destroy(go);
-                }
                 AssetManager.Instance.UnloadAll();
             }
         }
         catch (Exception e)
         {
             Debug.LogError("BuildCombinedModels failed due to: " + e);
+        }
+        finally
+        {
+            //Destroy the instantiated meshes
+            foreach (GameObject go in gameObjectArray)
+            {
+                GameObject.Destroy(go);
+            }
         }
     }
 
