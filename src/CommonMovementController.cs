@@ -136,8 +136,9 @@ public class CommonMovementController : EntityComponent
         m_gravity = m_objectDefinition.weight;
         m_constantForwardSpeed = m_objectDefinition.speed;
         m_maxDistance = m_objectDefinition.distance;
-        // For -1 or infinity, m_maxDistanceSqr keeps whatever value it already had. Otherwise a
+        // For -1 or infinity, m_maxDistanceSqr is infinity. Otherwise a
         // distance of 20 gives 400.
+        m_maxDistanceSqr = float.PositiveInfinity;
         if (m_maxDistance != -1.0f && m_maxDistance != float.PositiveInfinity)
         {
             m_maxDistanceSqr = m_maxDistance * m_maxDistance;
