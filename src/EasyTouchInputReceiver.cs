@@ -20,10 +20,11 @@ public class EasyTouchInputReceiver : Singleton<EasyTouchInputReceiver>
 	GameObject m_easyTouch; // a reference to a real scene object so we can delete the whole shebang manually (when destroyed)
 	private bool enabled = true;
 	/// <summary>
-	/// Shared by all delayed changes: starting a second delay resets the count, and both coroutines
-	/// count it down together.
+	/// Not used by the delayed changes: each counts down its own frames, and only the latest
+	/// request applies its state.
 	/// </summary>
 	float m_frameCount = 0;
+	int m_requestId = 0;
 
 	public void DisableInput(int frameDelay = 0) {
 		if (frameDelay == 0) {
@@ -54,12 +55,14 @@ public class EasyTouchInputReceiver : Singleton<EasyTouchInputReceiver>
 	/// state after two frames.
 	/// </summary>
 	public IEnumerator DelayedChangeInputStatus(int frameDelay, bool status) {
-		m_frameCount = frameDelay;
-		while (m_frameCount > 0) {
-			m_frameCount--;
+		int request = ++m_requestId;
+		while (frameDelay > 0) {
+			frameDelay--;
 			yield return new WaitForEndOfFrame();
 		}
-		enabled = status;
+		if (request == m_requestId) {
+			enabled = status;
+		}
 		yield return null;
 	}
 
@@ -115,7 +118,8 @@ public class EasyTouchInputReceiver : Singleton<EasyTouchInputReceiver>
 
 	void UnsubscribeEvent()
 	{  
-		// On_TouchStart is subscribed in OnEnable but never removed here.
+		// Removes every handler subscribed in OnEnable.
+		EasyTouch.On_TouchStart -= On_TouchStart;
 		EasyTouch.On_SwipeEnd -= On_SwipeEnd;
 		EasyTouch.On_Swipe -= On_Swipe;
 		EasyTouch.On_SimpleTap -= On_SimpleTap;
