@@ -319,12 +319,16 @@ public class GameLoader : MonoBehaviour
 			// The saved value is an index into EnabledLanguages. If that list shrinks, an old
 			// index can go out of range.
 			LanguageText savedLanguageText = LanguageSwitcherManager.Instance.EnabledLanguages[savedLanguageIndex];
-			// With Automatic saved, the system language is not reapplied here and the English set
-			// in Awake remains.
+			// With Automatic saved, the system language is applied again here.
 			if(savedLanguageText != LanguageText.Automatic)
 			{
 				LanguageSwitcherManager.Instance.OnSelectLanguage(savedLanguageText);
 				SetLanguageFont( savedLanguageText );
+			}
+			else
+			{
+				LanguageText systemLanguageText = LanguageSwitcherManager.Instance.OnSelectLanguage( Application.systemLanguage );
+				SetLanguageFont( systemLanguageText );
 			}
 		}
 		else
