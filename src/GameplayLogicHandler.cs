@@ -484,12 +484,14 @@ public class GameplayLogicHandler : MonoBehaviour
                 out animType,
                 out postActionState);
 	
-            // Spends through CanSummonUllr rules but does not decrement PerfectRunBoosts; in
+            // Spends through CanSummonUllr rules and uses one PerfectRunBoosts outside tutorial mode; in
             // tutorial mode it re-grades at 100 with no feedback.
             if (CanSummonUllr() && speedPenalty != 0)
             {
                 if (!m_tutorialMode)
                 {
+                    PerfectRunBoosts -= 1;
+
                     // check if we should fire the feedback popup for the player
                     if (gameObject == Singleton<LevelManager>.Instance.MainPlayer)
                     {

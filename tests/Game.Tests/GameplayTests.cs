@@ -112,6 +112,19 @@ public class GameplayTests
 		m_session.Quit();
 	}
 
+	[Fact]
+	public void AMissedStartBoostForgivenByAPerfectRunBoostSpendsIt()
+	{
+		StartCampaignRace();
+		GameplayLogicHandler handler = LevelManager.Instance.MainPlayer.GetComponent<GameplayLogicHandler>();
+		handler.PerfectRunBoosts = 1;
+		m_session.Execute("touch");
+		float startBoost = GameObject.Find("Seg1/StartBoost").GetComponent<EventNode>().dist;
+		RunUntil(m_session, () => Distance() > startBoost + 5f);
+		Assert.Equal(0, handler.PerfectRunBoosts);
+		m_session.Quit();
+	}
+
 	/// <summary>
 	/// Shows level_results_screen for a race on ForgeWorld's first node that won all three medals
 	/// (new ones or not) with a perfect run of five actions, as the race leaves its results.
