@@ -138,6 +138,7 @@ public class GhostController : MonoBehaviour
 		{
 			m_movementController.EnableMovementController();
 			m_mainPlayerStatTracker.ResetTimeScore( m_renableMovementTime );
+			m_renableMovementTime = float.MaxValue;
 		}
 
 		ProcessGhostTransparency();
@@ -262,12 +263,14 @@ public class GhostController : MonoBehaviour
 			}
 
 			m_ghostColor.a = alpha;
-			m_ghostRenderer.material.SetColor( "_Color", m_ghostColor );
+			foreach(Material mat in m_ghostRenderer.materials)
+				mat.SetColor( "_Color", m_ghostColor );
 		}
 		else
 		{
 			m_ghostColor.a = 0.0f;
-			m_ghostRenderer.material.SetColor( "_Color", m_ghostColor );
+			foreach(Material mat in m_ghostRenderer.materials)
+				mat.SetColor( "_Color", m_ghostColor );
 		}
 	}
 
