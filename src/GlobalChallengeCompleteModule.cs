@@ -66,19 +66,21 @@ public class GlobalChallengeCompleteModule : ModuleContext
         UserStandingData personalData = null;
         OnlineUser playerUser = new OnlineUser();
         playerUser.username = playerData.name;
-        // Assumes some reward range covers the player's position; a null reward throws on the next
-        // line.
+        // A position that no reward range covers gets no placement reward.
         GlobalChallengeData.GlobalChallengeReward reward = FindRewardForPosition(globalChallengeData, playerData.position);
-        var magicDict = new Dictionary<string, string>() { { reward.itemName, reward.itemQuantity.ToString() } };
+        var magicDict = reward != null ? new Dictionary<string, string>() { { reward.itemName, reward.itemQuantity.ToString() } } : new Dictionary<string, string>();
         personalData = new UserStandingData(playerData.position, playerUser, playerData.time, magicDict);
-        // Dictionary.Add throws if the participation reward below has the same item name as the
-        // placement reward.
-        _cachedRewards.Add(reward.itemName, reward.itemQuantity);
+        // The participation reward below is added to this entry when it has the same item name as
+        // the placement reward.
+        if (reward != null)
+        {
+            _cachedRewards.Add(reward.itemName, reward.itemQuantity);
+        }
         
-        // Fixed at three slots; a leaderboard longer than three overflows the array, and empty
+        // Fixed at three slots; entries past the third are skipped, and empty
         // slots stay null, which hides those modules.
         UserStandingData[] standingsData = new UserStandingData[3];
-        for (int i = 0, count = leaderboardData.Length; i < count; ++i)
+        for (int i = 0, count = Math.Min(leaderboardData.Length, standingsData.Length); i < count; ++i)
         {
             OnlineUser user = new OnlineUser();
             user.username = leaderboardData[i].name;
@@ -88,7 +90,9 @@ public class GlobalChallengeCompleteModule : ModuleContext
             standingsData[i] = new UserStandingData(i + 1, user, leaderboardData[i].time, magicDict);
         }
 
-        _cachedRewards.Add(globalChallengeData.participationRewardItemName, globalChallengeData.participationRewardQuantity);
+        int participationQuantity;
+        _cachedRewards.TryGetValue(globalChallengeData.participationRewardItemName, out participationQuantity);
+        _cachedRewards[globalChallengeData.participationRewardItemName] = participationQuantity + globalChallengeData.participationRewardQuantity;
 
         // Rewards are granted and saved on screen start, before the player presses Claim; the
         // popups only display them.
