@@ -48,6 +48,7 @@ public class GlobalPreRaceScreen : ScreenContext
 	private bool m_ChallengeHasExpired = false;
 	private bool m_isFinalHour = false;
 	private Rules.KeyValueData m_raceCosts;
+	private static int s_previousRacedGlobalChallengeID;
 
 	private List<ModuleContext> m_leaderboardItemContexts = new List<ModuleContext>();
 
@@ -478,6 +479,7 @@ public class GlobalPreRaceScreen : ScreenContext
 
 		// Send this messge off in case the challenge was terminated while someone was
 		// in the pre-race.
+		s_previousRacedGlobalChallengeID = m_gameManager.SavedData.PersistentPlayerData.lastRacedGlobalChallengeID;
 		BRADALINOnlineManager.BRADALINInstance.RequestPreviousGlobalChallengeData(RetrieveActiveGlobalChallengeCallback);
 
 		m_gameManager.SavedData.PersistentPlayerData.globalChallengeData.currentChallengeAttempts++;
@@ -507,8 +509,8 @@ public class GlobalPreRaceScreen : ScreenContext
 
 			GlobalChallengeData challengeData = Singleton<GameManager>.Instance.SessionData.globalChallengeData;
 			PlayerData pd = Singleton<GameManager>.Instance.SavedData.PersistentPlayerData;
-			if (pd.lastRacedGlobalChallengeID != challengeData.challengeID) {
-				if (Convert.ToInt32(data["ChallengeID"]) == pd.lastRacedGlobalChallengeID) {
+			if (s_previousRacedGlobalChallengeID != challengeData.challengeID) {
+				if (Convert.ToInt32(data["ChallengeID"]) == s_previousRacedGlobalChallengeID) {
 					pd.globalChallengeData.participationStreak++;
 				} else {
 					pd.globalChallengeData.participationStreak = 0;

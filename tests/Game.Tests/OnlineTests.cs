@@ -158,6 +158,7 @@ public class OnlineTests
 			Assert.Contains("LEADERBOARD_SELF/RANK \"2\"", shown);
 			Assert.Contains("Grid/0/NAME \"Rival\"", shown);
 			Assert.Equal(9, GameManager.Instance.SavedData.PersistentPlayerData.ticketCount);
+			Assert.Equal(1, GameManager.Instance.SavedData.PersistentPlayerData.globalChallengeData.participationCount);
 			int creds = GameManager.Instance.SavedData.PersistentPlayerData.loot;
 			session.Quit();
 			server.EndGlobalChallenge();
