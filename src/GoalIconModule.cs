@@ -39,8 +39,9 @@ public class GoalIconModule : ModuleContext
 
 	public void ShowUserAvatar(OnlineUser user)
 	{
-		// The avatar texture is not re-enabled here, so a medal shown earlier leaves it hidden.
+		// The avatar texture is re-enabled here, since a medal shown earlier hides it.
 		m_spriteController.HideAllSprites();
+		m_texture.enabled = true;
 		user.GetPicture(m_texture);
 	}
 }
