@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using TalviNia;
@@ -87,7 +88,7 @@ public class LevelManagerCallbacks : CommonLevelManagerCallbacks
 				// throws an index exception, and a part that is not a number throws a format
 				// exception.
 				var colourData = Singleton<LevelManager>.Instance.SceneDefinition.fogColor.Split(",".ToCharArray());
-				Color fogColor = new Color(Convert.ToSingle(colourData[0]), Convert.ToSingle(colourData[1]), Convert.ToSingle(colourData[2]), Convert.ToSingle(colourData[3]));
+				Color fogColor = new Color(Convert.ToSingle(colourData[0], CultureInfo.InvariantCulture), Convert.ToSingle(colourData[1], CultureInfo.InvariantCulture), Convert.ToSingle(colourData[2], CultureInfo.InvariantCulture), Convert.ToSingle(colourData[3], CultureInfo.InvariantCulture));
 				thisMaterial.SetColor("_FogColor", fogColor);
 			}
 		}
