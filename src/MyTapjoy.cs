@@ -43,18 +43,19 @@ public class MyTapjoy : Singleton<MyTapjoy>
 	#endregion
 	
 	void Start() {
+		TapjoySetting.SettingsContext wantedPlatform = Application.platform == RuntimePlatform.IPhonePlayer ? TapjoySetting.SettingsContext.IOS : TapjoySetting.SettingsContext.ANDROID;
 		foreach(TapjoySetting setting in tapjoySettings)
 		{
-			// Only an ANDROID entry is ever chosen, even on iOS; the first match wins and later
-			// ANDROID entries are ignored.
-			if(setting.platform == TapjoySetting.SettingsContext.ANDROID)
+			// The entry for the running platform is chosen (ANDROID outside iOS); the first match
+			// wins and later entries for the same platform are ignored.
+			if(setting.platform == wantedPlatform)
 			{
 				currentSettings = setting;
 				break;
 			}
 		}
 		
-		// With no ANDROID entry the plugin is never connected, so connected stays false and
+		// With no entry for the running platform the plugin is never connected, so connected stays false and
 		// ActionComplete reports nothing.
 		if(currentSettings == null)
 		{
