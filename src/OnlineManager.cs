@@ -631,7 +631,7 @@ public class OnlineManager : Singleton<OnlineManager>
 
 			// Needs the alias map from AnalyzeIDs and a primary ID; a login that did not go
 			// through AnalyzeIDs has neither.
-			object[] ja = (object[])mAliasMaps[mPrimarySocialNetworkID];
+			object[] ja = string.IsNullOrEmpty(mPrimarySocialNetworkID) ? new object[0] : (object[])mAliasMaps[mPrimarySocialNetworkID];
 
 			mMyAliasList = ja.Length > 0 ? (Dictionary<string, System.Object>[])ja : new Dictionary<string, object>[0];
 
@@ -674,7 +674,7 @@ public class OnlineManager : Singleton<OnlineManager>
 				}
 			}
 
-			ISocialNetwork mainLogin = SelectSocialNetwork(mPrimarySocialNetworkID);
+			ISocialNetwork mainLogin = string.IsNullOrEmpty(mPrimarySocialNetworkID) ? null : SelectSocialNetwork(mPrimarySocialNetworkID);
 			if (mainLogin != null && mainLogin.Status != SocialNetworkStatus.LOGGED_IN_WITH_ACCESS)
 			{
 				StartCoroutine(mainLogin.DoLogin(this, mUser, Application.isEditor ? m_SocialNetworkAccessToken : string.Empty));
