@@ -333,9 +333,13 @@ public class RulesAffectCallbacks
 	
 	public class SHOW_HUD : Rules.IAffectCallback
     {
+		private static GameObject hudGameObject;
         public void Execute(object source, object target, float value, Rules.RuleContext context, Rules.Rule rule)
 		{
-			GameObject hudGameObject = GameObject.Find("HUD");
+			// The reference is kept so the HUD can be found again after it has been hidden.
+			if (hudGameObject == null) {
+				hudGameObject = GameObject.Find("HUD");
+			}
 			// Only an affectValue of exactly 1 shows the HUD; any other value, including 2, hides
 			// it.
 			if (rule.affectValue == 1) {
