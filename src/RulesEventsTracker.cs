@@ -29,12 +29,13 @@ public class RulesEventsTrackerPersistenData : PersistenceManager.IPersistentDat
 		{
 			if (dto.ContainsKey("versionNumber"))
 			{
-				versionNumber = System.Convert.ToSingle(dto["versionNumber"]);
+				float storedVersion = System.Convert.ToSingle(dto["versionNumber"]);
 
-				if (versionNumber != DataObjectVersions.EventDataVersion)
+				if (storedVersion != DataObjectVersions.EventDataVersion)
 				{
-					throw new PersistenceManager.OldVersionException(versionNumber, DataObjectVersions.EventDataVersion);
+					throw new PersistenceManager.OldVersionException(storedVersion, DataObjectVersions.EventDataVersion);
 				}
+				versionNumber = storedVersion;
 				if (dto.ContainsKey("eventsTableByScene"))
 				{
 					Dictionary<string, object> eventsTable = dto["eventsTableByScene"] as Dictionary<string, object>;
