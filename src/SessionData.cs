@@ -664,7 +664,7 @@ public class SessionData
                 {
                     string Title5 = LocManager.Instance.GetLocString("GearDeliveredNotificationTitle");
                     string Ticker5 = LocManager.Instance.GetLocString("GearDeliveredNotificationDesc");
-                    Data5.secondsFromNow = 30;
+                    Data5.secondsFromNow = TimeRemaingUntilDelivered;
                     Data5.title = GameTitle;
                     Data5.subtitle = Title5;
                     Data5.tickerText = Ticker5;

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using PelreTor;
 using Player;
@@ -201,6 +202,9 @@ public class CommerceTests
 		Run(session, "tap Button", "frames 30");
 		Assert.Equal(500, Player.loot);
 		Assert.Equal((int)CommonInventoryManager.InventoryStates.InDelivery, Owned("skis_carver").state);
+		List<LocalNotificationData> notifications = new List<LocalNotificationData>();
+		GameManager.Instance.SessionData.BRADALINAddNotifications(ref notifications);
+		Assert.InRange(notifications[notifications.Count - 1].secondsFromNow, 590, 600);
 
 		Owned("skis_carver").TimeToDeliverEnd = DateTime.Now.AddSeconds(-1);
 		Run(session, "frames 2");
