@@ -1,5 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
+using System.Globalization;
 
 /// <summary>
 /// Speed comes from a time-indexed table of slow and fast speeds in kph, loaded from a text
@@ -281,6 +282,10 @@ public class SpeedModel : EntityComponent
 		
 		m_totalPenaltyBlendTime = blendTime;
 		m_currentPenaltyBlendTime = blendTime;
+		if (blendTime <= 0.0f)
+		{
+			m_currentCurveTime = m_desiredCurveTime;
+		}
 	}
 
 	/// <summary>
@@ -428,9 +433,9 @@ public class SpeedModel : EntityComponent
 			}
 
 			float timeSample, slowSpeed, fastSpeed;
-			if (float.TryParse(tokens[0], out timeSample) &&
-				float.TryParse(tokens[1], out slowSpeed) &&
-				float.TryParse(tokens[2], out fastSpeed))
+			if (float.TryParse(tokens[0], NumberStyles.Float, CultureInfo.InvariantCulture, out timeSample) &&
+				float.TryParse(tokens[1], NumberStyles.Float, CultureInfo.InvariantCulture, out slowSpeed) &&
+				float.TryParse(tokens[2], NumberStyles.Float, CultureInfo.InvariantCulture, out fastSpeed))
 			{
 				// Times must strictly increase, because the range searches depend on sorted
 				// samples. Out-of-order lines are dropped.
