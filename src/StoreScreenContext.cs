@@ -577,9 +577,10 @@ public class StoreScreenContext : CommonInventoryCallbacks
 		//Filter out items not sold ingame
 		RemoveItem(RulesManager.instance.GetByName<Wargear>("season_open_sale"), wargearList, items);
 
-		// Sorting reorders wargearList only, while items keeps its order. Entries are matched by
+		// Sorting reorders wargearList, and items is then put in the same order. Entries are matched by
 		// index afterwards.
 		SortWargearList(wargearList, m_manager.GetCateogryWargearList());
+		MatchItemOrder(wargearList, items);
 		
 		int i = 0;
 		foreach(CommonInventoryManager.ItemStatus itemStatus in items)
@@ -628,6 +629,23 @@ public class StoreScreenContext : CommonInventoryCallbacks
 	public void SortWargearList(List<Wargear> wargearList, string category)
 	{
 		WargearSorter.Sort(wargearList, WargearSorter.SortType.AscendingValue);
+	}
+
+	private void MatchItemOrder(List<Wargear> wargearList, List<CommonInventoryManager.ItemStatus> items)
+	{
+		List<CommonInventoryManager.ItemStatus> ordered = new List<CommonInventoryManager.ItemStatus>(items.Count);
+		foreach (Wargear gear in wargearList)
+		{
+			int index = items.FindIndex(s => s.name.Equals(gear.name));
+			if (index >= 0)
+			{
+				ordered.Add(items[index]);
+				items.RemoveAt(index);
+			}
+		}
+		ordered.AddRange(items);
+		items.Clear();
+		items.AddRange(ordered);
 	}
 
 	/// <summary>
