@@ -192,7 +192,6 @@ public class SwrveAnalyticsWrapper : Singleton< SwrveAnalyticsWrapper >
 		{
 			_swrvComponent.Init(_swrvComponent.GameId, _swrvComponent.ApiKey, userID, _swrvComponent.AppStore);
 			_swrvComponent.SessionStart();
-			bSendSwrveQueuedEvents = true;
 		}
 
 		settings = null;
@@ -223,10 +222,13 @@ public class SwrveAnalyticsWrapper : Singleton< SwrveAnalyticsWrapper >
 		{
 			_swrvComponent2.Init(_swrvComponent2.GameId, _swrvComponent2.ApiKey, userID, _swrvComponent2.AppStore);
 			_swrvComponent2.SessionStart();
-			bSendSwrveQueuedEvents2 = true;
 		}
         _userID = userID;
         _isSwrveInitialized = true;
+		if (_swrvComponent.InitialiseOnStart == false)
+			bSendSwrveQueuedEvents = true;
+		if (_swrvComponent2.InitialiseOnStart == false)
+			bSendSwrveQueuedEvents2 = true;
 	}
 
     /// <summary>
