@@ -126,7 +126,9 @@ namespace TalviNia
 				if (popup == null) {
 					historyIndex = -1;
 					popup = PopupManager.Instance.GetPopupHistory(0);
-					popup.delaytime = 0;
+					if (popup != null) {
+						popup.delaytime = 0;
+					}
 				}
 				activatePopupHistory = false;
 			} else {
