@@ -75,9 +75,8 @@ namespace Tutorial
 
                 if (persistedData.ContainsKey("unlocks"))
                 {
-                    // If the deserializer gives anything other than an int[], such as an object[],
-                    // the cast yields null and the saved unlocks are dropped without an error.
-                    int[] unlocks = persistedData["unlocks"] as int[];
+                    // Accepts any list the deserializer gives, such as an int[] or an object[].
+                    System.Collections.IEnumerable unlocks = persistedData["unlocks"] as System.Collections.IEnumerable;
 
                     if (unlocks != null)
                     {
