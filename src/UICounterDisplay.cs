@@ -37,6 +37,7 @@ public class UICounterDisplay : MonoBehaviour
 	{
 		// Equal values just set the text, and no start or end events fire.
 		if( from == to ) {
+			m_ticking = false;
 			m_label.text = from.ToString();
 			return;
 		}
