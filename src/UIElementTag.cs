@@ -18,6 +18,9 @@ public class UIElementTag : MonoBehaviour
 	// should be active when the screen shows up
 	public float utilityValue = 0.0f; 
 	
+	// name under which this element was last registered
+	private string _registeredName;
+	
 	public void Awake()
 	{	
 		_Add();
@@ -60,6 +63,7 @@ public class UIElementTag : MonoBehaviour
 	{	
 		// these is a way to force all instances
 		// of a UIElementTag class to be tagged as well
+		_registeredName = this.gameObject.name;
 		if(!ExistingTags.ContainsKey(this.gameObject.name))
 		{
 			// Adding twice, for example through Refresh without a matching remove, lists the
@@ -86,9 +90,10 @@ public class UIElementTag : MonoBehaviour
 	//! un-registers these elements with the manager
 	private void _Remove()
 	{
-		if(ExistingTags.ContainsKey(this.gameObject.name))
+		string registeredName = _registeredName ?? this.gameObject.name;
+		if(ExistingTags.ContainsKey(registeredName))
 		{
-			ExistingTags[this.gameObject.name].Remove(this);
+			ExistingTags[registeredName].Remove(this);
 		}
 		
 		if(tags.Length > 0)
