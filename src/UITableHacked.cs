@@ -103,8 +103,8 @@ public class UITableHacked : MonoBehaviour
 		    else
 		    {
 			    pos.y = y + b.extents.y - b.center.y;
-			    pos.y += (b.max.y - b.min.y - b2.max.y + b2.min.y) * 0.5f;
-			    pos.y -= padding.y;
+			    pos.y -= (b.max.y - b.min.y - b2.max.y + b2.min.y) * 0.5f;
+			    pos.y += padding.y;
 		    }
 
 		    t.localPosition = pos;
