@@ -13,7 +13,7 @@ public class AnimationController : MonoBehaviour
 		switch (animationVar.type)
 		{
 			case "float":
-				m_inputs[animationVar.varName] = System.Convert.ToSingle(animationVar.value);
+				m_inputs[animationVar.varName] = System.Convert.ToSingle(animationVar.value, System.Globalization.CultureInfo.InvariantCulture);
 				break;
 			case "int":
 				m_inputs[animationVar.varName] = System.Convert.ToInt32(animationVar.value);

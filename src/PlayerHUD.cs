@@ -154,7 +154,7 @@ public class PlayerHUD : MonoBehaviour
 		if (!string.IsNullOrEmpty(colour))
 		{
 			string[] parts = colour.Split(',');
-			label.color = new Color(System.Convert.ToSingle(parts[0]), System.Convert.ToSingle(parts[1]), System.Convert.ToSingle(parts[2]), parts.Length > 3 ? System.Convert.ToSingle(parts[3]) : 1f);
+			label.color = new Color(System.Convert.ToSingle(parts[0], System.Globalization.CultureInfo.InvariantCulture), System.Convert.ToSingle(parts[1], System.Globalization.CultureInfo.InvariantCulture), System.Convert.ToSingle(parts[2], System.Globalization.CultureInfo.InvariantCulture), parts.Length > 3 ? System.Convert.ToSingle(parts[3], System.Globalization.CultureInfo.InvariantCulture) : 1f);
 		}
 		element.SetActive(true);
 		if (duration > 0f)

@@ -818,10 +818,10 @@ namespace Rules
 				return bool.Parse(s);
 
 			case ReflectionCache.PrimitiveType.FLOAT:
-				return float.Parse(s);
+				return float.Parse(s, System.Globalization.CultureInfo.InvariantCulture);
 
 			case ReflectionCache.PrimitiveType.DOUBLE:
-				return double.Parse(s);
+				return double.Parse(s, System.Globalization.CultureInfo.InvariantCulture);
 
 			case ReflectionCache.PrimitiveType.STRING:
 				return s;

@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using Rules;
 using TalviNia;
 using UnityEngine;
@@ -46,8 +47,13 @@ public class RulesTests
 	[Fact]
 	public void ShippedDataLoadsWithoutErrorAndHoldsWhatTheCodeLooksUp()
 	{
+		// The data's decimals are read with a dot whatever the device's language.
+		CultureInfo culture = CultureInfo.CurrentCulture;
+		CultureInfo.CurrentCulture = new CultureInfo("de-DE");
 		LoadGameData();
+		CultureInfo.CurrentCulture = culture;
 		Assert.Empty(m_errors);
+		Assert.Equal(9.8f, RulesManager.Instance().GetByName<Rules.Object>("userCharacter").weight);
 
 		AssertNamed<Status>("winner", "winner_gold", "loser", "finishingRace", "challengeLevel", "sceneControllerStatus", "AudioManager", "TutorialManager", "campaign_screen");
 		AssertNamed<Rules.Popup>("socialLoginPrompt", "outOfWax", "outOfUllr", "buyMoreGold", "buyMoreCreds", "buyMoreTickets", "notEnoughGold", "notEnoughCurrency",
