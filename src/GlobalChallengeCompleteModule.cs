@@ -68,8 +68,8 @@ public class GlobalChallengeCompleteModule : ModuleContext
         playerUser.username = playerData.name;
         // A position that no reward range covers gets no placement reward.
         GlobalChallengeData.GlobalChallengeReward reward = FindRewardForPosition(globalChallengeData, playerData.position);
-        var magicDict = reward != null ? new Dictionary<string, string>() { { reward.itemName, reward.itemQuantity.ToString() } } : new Dictionary<string, string>();
-        personalData = new UserStandingData(playerData.position, playerUser, playerData.time, magicDict);
+        var rewardData = reward != null ? new Dictionary<string, string>() { { reward.itemName, reward.itemQuantity.ToString() } } : new Dictionary<string, string>();
+        personalData = new UserStandingData(playerData.position, playerUser, playerData.time, rewardData);
         // The participation reward below is added to this entry when it has the same item name as
         // the placement reward.
         if (reward != null)
@@ -86,8 +86,8 @@ public class GlobalChallengeCompleteModule : ModuleContext
             user.username = leaderboardData[i].name;
             // Leaderboard entries are taken as already sorted, so index 0 is first place.
             reward = FindRewardForPosition(globalChallengeData, i + 1);
-            magicDict = new Dictionary<string, string>() { { reward.itemName, reward.itemQuantity.ToString() } };
-            standingsData[i] = new UserStandingData(i + 1, user, leaderboardData[i].time, magicDict);
+            rewardData = new Dictionary<string, string>() { { reward.itemName, reward.itemQuantity.ToString() } };
+            standingsData[i] = new UserStandingData(i + 1, user, leaderboardData[i].time, rewardData);
         }
 
         int participationQuantity;
