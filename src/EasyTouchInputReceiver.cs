@@ -16,7 +16,7 @@ public class EasyTouchInputReceiver : Singleton<EasyTouchInputReceiver>
 	/// <summary>
 	/// Indexed by (int)ControlEvents, so the size must cover every enum value used as an index.
 	/// </summary>
-	public GameplayAction[] GameplayActions = new GameplayAction[23];
+	public GameplayAction[] GameplayActions = new GameplayAction[(int)ControlEvents.NUM];
 	GameObject m_easyTouch; // a reference to a real scene object so we can delete the whole shebang manually (when destroyed)
 	private bool enabled = true;
 	/// <summary>
@@ -77,7 +77,7 @@ public class EasyTouchInputReceiver : Singleton<EasyTouchInputReceiver>
 	/// </summary>
 	void transitionSceneEvent_OnPreTransitionScene() {
 		GameplayActions = null;
-		GameplayActions = new GameplayAction[23];
+		GameplayActions = new GameplayAction[(int)ControlEvents.NUM];
 	}
 
 	void OnEnable()

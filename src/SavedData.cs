@@ -288,7 +288,7 @@ public class SavedData {
 		string strRaw = System.Text.Encoding.Default.GetString(rawData);
 		// Data of 50000 characters or more is still written to disk but not uploaded. A count of
 		// 49999 is sent.
-		if (strRaw.Length >= 50000) {
+		if (strRaw.Length >= GameConst.PersistentData.MAX_PLAYERDATA_SIZE) {
 			Debug.LogError("The string generated is too big to fit in the player inventory db field " + strRaw.Length);
 			strRaw = null;
 		}
@@ -350,7 +350,7 @@ public class SavedData {
 				base64Ghost = System.Text.Encoding.Default.GetString(bytes);
 				// The ghost is only dropped here, not the result. The score is still reported with
 				// a null ghost when the encoded string is longer than 15000 characters.
-				if (base64Ghost.Length > 15000) {
+				if (base64Ghost.Length > GameConst.PersistentData.MAX_GHOST_SIZE) {
 					Debug.LogError("We can't save this ghost as it is too big " + base64Ghost.Length);
 					base64Ghost = null;
 				}

@@ -99,7 +99,7 @@ namespace Tutorial
             {
                 // Unlocks the first 23 UnlockType values in enum order, so the enum order decides
                 // which features this covers.
-                for (int i = 0; i < 23; ++i)
+                for (int i = 0; i < (int)UnlockType.Count; ++i)
                 {
                     m_tutorialManager.Unlock(((UnlockType)i).ToString());
                 }
@@ -232,7 +232,7 @@ namespace Tutorial
             m_tutorialManager.Clear();
 
             m_persistantData = new TutorialPersistentData();
-            for (int i = 0; i < 23; ++i)
+            for (int i = 0; i < (int)UnlockType.Count; ++i)
             {
                 m_persistantData.unlocks.Add(i);
                 m_tutorialManager.Unlock(((UnlockType)i).ToString());
