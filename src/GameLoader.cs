@@ -303,13 +303,13 @@ public class GameLoader : MonoBehaviour
 		if( !PlayerPrefs.HasKey("Music") )
 		{
 			bNeedSave = true;
-			PlayerPrefs.SetInt("Music", 0);
+			PlayerPrefs.SetInt("Music", GameConst.PlayerPreferences.ON);
 		}
 		
 		if( !PlayerPrefs.HasKey("Sfx") )
 		{
 			bNeedSave = true;
-			PlayerPrefs.SetInt("Sfx", 0);
+			PlayerPrefs.SetInt("Sfx", GameConst.PlayerPreferences.ON);
 		}
 		
 		//[INTRO-Language]
