@@ -20,10 +20,9 @@ public class EasyTouchInputReceiver : Singleton<EasyTouchInputReceiver>
 	GameObject m_easyTouch; // a reference to a real scene object so we can delete the whole shebang manually (when destroyed)
 	private bool enabled = true;
 	/// <summary>
-	/// Not used by the delayed changes: each counts down its own frames, and only the latest
-	/// request applies its state.
+	/// Counts the delayed changes: each counts down its own frames, and only the latest request
+	/// applies its state.
 	/// </summary>
-	float m_frameCount = 0;
 	int m_requestId = 0;
 
 	public void DisableInput(int frameDelay = 0) {
