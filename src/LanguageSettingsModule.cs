@@ -96,8 +96,8 @@ public class LanguageSettingsModule : ModuleContext {
 				case LanguageText.Pусский:
 					SetReferenceFonts(languageFontInfo.referenceLatoBlack140,
 														languageFontInfo.referenceLatoBold64,
-														languageFontInfo.efigs140,
-														languageFontInfo.efigs64);
+														languageFontInfo.russian140,
+														languageFontInfo.russian64);
 				break;
 				
 				case LanguageText.Português:

@@ -89,6 +89,18 @@ public class FrontMenuTests
 
 		session = StartWithOptions(dataDir);
 		Assert.Contains("UI Root/GoRacePanel/StartTutorialButton/Label \"Start the tutorial\"", session.Execute("show"));
+		// Russian swaps the reference fonts to the Cyrillic ones, not the Latin ones.
+		LanguageFontInfo fonts = GameObject.Find(Options + "Language").GetComponent<LanguageSettingsModule>().languageFontInfo;
+		fonts.referenceLatoBlack140 = new GameObject().AddComponent<UIFont>();
+		fonts.referenceLatoBold64 = new GameObject().AddComponent<UIFont>();
+		fonts.efigs140 = new GameObject().AddComponent<UIFont>();
+		fonts.russian140 = new GameObject().AddComponent<UIFont>();
+		for (int i = 0; i < 5; i++)
+		{
+			Run(session, "tap " + Options + "Language/Right");
+		}
+		Assert.Equal(LanguageText.Pусский, LanguageSwitcherManager.Instance.EnabledLanguages[PlayerPrefs.GetInt("Language")]);
+		Assert.Same(fonts.russian140, fonts.referenceLatoBlack140.replacement);
 		session.Quit();
 	}
 
