@@ -27,13 +27,12 @@ public class ButtonParticleController : MonoBehaviour
             if (this.buttonSceneChange != null)
             {
                 // Walks up to the topmost ancestor, since DontDestroyOnLoad applies to root
-                // objects.
+                // objects; the press keeps it through the load.
                 this.parent = this.particle.gameObject;
                 while (this.GetParent(this.parent) != null)
                 {
                     this.parent = this.GetParent(this.parent);
                 }
-                UnityEngine.Object.DontDestroyOnLoad(this.parent);
             }
         }
         else
@@ -52,6 +51,7 @@ public class ButtonParticleController : MonoBehaviour
             if (this.buttonSceneChange != null)
             {
                 this.sceneChangeInProgress = true;
+                UnityEngine.Object.DontDestroyOnLoad(this.parent);
                 ParticleSystem[] componentsInChildren = this.parent.GetComponentsInChildren<ParticleSystem>();
                 for (int i = 0; i < componentsInChildren.Length; i++)
                 {

@@ -33,6 +33,26 @@ public class FrameworkTests
 	}
 
 	[Fact]
+	public void AButtonEffectNotPressedGoesWithItsSceneWhenTheSceneIsLeftAnotherWay()
+	{
+		GameSession session = new GameSession(NewDataDir());
+		session.Execute("frames 150");
+		GameObject button = new GameObject("SceneButton");
+		button.AddComponent<ButtonSceneChange>();
+		GameObject effect = new GameObject("Effect");
+		effect.transform.parent = new GameObject("EffectRoot").transform;
+		effect.AddComponent<ParticleSystem>();
+		effect.AddComponent<ButtonParticleController>().buttonObject = button;
+		session.Execute("frames 1");
+
+		GameManager.Instance.TransitionScene("garbage_collector_screen");
+		session.Execute("frames 3");
+		Assert.Equal("garbage_collector_screen", Application.loadedLevelName);
+		Assert.Null(GameObject.Find("EffectRoot"));
+		session.Quit();
+	}
+
+	[Fact]
 	public void EncryptedSaveReadsBackAndAnOldVersionIsRefused()
 	{
 		string path = EncryptedSaves() + "3_levelResultsStats.dat";
