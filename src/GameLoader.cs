@@ -252,7 +252,6 @@ public class GameLoader : MonoBehaviour
 			case LanguageText.Italiano:
 			case LanguageText.Deutsch:
 			case LanguageText.Español:
-			case LanguageText.Pусский:
 			case LanguageText.Português:
 			case LanguageText.Polski:
 			case LanguageText.Türkçe:
@@ -260,6 +259,12 @@ public class GameLoader : MonoBehaviour
 		                                              	 languageFontInfo.referenceLatoBold64,
 		                                              	 languageFontInfo.efigs140,
 		                                              	 languageFontInfo.efigs64);
+		        break;
+	        case LanguageText.Pусский:
+		        LanguageSettingsModule.SetReferenceFonts ( languageFontInfo.referenceLatoBlack140,
+		                                              	 languageFontInfo.referenceLatoBold64,
+		                                              	 languageFontInfo.russian140,
+		                                              	 languageFontInfo.russian64);
 		        break;
 	        case LanguageText.日本人:
 		        LanguageSettingsModule.SetReferenceFonts ( languageFontInfo.referenceLatoBlack140,
