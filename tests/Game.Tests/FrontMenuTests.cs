@@ -92,7 +92,6 @@ public class FrontMenuTests
 		// Russian swaps the reference fonts to the Cyrillic ones, not the Latin ones.
 		LanguageFontInfo fonts = GameObject.Find(Options + "Language").GetComponent<LanguageSettingsModule>().languageFontInfo;
 		fonts.referenceLatoBlack140 = new GameObject().AddComponent<UIFont>();
-		fonts.referenceLatoBold64 = new GameObject().AddComponent<UIFont>();
 		fonts.efigs140 = new GameObject().AddComponent<UIFont>();
 		fonts.russian140 = new GameObject().AddComponent<UIFont>();
 		for (int i = 0; i < 5; i++)
